@@ -1,0 +1,71 @@
+using Microsoft.Office.Interop.Excel;
+using System;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace LorraRex
+{
+	public class A2Sheet : EWSBaseSheet
+	{
+		public A2Sheet(Worksheet pWS) : base(pWS, false) { }
+		public A2Sheet(string SheetName) : base(SheetName) { }
+
+		public void HandleHyperlinkClick(Range range)
+		{
+			base.HandleHyperlinkClick(range);
+
+			Range cell = null;
+			Range target = null;
+			try
+			{
+				cell = range.Cells;
+				target = cell[1, 1];
+
+				if ((string)target.Value2.ToString() == "Export to separate workbook")
+				{
+					this.ExportSheet();
+				}
+			}
+			finally
+			{
+				if (target != null) { Marshal.ReleaseComObject(target); }
+				if (cell != null) { Marshal.ReleaseComObject(cell); }
+			}
+
+		}
+
+		public void ExportSheet()
+		{
+			try
+			{
+				this.ExcelApp.Run("A2Export");
+			}
+			catch
+			{
+				if (!Functions.AreEventsEnabled())
+				{
+					ErrorMessage em = new ErrorMessage(ErrorMessages.MacrosDisabled + ErrorMessages.ContactSupport, "");
+					em.ShowDialog();
+				}
+			}
+		}
+
+		public void HandleSheetUpdate(Range range)
+		{
+			base.HandleSheetUpdate(range);
+			try
+			{
+				this.ExcelApp.Run("A2Change", range);
+			}
+			catch
+			{
+				if (!Functions.AreEventsEnabled())
+				{
+					ErrorMessage em = new ErrorMessage(ErrorMessages.MacrosDisabled + ErrorMessages.ContactSupport, "");
+					em.ShowDialog();
+				}
+			}
+		}
+
+	}
+}

@@ -1,0 +1,4 @@
+namespace LorraRex
+{
+    public enum ConnectionType { OneDrive, Sharepoint, SuiteFiles };
+}

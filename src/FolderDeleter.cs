@@ -1,0 +1,12 @@
+using static LorraRex.Functions;
+using System.Security.Cryptography;
+
+namespace LorraRex
+{
+    class FolderDeleter
+    {
+        public FolderDeleter()
+        {
+        }
+    }
+}

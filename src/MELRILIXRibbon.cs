@@ -1,0 +1,420 @@
+using AddinExpress.MSO;
+using Microsoft.Office.Interop.Excel;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Runtime.Versioning;
+
+namespace LorraRex
+{
+	public class MELRILIXRibbon : BaseRibbon
+	{
+		public MELRILIXRibbon()
+		{
+			this.wsWorkpapers = (EWSWorkpapers)AddinModule.CurrentInstance.wsWorkpapers;
+		}
+
+		public override bool RibbonEnabled
+		{
+			get
+			{
+				return this.ribbonEnabled;
+			}
+			set
+			{
+                this.ribbonEnabled = value;
+                if (!this.RibbonEnabled)
+                {
+                    this.DisableRibbon();
+                    return;
+                }
+				Worksheet worksheet = null;
+				try
+				{
+					worksheet = (Worksheet)AddinModule.CurrentInstance.ExcelApp.ActiveSheet;
+					this.CheckRibbon(worksheet.Name);
+				}
+				finally
+				{
+					if (worksheet != null)
+					{
+						Marshal.ReleaseComObject(worksheet);
+					}
+				}
+			}
+		}
+
+		public override void CheckRibbon(string sheet_name)
+		{
+			try
+			{
+				this.sheetName = ((sheet_name == "") ? this.getCurrentSheetName() : sheet_name);
+				this.sheetData = this.wsWorkpapers.hiddenSheet.RetrieveSheetData(this.sheetName);
+				if (this.sheetData != null)
+				{
+					this.UpdateRibbon();
+				}
+				else
+				{
+					this.DisableRibbon();
+				}
+			}
+			catch (Exception ex)
+			{
+				new ErrorLog(ex, false);
+				throw;
+			}	
+		}
+
+		public override void UpdateRibbon()
+		{
+			EWSBaseSheet ewsbaseSheet = new EWSBaseSheet("B1");
+			string rangeValue = ewsbaseSheet.GetRangeValue("STATUS");
+			EWSBaseSheet ewsbaseSheet2 = new EWSBaseSheet("Hidden");
+			string rangeValue2 = ewsbaseSheet2.GetRangeValue("IsStatic");
+			this.Setup = new EWSBaseSheet("Setup");
+			string rangeValue3 = this.Setup.GetRangeValue("qSystem");
+			foreach (ADXRibbonGroup adxribbonGroup in AddinModule.CurrentInstance.tabLorraRex.Controls)
+			{
+				if (adxribbonGroup.Id != "Activation")
+				{
+					foreach (ADXRibbonCustomControl adxribbonCustomControl in adxribbonGroup.Controls)
+					{
+						if (adxribbonCustomControl is ADXRibbonButton)
+						{
+							ADXRibbonButton adxribbonButton = adxribbonCustomControl as ADXRibbonButton;
+							string id = adxribbonButton.Id;
+							if (id == "btnLevel1Review" || id == "btnLevel2Review" || id == "btnRework")
+							{
+							}
+							else if (id == "btnRedFlags")
+							{
+								RedFlagButtonSetter redFlagButtonSetter = new RedFlagButtonSetter();
+								redFlagButtonSetter.SetRedFlagButton(this.sheetName, adxribbonButton);
+							}
+							else if (id == "btnUploadJournal")
+							{
+								if (this.sheetData != null && rangeValue2 != "1")
+								{
+									adxribbonButton.Enabled = ((this.sheetData.TabName == "D1" || this.sheetData.TabName == "D2" || this.sheetData.TabName == "D3") && rangeValue3 != "");
+								}
+								else
+								{
+									adxribbonButton.Enabled = false;
+								}
+							}
+							else if (id == "btnRefreshCodes")
+							{
+								if (this.sheetData != null)
+								{
+									adxribbonButton.Enabled = (this.sheetData.TabName == "D1" || this.sheetData.TabName == "D2" || this.sheetData.TabName == "D3");
+								}
+								else
+								{
+									adxribbonButton.Enabled = false;
+								}
+							}
+							else if (id == "btnDeleteJournal")
+							{
+								adxribbonButton.Enabled = false;
+							}
+							else if (id == "btnRefresh")
+							{
+								EWSBaseSheet ewsbaseSheet3 = new EWSBaseSheet("COA");
+								if (ewsbaseSheet3.GetRangeValue("A1") != "" || rangeValue3 == "MELRILIX iFirm - CSV" || rangeValue3 == "iFirm" || (rangeValue3 == "MELRILIX iFirm" && ewsbaseSheet2.GetRangeValue("iFirmLedgerId") != "" && rangeValue != "LOCKED"))
+								{
+									adxribbonButton.Enabled = true;
+								}
+								else
+								{
+									adxribbonButton.Enabled = false;
+								}
+							}
+							else if (id == "btnImportGL")
+							{
+								if (rangeValue != "LOCKED" && rangeValue3 != "" && rangeValue3 != "MELRILIX iFirm - CSV" && rangeValue3 != "iFirm")
+								{
+									adxribbonButton.Enabled = true;
+								}
+								else
+								{
+									adxribbonButton.Enabled = false;
+								}
+							}
+							else if (id == "btnRollover")
+							{							
+								if (rangeValue != "LOCKED" && rangeValue != "TRACK CHANGES")
+								{
+									adxribbonButton.Enabled = true;
+								}
+								else
+								{
+									adxribbonButton.Enabled = false;
+								}
+							}		
+							else if (id == "btnViewAll")
+							{
+								ViewAllButtonSetter viewAllButtonSetter = new ViewAllButtonSetter();
+								viewAllButtonSetter.SetViewAllButton(this.sheetName, adxribbonButton);
+							}
+							else if (id == "btnAddRow")
+							{
+								adxribbonButton.Enabled = false;
+							}
+							else if (id == "btnNotes")
+							{
+								adxribbonButton.Enabled = true;
+								NotesButtonCountRefresher notesButtonCountRefresher = new NotesButtonCountRefresher();
+								notesButtonCountRefresher.RefreshNoteCount(this.sheetName, adxribbonButton);
+							}
+							else if (id == "btnReconciled")
+							{
+								new ReconciliationFormulaSetter().SetFormula(this.sheetName);
+								ReconciliationButtonSetter reconciliationButtonSetter = new ReconciliationButtonSetter(adxribbonButton);
+								reconciliationButtonSetter.SetReconciledButton(this.sheetName);
+							}
+							else if (id == "btnOpenNotes")
+							{
+								OpenNotesButtonSetter openNotesButtonSetter = new OpenNotesButtonSetter();
+								openNotesButtonSetter.SetOpenNotesButton(this.sheetName, adxribbonButton);
+							}
+							else if (id == "btnComplete")
+							{
+								ReviewerStatusButtonSetter reviewerStatusButtonSetter = new ReviewerStatusButtonSetter();
+								reviewerStatusButtonSetter.Set_StatusDropDown_ReviewerToggleButtons(this.sheetName);
+							}
+							else if (id == "btnRevokeiFirm")
+							{
+								iFirmConnect ifirmConnect = new iFirmConnect(false);
+								adxribbonButton.Enabled = (ifirmConnect.State.AccessToken != null);
+							}
+							else if (id == "btnSynciFirm")
+							{
+								adxribbonButton.Enabled = this.wsWorkpapers.isDVWorkbook;
+							}
+							else
+							{
+								adxribbonButton.Enabled = true;
+							}
+						}
+						else if (adxribbonCustomControl is ADXRibbonSplitButton)
+						{
+							ADXRibbonSplitButton adxribbonSplitButton = adxribbonCustomControl as ADXRibbonSplitButton;
+							if (adxribbonSplitButton.Id == "btnSetupOptions")
+							{
+								adxribbonSplitButton.Enabled = true;
+							}
+							foreach (object obj in adxribbonCustomControl.AsRibbonSplitButton.Controls)
+							{
+								using (IEnumerator enumerator3 = ((IEnumerable)((ADXRibbonMenu)obj).AsRibbonMenu.Controls).GetEnumerator())
+								{
+									while (enumerator3.MoveNext())
+									{
+										ADXRibbonButton adxribbonButton2 = (ADXRibbonButton)enumerator3.Current;
+										string id = adxribbonButton2.Id;
+										if (id == "btnSetup")
+										{
+											adxribbonButton2.Enabled = true;
+											adxribbonButton2.Pressed = this.Setup.GetVisibility();
+										}
+										else if (id == "btnTrackedChanges")
+										{
+											EWSBaseSheet ewsbaseSheet4 = new EWSBaseSheet("Tracked Changes");
+											adxribbonButton2.Enabled = true;
+											adxribbonButton2.Pressed = ewsbaseSheet4.GetVisibility();
+										}
+									}
+								}
+							}
+						}
+						else if (adxribbonCustomControl is ADXRibbonDropDown)
+						{
+							string id = (adxribbonCustomControl as ADXRibbonDropDown).Id;
+							if (id != "ddStatus")
+							{
+								if (id == "ddiFirmSync")
+								{
+									ADXRibbonDropDown adxribbonDropDown = adxribbonCustomControl as ADXRibbonDropDown;
+									adxribbonDropDown.Enabled = this.wsWorkpapers.isDVWorkbook;
+									string rangeValue4 = ewsbaseSheet2.GetRangeValue("riFirmAutoSync");
+									if (rangeValue4 != "")
+									{
+										adxribbonDropDown.SelectedItemId = rangeValue4;
+									}
+								}
+							}
+						}
+						else if (adxribbonCustomControl is ADXRibbonBox && adxribbonCustomControl.AsRibbonBox.Id == "rbCreateJnl")
+						{
+							foreach (ADXRibbonCustomControl adxribbonCustomControl2 in adxribbonCustomControl.AsRibbonBox.Controls)
+							{
+								if (adxribbonCustomControl2 is ADXRibbonButton)
+								{
+									ADXRibbonButton adxribbonButton3 = adxribbonCustomControl2.AsRibbonButton;
+									if (adxribbonButton3.Id == "btnCreateJournal")
+									{
+										if (this.sheetData != null && rangeValue2 != "1" && rangeValue != "LOCKED")
+										{
+											int? num = this.sheetData.Journal;
+											int num2 = 1;
+											adxribbonButton3.Enabled = ((num.GetValueOrDefault() == num2) & (num != null) || (num.GetValueOrDefault() == 2) & (num != null));
+										}
+										else
+										{
+											adxribbonButton3.Enabled = false;
+										}
+										if (adxribbonButton3.Enabled)
+										{
+											string currentJournalOption = "";
+											int? num = this.sheetData.Journal;
+											int num2 = 2;
+											if ((num.GetValueOrDefault() == num2) & (num != null))
+											{
+												currentJournalOption = this.GetCurrentJournalOption(2);
+											}
+											else
+											{
+												currentJournalOption = this.GetCurrentJournalOption(1);
+											}
+											adxribbonButton3.Enabled = this.ShouldCreateJournalButtonBeEnabled(currentJournalOption);
+										}
+									}
+								}
+								else if (adxribbonCustomControl2 is ADXRibbonDropDown && rangeValue2 != "1")
+								{
+									ADXRibbonDropDown adxribbonDropDown2 = adxribbonCustomControl2 as ADXRibbonDropDown;
+									string id2 = adxribbonDropDown2.Id;
+									if (id2 != "ddJournalType")
+									{
+										if (id2 == "ddJournalType2")
+										{
+											int? num = this.sheetData.Journal;
+											int num2 = 2;
+											adxribbonDropDown2.Enabled = ((num.GetValueOrDefault() == num2) & (num != null));
+											num = this.sheetData.Journal;
+											num2 = 2;
+											adxribbonDropDown2.Visible = ((num.GetValueOrDefault() == num2) & (num != null));
+										}
+									}
+									else
+									{
+										int? num = this.sheetData.Journal;
+										int num2 = 1;
+										adxribbonDropDown2.Enabled = ((num.GetValueOrDefault() == num2) & (num != null));
+										num = this.sheetData.Journal;
+										num2 = 2;
+										adxribbonDropDown2.Visible = !((num.GetValueOrDefault() == num2) & (num != null));
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+
+		public override void DisableRibbon()
+		{
+			foreach (ADXRibbonGroup adxribbonGroup in AddinModule.CurrentInstance.tabLorraRex.Controls)
+			{
+				if (adxribbonGroup.Id != "Activation")
+				{
+					foreach (ADXRibbonCustomControl adxribbonCustomControl in adxribbonGroup.Controls)
+					{
+						if (adxribbonCustomControl is ADXRibbonButton)
+						{
+							(adxribbonCustomControl as ADXRibbonButton).Enabled = false;
+						}
+						else if (adxribbonCustomControl is ADXRibbonSplitButton)
+						{
+							(adxribbonCustomControl as ADXRibbonSplitButton).Enabled = false;
+							foreach (object obj in adxribbonCustomControl.AsRibbonSplitButton.Controls)
+							{
+								foreach (object item in ((ADXRibbonMenu)obj).AsRibbonMenu.Controls)
+								{
+									((ADXRibbonButton)item).Enabled = false;
+								}
+							}
+						}
+						else if (adxribbonCustomControl is ADXRibbonDropDown)
+						{
+							(adxribbonCustomControl as ADXRibbonDropDown).Enabled = false;
+						}
+						else if (adxribbonCustomControl is ADXRibbonBox)
+						{
+							foreach (ADXRibbonCustomControl adxribbonCustomControl4 in adxribbonCustomControl.AsRibbonBox.Controls)
+							{
+								if (adxribbonCustomControl4 is ADXRibbonDropDown)
+								{
+									(adxribbonCustomControl4 as ADXRibbonDropDown).Enabled = false;
+								}
+								else if (adxribbonCustomControl4 is ADXRibbonButton)
+								{
+									(adxribbonCustomControl4 as ADXRibbonButton).Enabled = false;
+								}
+							}								
+						}
+					}
+				}
+			}
+		}
+
+		public override bool ShouldCreateJournalButtonBeEnabled(string OptionID)
+		{
+			if (OptionID.IndexOf("D3") != -1)
+			{
+				if (this.wsWorkpapers.CheckIfSheetExists("D3"))
+				{
+					return new EWSBaseSheet("D3").GetRangeValue("STATUS") != "LOCKED";
+				}
+				return true;
+			}
+			else
+			{
+				if (OptionID.IndexOf("D1") == -1)
+				{
+					return false;
+				}
+				if (this.wsWorkpapers.CheckIfSheetExists("D1"))
+				{
+					return new EWSBaseSheet("D1").GetRangeValue("STATUS") != "LOCKED";
+				}
+				return true;
+			}
+		}
+
+		public override string GetCurrentJournalOption(int journalType)
+		{
+			ADXRibbonDropDown adxribbonDropDown;
+			if (journalType == 2)
+			{
+				adxribbonDropDown = ButtonRetrieval.GetDropDownFromRibbon(AddinModule.CurrentInstance.tabLorraRex, "ddJournalType2");
+			}
+			else
+			{
+				adxribbonDropDown = ButtonRetrieval.GetDropDownFromRibbon(AddinModule.CurrentInstance.tabLorraRex, "ddJournalType");
+			}
+			return adxribbonDropDown.SelectedItemId;
+		}
+
+		public string getCurrentSheetName()
+		{
+			Worksheet worksheet = null;
+			string name;
+			try
+			{
+				worksheet = (Worksheet)AddinModule.CurrentInstance.ExcelApp.ActiveSheet;
+				name = worksheet.Name;
+			}
+			finally
+			{
+				if (worksheet != null)
+				{
+					Marshal.ReleaseComObject(worksheet);
+				}
+			}
+			return name;
+		}
+	}
+}
