@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
 using AddinExpress.MSO;
-using AddinExpress.XL;
 
 namespace LorraRex
 {

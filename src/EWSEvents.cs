@@ -3,7 +3,6 @@ using Microsoft.Office.Interop.Excel;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Microsoft.Office.Core;
-using AddinExpress.XL;
 using AddinExpress.MSO;
 using Newtonsoft.Json;
 using System.Net;

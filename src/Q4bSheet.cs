@@ -1,4 +1,3 @@
-using AddinExpress.XL;
 using Microsoft.Office.Interop.Excel;
 using System;
 using System.Windows;

@@ -1,5 +1,4 @@
 using AddinExpress.MSO;
-using AddinExpress.XL;
 using Microsoft.Office.Interop.Excel;
 using System;
 using System.Linq;

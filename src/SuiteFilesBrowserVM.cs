@@ -7,7 +7,6 @@
  * those IsSelected flags survive. Both close CurrentForm and then raise FormClosing, so
  * CurrentForm must be set before either runs.
  */
-using MELRILIX_SF_Interface;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,4 +1,3 @@
-using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Microsoft.Office.Interop.Excel;
 using System;
 using System.Dynamic;

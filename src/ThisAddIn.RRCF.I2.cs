@@ -1,8 +1,6 @@
 using System;
 using System.Xml.Xsl;
 using System.Xml.XPath;
-using SAC = AddinExpress.SmartTag;
-using Ck = Chilkat;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Microsoft.Office.Interop.Excel;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ADODB;
 using Microsoft.Office.Interop.Excel;
 using System.Runtime.InteropServices;
 using System.Net;
@@ -10,7 +9,6 @@ using Microsoft.Office.Core;
 using System.Data.OleDb;
 using System.ServiceModel;
 using System.Dynamic;
-using Microsoft.Office.Interop.Excel.Extensions;
 using System.Web.UI;
 using Point = System.Drawing.Point;
 using System.Windows.Media;

@@ -1,8 +1,6 @@
 using System;
 using System.Xml.Xsl;
 using System.Xml.XPath;
-using SAC = AddinExpress.SmartTag;
-using Ck = Chilkat;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Windows.Forms;
 

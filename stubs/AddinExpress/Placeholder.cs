@@ -1,0 +1,1 @@
+namespace PlaceholderAddinExpress { class P {} }

@@ -1,0 +1,1 @@
+namespace PlaceholderLicence { class P {} }

@@ -1,0 +1,1 @@
+namespace PlaceholderOAuth2 { class P {} }

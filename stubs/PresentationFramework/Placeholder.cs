@@ -1,0 +1,1 @@
+namespace PlaceholderPresentationFramework { class P {} }

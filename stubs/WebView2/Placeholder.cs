@@ -1,0 +1,1 @@
+namespace PlaceholderWebView2 { class P {} }
