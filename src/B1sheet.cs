@@ -254,7 +254,7 @@ namespace LorraRex
             {
                 r = WS.Cells;
                 r2 = r[RowNum, WPBalCol];
-                string wPBalFormula = string.Format("=iferror({0}!{1},0)", tabName, wPBalRange);
+                string wPBalFormula = string.Format("=iferror('{0}'!{1},0)", tabName, wPBalRange);
                 r2.Formula = wPBalFormula;
             }
             finally
@@ -539,7 +539,7 @@ namespace LorraRex
             }
             finally
             {
-                Functions.Events_ScreenUpdating();
+                Functions.Events_ScreenUpdating(true);
             }
         }
 
@@ -552,7 +552,7 @@ namespace LorraRex
             {
                 r = WS.Range[Section];
                 r1 = r.Rows;
-                for (int i = 0; i < r1.Count; i++)
+                for (int i = 1; i <= r1.Count; i++)
                 {
                     r2 = r1[i];
                     string balExcel = GetRangeValue_R1C1(r2.Row, Convert.ToDouble(GLBalCol));
@@ -660,7 +660,7 @@ namespace LorraRex
             }
             finally
             {
-                Functions.Events_ScreenUpdating();
+                Functions.Events_ScreenUpdating(true);
             }
 
         }
@@ -735,7 +735,7 @@ namespace LorraRex
                 {
                     r = WS.Cells;
                     CodeRg = r[TabRow, CodeCol];
-                    return (CodeRg.Value2 == null ? string.Empty : (string)CodeRg.Value2);
+                    return (CodeRg.Value2 == null ? string.Empty : CodeRg.Value2.ToString());
                 }
                 return string.Empty;
             }

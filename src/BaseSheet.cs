@@ -118,7 +118,7 @@ namespace LorraRex
 
 
                 //4.  Copy formatting
-                for (int i = 0; i < rg.Count; i++)
+                for (int i = 0; i < rg.Rows.Count; i++)
                 {
                     hdn = rngInsert.Offset[i];
                     hdn.Hidden = false;
@@ -736,7 +736,7 @@ namespace LorraRex
             {
                 tryCount++;
                 if (tryCount <= 10)
-                    HideShowSheet(show);
+                    HideShowSheet(show, very);
                 else
                     new ErrorLog(ex, false);
             }
@@ -1576,7 +1576,7 @@ namespace LorraRex
             try
             {
 
-                for (double rCell = 1; rCell < range.Count; rCell++)
+                for (double rCell = 1; rCell <= range.Count; rCell++)
                 {
                     cell = range[rCell];
 

@@ -24,7 +24,7 @@ namespace LorraRex
             EWSBaseSheet setupSheet = new EWSBaseSheet("Setup");
             SuffixSeparator = setupSheet.GetRangeValue("Separator");
 
-            if(SuffixSeparator == null)
+            if(string.IsNullOrEmpty(SuffixSeparator))
             {
                 SuffixSeparator = "/";
             }
@@ -83,9 +83,12 @@ namespace LorraRex
                         {
                             NoDataAction();
                         }
-                        FormatMissingOnB1();
-                        var headings = new string[6] { "", "", "This Yr DR", "This Yr CR", "Last Yr DR", "Last Yr CR" };
-                        SetRangeValue(headings, "B8:G8");
+                        else
+                        {
+                            FormatMissingOnB1();
+                            var headings = new string[6] { "", "", "This Yr DR", "This Yr CR", "Last Yr DR", "Last Yr CR" };
+                            SetRangeValue(headings, "B8:G8");
+                        }
                     }
                 }
                 else

@@ -83,7 +83,7 @@ namespace LorraRex
                 } else {
                     body = $@"{{""FileId"":{fileID},""StatusId"":{(int)fileStatus},""StatusUpdatedDate"": ""{StatusUpdatedDate}""}}";
                 }
-                connect.PostData("/inside/api/WorkpaperIntegration/UpdateWorkpaper", body);
+                connect.PostData("inside/api/WorkpaperIntegration/UpdateWorkpaper", body);
             }
         }
 

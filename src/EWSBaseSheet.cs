@@ -129,7 +129,7 @@ namespace LorraRex
 
                         if (CheckIfRangeExists(rName))
                         {
-                            this.ToggleExpandRange(rName, bExpanded: false, pRestoreSheetProtect: false);
+                            this.ToggleExpandRange(rName);
                         }
                         return;
                     case "R":
@@ -866,7 +866,7 @@ namespace LorraRex
 
             thisWorkbook.b1Sheet.UpdateB1Single(this.WS.Name);
 
-            if (WS.Name != sheetData.TabName) { this.HideShowSheet(); }
+            if (WS.Name != sheetData.TabName) { this.HideShowSheet(false); }
             else { thisWorkbook.hiddenSheet.UpdateHiddenOnOff(WS.Name, true, false); }
 
             PrepareSheetStatus();
@@ -917,7 +917,7 @@ namespace LorraRex
             }
             else // otherwise, status is 'prep at preparer' (to do or already done)
             {
-                thisWorkbook.hiddenSheet.SetSheetData<int>(WS.Name, "SheetStatus", (int)EnumSheetStatus.prep_at_preparer, false);
+                thisWorkbook.hiddenSheet.SetSheetData<int>(WS.Name, "SheetStatus", (int)EnumSheetStatus.not_started, false);
                 thisWorkbook.hiddenSheet.SetSheetData<string>(WS.Name, "ReviewStatus", "", false);
             }
         }

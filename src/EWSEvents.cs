@@ -267,7 +267,7 @@ namespace LorraRex
             try
             {
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                apiUrl = "https://deleteconnections.example/api/DeleteConnections?code=YOUR_FUNCTION_KEY";
+                apiUrl = Properties.Settings.Default.DeleteConnectionsURL;
 
                 var response = Task.Run(() => client.GetAsync(apiUrl)).GetAwaiter().GetResult();
 

@@ -752,11 +752,11 @@ namespace LorraRex
                         // Both API importers get Enums.Action.Import and the balance date read
                         // from the workbook. The true argument passed to ImportGLData is passed
                         // through as given.
-                        X_ImportGL xgl = new X_ImportGL(Enums.Action.Import, BalanceDateRetriever.GetBalanceDate_EWS());
+                        X_ImportGL xgl = new X_ImportGL(Action.Import, BalanceDateRetriever.GetBalanceDate_EWS());
                         xgl.ImportGLData(true);
                         break;
                     case "Reckon One":
-                        R_ImportGL rgl = new R_ImportGL(Enums.Action.Import, BalanceDateRetriever.GetBalanceDate_EWS());
+                        R_ImportGL rgl = new R_ImportGL(Action.Import, BalanceDateRetriever.GetBalanceDate_EWS());
                         rgl.ImportGLData(true);
                         break;
                     case "MELRILIX iFirm":
@@ -818,11 +818,11 @@ namespace LorraRex
                 switch (importSystem)
                 {
                     case "Xero - API":
-                        X_ImportGL xgl = new X_ImportGL(Enums.Action.Refresh, BalanceDateRetriever.GetBalanceDate_EWS());
+                        X_ImportGL xgl = new X_ImportGL(Action.Refresh, BalanceDateRetriever.GetBalanceDate_EWS());
                         xgl.RefreshGLData();
                         break;
                     case "Reckon One":
-                        R_ImportGL rgl = new R_ImportGL(Enums.Action.Refresh, BalanceDateRetriever.GetBalanceDate_EWS());
+                        R_ImportGL rgl = new R_ImportGL(Action.Refresh, BalanceDateRetriever.GetBalanceDate_EWS());
                         rgl.RefreshGLData();
                         break;
                     case "MELRILIX iFirm":

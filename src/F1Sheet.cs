@@ -22,8 +22,8 @@ namespace LorraRex
             string refFormula1 = string.Format("=iferror('{0}'!ODGST,0)", WS.Name);
             string refFormula2 = string.Format("=iferror('{0}'!UCGST,0)", WS.Name);
 
-            thisWorkbook.hiddenSheet.SetSheetData<string>(WS.Name, "F1ODGST", refFormula1, addToEnd: true);
-            thisWorkbook.hiddenSheet.SetSheetData<string>(WS.Name, "F1UCGST", refFormula2, addToEnd: true);
+            thisWorkbook.hiddenSheet.SetSheetData<string>(WS.Name, "F1ODGST", refFormula1, isFunction: true);
+            thisWorkbook.hiddenSheet.SetSheetData<string>(WS.Name, "F1UCGST", refFormula2, isFunction: true);
 
 
             if (thisWorkbook.CheckIfSheetExists("F"))

@@ -63,7 +63,7 @@ namespace LorraRex {
             {
                 ErrorMessage errFrm = new ErrorMessage("An error has occurred while trying to add formulas to the Bank reconciliation lead sheet (F). " + ErrorMessages.ContactSupport, ex.Message);
                 errFrm.ShowDialog();
-                new ErrorLog(ex, showMessage: false);
+                new ErrorLog(ex, false);
             }
             finally
             {

@@ -57,6 +57,11 @@ namespace LorraRex
             try { decimal val = decimal.Parse(cellVal.ToString()); return val; } catch { return 0; }
         }
 
+        public static void ReleaseCOMObject(object obj)
+        {
+            if (obj != null) Marshal.ReleaseComObject(obj);
+        }
+
         public static void UpdateCursor(bool Wait)
         {
             AddinModule.CurrentInstance.ExcelApp.Cursor = Wait ? XlMousePointer.xlWait : XlMousePointer.xlDefault;

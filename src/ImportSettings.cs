@@ -89,7 +89,7 @@ namespace LorraRex
                 EWSBaseSheet shtHidden = new EWSBaseSheet(ws, false);
 
                 string wbYear = shtHidden.GetRangeValue("WBYear");            
-                oldWorkbookVersion = wbYear.CellValueToInt();
+                oldWorkbookVersion = Functions.CellValueToInt(wbYear);
 
 
                 if (shtHidden.CheckIfRangeExists("TabNameCol"))

@@ -24,7 +24,7 @@ namespace LorraRex
 
         public int AddNow(string Section)
         {
-            Microsoft.Office.Interop.Excel.Application appExcel = AddinModule.CurrentInstance.ExcelApp;
+            Microsoft.Office.Interop.Excel.Application appExcel = (Microsoft.Office.Interop.Excel.Application)AddinModule.CurrentInstance.ExcelApp;
 
             try
             {
@@ -97,7 +97,7 @@ namespace LorraRex
 
         private void ImportSheet(string SheetBefore)
         {
-            Microsoft.Office.Interop.Excel.Application appExcel = AddinModule.CurrentInstance.ExcelApp;
+            Microsoft.Office.Interop.Excel.Application appExcel = (Microsoft.Office.Interop.Excel.Application)AddinModule.CurrentInstance.ExcelApp;
 
             Sheets wsXLDesktop = ewsWorkpapers.WB.Worksheets;
             Sheets wsExcel = null;

@@ -321,6 +321,7 @@ namespace LorraRex
 			// Clearing the contact before closing signals to the caller that nothing was chosen.
 			// Because the value is null, no ledger request is made.
 			this.SelectedContact = null;
+			this.SelectedLedger = null;
 			this.CurrentForm.Close();
 		}
 

@@ -26,7 +26,7 @@ namespace LorraRex
         }
         public int AddNow(string Section)
         {
-            Microsoft.Office.Interop.Excel.Application oApp = AddinModule.CurrentInstance.ExcelApp;
+            Microsoft.Office.Interop.Excel.Application oApp = (Microsoft.Office.Interop.Excel.Application)AddinModule.CurrentInstance.ExcelApp;
             Functions.Events_ScreenUpdating(false);
             try
             {

@@ -207,7 +207,7 @@ namespace LorraRex
 							}
 							foreach (object obj in adxribbonCustomControl.AsRibbonSplitButton.Controls)
 							{
-								using (IEnumerator enumerator3 = ((IEnumerable)((ADXRibbonMenu)obj).AsRibbonMenu.Controls).GetEnumerator())
+								using (IEnumerator<object> enumerator3 = ((IEnumerable<object>)((ADXRibbonMenu)obj).AsRibbonMenu.Controls).GetEnumerator())
 								{
 									while (enumerator3.MoveNext())
 									{

@@ -78,7 +78,7 @@ namespace LorraRex {
             {
                 ErrorMessage errFrm = new ErrorMessage("An error has occurred while trying to add formulas to the current accounts header sheet (N). " + ErrorMessages.ContactSupport, ex.Message);
                 errFrm.ShowDialog();
-                new ErrorLog(ex, showMessage: false);
+                new ErrorLog(ex, false);
             }
             finally
             {

@@ -16,7 +16,7 @@ namespace LorraRex
     {
         public NewSheet(SheetData sheetData)
         {
-            ewsWorkpapers = AddinModule.CurrentInstance.wsWorkpapers;
+            ewsWorkpapers = (EWSWorkpapers)AddinModule.CurrentInstance.wsWorkpapers;
             ExcelApp = AddinModule.CurrentInstance.ExcelApp;
             this.sheetData = sheetData;
         }

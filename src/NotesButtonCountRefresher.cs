@@ -10,7 +10,7 @@ namespace LorraRex
             try
             {
                 NotesCount count = new NotesCount();
-                count.CountNotes(sheetName, includeResolved: true);
+                count.CountNotes(sheetName, inclResolved: true);
                 btnNotes.Caption = string.Format("Notes ({0}/{1})", count.TotalForSheet_Count, count.Total_Count);
             }
             catch (Exception ex)

@@ -7,7 +7,7 @@ namespace LorraRex
         public void SetOpenNotesButton(string sheetName, ADXRibbonButton btnOpenNotes)
         {
             NotesCount count = new NotesCount();
-            count.CountNotes(sheetName, includeResolved: false);
+            count.CountNotes(sheetName, inclResolved: false);
             double total = count.TotalForSheet_Count;
 
             btnOpenNotes.Enabled = total > 0;

@@ -45,7 +45,7 @@ namespace LorraRex
                 ShowBookSelectionForm(orgSelect);
             }
 
-            return orgSelect.SelectedOrg;
+            return orgSelect.DisconnectClient ? null : orgSelect.SelectedOrg;
         }
 
         private void ShowBookSelectionForm(OrgSelectVM orgSelectVM)

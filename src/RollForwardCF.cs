@@ -28,7 +28,7 @@ namespace LorraRex
 
                         if (ReviewStatus != "LOCKED" && ReviewStatus != "TRACK CHANGES")
                             {
-                                double totalRowsDataLY = TY_EWS.GetLastUsedRowInRange("CommentCol", ExcludeRowsWithText: 0);
+                                double totalRowsDataLY = TY_EWS.GetLastUsedRowInRange("CommentCol");
                                 if (totalRowsDataLY > 0)
                                 {
                                     double totalRowsResTY = LY_EWS.GetLastRowInRange("CommentCol") - 1;

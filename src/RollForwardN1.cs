@@ -20,7 +20,7 @@ namespace LorraRex
                 }
                 if (n1Qty > 1)
                 {
-                    AddinModule.CurrentInstance.wsWorkpapers.ShowMultiSheets("N1", n1Qty - 1);
+                    AddinModule.CurrentInstance.wsWorkpapers.ShowMultiSheets("N1", n1Qty - 1, 0);
 
                     for (int n1n = 1; n1n < n1Qty; n1n++)
                     {

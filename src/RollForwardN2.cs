@@ -20,7 +20,7 @@ namespace LorraRex
                 }
                 if (n2Qty > 1)
                 {
-                    AddinModule.CurrentInstance.wsWorkpapers.ShowMultiSheets("N2", n2Qty - 1);
+                    AddinModule.CurrentInstance.wsWorkpapers.ShowMultiSheets("N2", n2Qty - 1, 0);
 
                     for (int n2n = 1; n2n < n2Qty; n2n++)
                     {

@@ -76,7 +76,7 @@ namespace LorraRex
                             rIncludePropertyLY = WS_LY_R.Range["rIncludePropertyAll"];
                             rSaleDateLY = WS_LY_R.Range["rSaleDateAll"];
                             rCarryForwardLY = WS_LY_R.Range["rCarryForwardProperty"];
-                            int i = wbR.GetRowNumberForRange("rElected");
+                            int i = (int)wbR.GetRowNumberForRange("rElected");
 
                             rIncludePropertyTY = WS_TY_R.Range["rIncludePropertyAll"];
                             rSaleDateTY = WS_TY_R.Range["rSaleDateAll"];
@@ -85,7 +85,7 @@ namespace LorraRex
 
                             for (int k = 2; k < rIncludePropertyLY.Count; k++)
                             {
-                                AddinModule.CurrentInstance.wsWorkpapers.ShowMultiSheets("R1", k - 1);
+                                AddinModule.CurrentInstance.wsWorkpapers.ShowMultiSheets("R1", k - 1, 0);
 
                                 rSourceRange1 = rIncludePropertyLY[k];
                                 rSourceRange2 = rSourceRange1.Offset[1, 0];

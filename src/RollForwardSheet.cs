@@ -51,7 +51,7 @@ namespace LorraRex
             }
             catch (Exception ex)
             {
-                new ErrorLog(ex, showMessage: false);
+                new ErrorLog(ex, false);
             }
         }
 

@@ -44,7 +44,7 @@ namespace LorraRex
                         if (CheckIntercept("rImportSettings", targetCell))
                         {
                             System.Windows.Forms.OpenFileDialog openFileDlg = new System.Windows.Forms.OpenFileDialog();
-                            openFileDlg.Filter = "Excel files |.xls;*.xlsm";
+                            openFileDlg.Filter = "Excel files |*.xls;*.xlsm";
                             DialogResult result = openFileDlg.ShowDialog();
                             if (result == DialogResult.OK)
                             {
@@ -124,7 +124,8 @@ namespace LorraRex
                 }
 
 
-                MessageBox.Show("Import settings complete.  Check your settings on the Setup sheet and the B1 review summary sheet.", "Import settings", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                if (result == 1 || result == 2)
+                    MessageBox.Show("Import settings complete.  Check your settings on the Setup sheet and the B1 review summary sheet.", "Import settings", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 ExcelApp.DisplayAlerts = true;
                 Functions.Events_ScreenUpdating(true);
             }

@@ -7,7 +7,6 @@
  * the Workbench job status. Screen updating is off for the whole change and is restored in a
  * finally block.
  */
-using LorraRex.NZ.Tax2025;
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;

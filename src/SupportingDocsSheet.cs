@@ -731,6 +731,13 @@ namespace LorraRex
 
         #endregion
 
+        // Name and address of one supporting-doc link (not Excel's Hyperlink).
+        public class Hyperlink
+        {
+            public string Name { get; set; }
+            public string Address { get; set; }
+        }
+
     }
 
 }

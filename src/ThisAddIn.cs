@@ -19,6 +19,7 @@ namespace LorraRex
 {
     public enum EnumSheetStatus
     {
+        prep_at_preparer = 0,
         [Description("Not started")]
         not_started = 1,
         [Description("In progress")]
@@ -39,7 +40,7 @@ namespace LorraRex
 
     public enum isReconciled { Not_applicable, Reconciled, Not_reconciled};
 
-    public enum Action { Import, Refresh, JournalUpload };
+    public enum Action { Import, Refresh, JournalUpload, Select };
 
     public delegate void ChangedEventHandler(object sender, EventArgs e);
 

@@ -48,9 +48,9 @@ namespace LorraRex
         {
             var sClaimMethod = this.GetRangeValue("rClaimMethod"); 
 
-            this.HideShowRows("rMethod1", sClaimMethod.IndexOf("Method 2", 0) > -1, HideOnly: false);
+            this.HideShowRows("rMethod1", sClaimMethod.IndexOf("Method 2", 0) > -1, Toggle: false);
 
-            this.HideShowRows("rMethod2", sClaimMethod.IndexOf("Method 1", 0) > -1, HideOnly: false);
+            this.HideShowRows("rMethod2", sClaimMethod.IndexOf("Method 1", 0) > -1, Toggle: false);
         }
 
         public void UpdateJournalInfo(bool Gross)

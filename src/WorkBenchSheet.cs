@@ -92,6 +92,7 @@ namespace LorraRex
                     break;
                 
                 case "£":
+                    if (CheckIntercept("rChkIRD", range)) { UpdateIRDNoImportOption(range.Value2); break; }
                     r = range.Offset[0, 1];
                     var IRDLookup2 = r.Value2;
                     if (IRDLookup2 != "")
@@ -181,7 +182,7 @@ namespace LorraRex
             }
             catch (Exception ex)
             {
-                new ErrorLog(ex, writeToTxt: false);
+                new ErrorLog(ex, false);
             }
         }
 
@@ -227,7 +228,7 @@ namespace LorraRex
             }
             catch (Exception ex)
             {
-                new ErrorLog(ex, writeToTxt: false);
+                new ErrorLog(ex, false);
             }
             finally
             {
@@ -285,7 +286,7 @@ namespace LorraRex
             }
             catch (Exception ex)
             {
-                new ErrorLog(ex, writeToTxt: false);
+                new ErrorLog(ex, false);
             }
             finally
             {
@@ -423,14 +424,14 @@ namespace LorraRex
                 ErrorMessage addErrorMessage = new ErrorMessage(string.Format("An error has occurred while trying to sync the workpaper status to iFirm.  Error: {0}. {1} {1}Try again using the Sync button in the MELRILIX Workpaper tab of the Excel ribbon.  {2}", message, Environment.NewLine, ErrorMessages.ContactSupport), webException.ToString());
                 addErrorMessage.ShowDialog();
 
-                new ErrorLog(webException, writeToTxt: false);
+                new ErrorLog(webException, false);
             }
             catch (Exception ex)
             {
                 ErrorMessage errorMessage = new ErrorMessage("An error has occurred while trying to sync the workpaper status to iFirm. " + ErrorMessages.ContactSupport, ex.ToString());
                 errorMessage.ShowDialog();
 
-                new ErrorLog(ex, writeToTxt: false);
+                new ErrorLog(ex, false);
             }
         }
 
@@ -492,7 +493,7 @@ namespace LorraRex
                     {
                         Functions.Events_ScreenUpdating(false);                      
                         thisWorkbook.AddSheet(SheetTitle, "");
-                        thisWorkbook.NavigateToSheet(EnumSheetType.Workbench);
+                        thisWorkbook.NavigateToSheet(EnumSheetType.Workbench.ToString());
                     }
                 }
             }
@@ -557,7 +558,7 @@ namespace LorraRex
                 ErrorMessage errorMessage = new ErrorMessage("An error has occurred while trying to update the GST status for this workbook. " + ErrorMessages.ContactSupport, ex.Message);
                 errorMessage.ShowDialog();
 
-                new ErrorLog(ex, writeToTxt: false);
+                new ErrorLog(ex, false);
             }
         }
 
@@ -679,7 +680,7 @@ namespace LorraRex
                 ErrorMessage errorMessage = new ErrorMessage("An error has occurred while trying to update the entity type for this workbook. " + ErrorMessages.ContactSupport, ex.Message);
                 errorMessage.ShowDialog();
 
-                new ErrorLog(ex, writeToTxt: false);
+                new ErrorLog(ex, false);
             }
         }
 
@@ -962,7 +963,7 @@ namespace LorraRex
                 ErrorMessage errorMessage = new ErrorMessage("An error has occurred while trying to delete a link. " + ErrorMessages.ContactSupport, ex.Message);
                 errorMessage.ShowDialog();
 
-                new ErrorLog(ex, writeToTxt: false);
+                new ErrorLog(ex, false);
             }
         }
 
@@ -992,7 +993,7 @@ namespace LorraRex
                 ErrorMessage errorMessage = new ErrorMessage("An error has occurred while trying to delete a custom sheet. " + ErrorMessages.ContactSupport, ex.Message);
                 errorMessage.ShowDialog();
 
-                new ErrorLog(ex, writeToTxt: false);
+                new ErrorLog(ex, false);
             }
         }
 

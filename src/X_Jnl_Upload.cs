@@ -41,7 +41,7 @@ namespace LorraRex
         /// </summary>
         public virtual void SetOrgManager()
         {
-            orgManager = new X_OrgManager(Auth.Action.JournalUpload);
+            orgManager = new X_OrgManager(Action.JournalUpload);
         }
         
         /// <summary>

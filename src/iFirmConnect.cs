@@ -124,7 +124,7 @@ namespace LorraRex
                 catch (Exception ex)
                 {
                     var errormsg = new ErrorMessage(
-                        $"An error has occurred while trying to save the authentication settings for iFirm. {ErrorMessages.ContactSupport}",
+                        $"An error has occurred while trying to load the authentication settings for iFirm. {ErrorMessages.ContactSupport}",
                         ex.ToString());
                     errormsg.ShowDialog();
                     new ErrorLog(ex, false);
@@ -238,7 +238,7 @@ namespace LorraRex
 
                 req.Method = "POST";
                 req.ContentType = "application/json";
-                req.ContentLength = requestBody.Length;
+                req.ContentLength = System.Text.Encoding.UTF8.GetByteCount(requestBody);
                 System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(req.GetRequestStream());
                 streamWriter.Write(requestBody);
                 streamWriter.Close();

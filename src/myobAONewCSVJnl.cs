@@ -182,10 +182,10 @@ namespace LorraRex
                         strFormula = strFormula.Replace("CodeDescVal", strCodeDescVal);
                         strFormula = strFormula.Replace("NoVal", strNoVal);
                         strFormula = strFormula.Replace("RefVal", strRefVal);
+                        strFormula = strFormula.Replace("GSTCodeVal", strGSTCodeVal);
                         strFormula = strFormula.Replace("CodeVal", strCodeVal);
                         strFormula = strFormula.Replace("QtyVal", strQtyVal);
                         strFormula = strFormula.Replace("AmountVal", strAmountVal);
-                        strFormula = strFormula.Replace("GSTCodeVal", strGSTCodeVal);
                         strFormula = strFormula.Replace("GSTVal", strGSTVal);
                         strFormula = strFormula.Replace("NarrationVal", strNarrationVal);
                     }

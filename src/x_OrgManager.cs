@@ -9,7 +9,7 @@ namespace LorraRex
 {
     public class X_OrgManager : OrgManager
     {
-        public X_OrgManager(System.Action action) : base(action) { }
+        public X_OrgManager(Action action) : base(action) { }
 
         #region SetSheetValues
         public override void SetOrgIDName(Organisation org)
@@ -65,6 +65,7 @@ namespace LorraRex
         {
             if (TokenManager._AccessToken.IsFirstGetConnections == true)
             {
+                TokenManager._AccessToken.IsFirstGetConnections = false;
                 List<Organisation> countConn_EventConn = GetBooks_EventConnection();
                 if (countConn_EventConn.Count > 0)
                     return countConn_EventConn;

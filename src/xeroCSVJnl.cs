@@ -279,7 +279,7 @@ namespace LorraRex
                 {
                     if (Reversing)
                     {
-                        CSVCell.SetCellValue<DateTime>(i, 2, BalanceDate.AddDays(1));
+                        CSVCell.SetCellValue<DateTime>(i, 1, BalanceDate.AddDays(1));
                     }
                     CSVCell.GetValueFromOtherCellIfBlank(i, 1, -1, 0);
                     CSVCell.GetValueFromOtherCellIfBlank(i, 4, -1, 0);

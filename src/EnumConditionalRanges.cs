@@ -1,0 +1,12 @@
+// Stands in for the missing EnumConditionalRanges: Workbench ranges shown or hidden by condition (ToString gives the name).
+namespace LorraRex
+{
+    public enum EnumConditionalRanges
+    {
+        rB2Items,
+        rDItems,
+        rHeadFoot,
+        rWBItemsAll,
+        rStatusUpdate
+    }
+}

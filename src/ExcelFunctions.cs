@@ -1,0 +1,8 @@
+// Stands in for the missing static ExcelFunctions (imported with `using static` by RollForwardV2
+// and RollForwardWorkbench; no member of it is used there).
+namespace LorraRex
+{
+    public static class ExcelFunctions
+    {
+    }
+}

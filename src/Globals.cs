@@ -1,0 +1,7 @@
+// Stands in for the missing LorraRex.Globals, which sheet files import with "using static"; none of its members is used.
+namespace LorraRex
+{
+    public static class Globals
+    {
+    }
+}

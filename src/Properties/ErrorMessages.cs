@@ -1,0 +1,8 @@
+// Stands in for the missing Properties.ErrorMessages resource texts (NewSheet.cs names them through LorraRex.Properties).
+namespace LorraRex.Properties
+{
+    internal static class ErrorMessages
+    {
+        internal static string ContactSupport => LorraRex.ErrorMessages.ContactSupport;
+    }
+}

@@ -1,0 +1,11 @@
+// Code-behind of the Validation_Custom view (stands in for the missing view).
+namespace LorraRex
+{
+    public partial class Validation_Custom : System.Windows.Controls.UserControl
+    {
+        public Validation_Custom()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,1 +1,0 @@
-namespace PlaceholderOAuth2 { class P {} }

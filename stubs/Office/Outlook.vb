@@ -1,0 +1,58 @@
+' Stands in for the Outlook interop assembly (Microsoft.Office.Interop.Outlook): what the add-in uses to start a mail.
+Imports System.Runtime.InteropServices
+
+Namespace Microsoft.Office.Interop.Outlook
+
+    Public Enum OlItemType
+        olMailItem = 0
+        olAppointmentItem = 1
+        olContactItem = 2
+        olTaskItem = 3
+        olJournalItem = 4
+        olNoteItem = 5
+        olPostItem = 6
+        olDistributionListItem = 7
+    End Enum
+
+    <ComImport, Guid("00063001-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsDual)>
+    Public Interface _Application
+        Function CreateItem(ItemType As OlItemType) As Object
+        Function GetNamespace(Type As String) As [NameSpace]
+    End Interface
+
+    <ComImport, Guid("00063001-0000-0000-C000-000000000046"), CoClass(GetType(ApplicationClass))>
+    Public Interface Application
+        Inherits _Application
+    End Interface
+
+    ' Stand-in for Outlook's application object; no Outlook here.
+    Public Class ApplicationClass
+        Implements Application
+
+        Public Overridable Function CreateItem(ItemType As OlItemType) As Object Implements _Application.CreateItem
+            Throw New NotImplementedException("Outlook is not available.")
+        End Function
+
+        Public Overridable Function GetNamespace(Type As String) As [NameSpace] Implements _Application.GetNamespace
+            Throw New NotImplementedException("Outlook is not available.")
+        End Function
+    End Class
+
+    <ComImport, Guid("00063002-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsDual)>
+    Public Interface [NameSpace]
+        Sub Logon(Optional Profile As Object = Nothing, Optional Password As Object = Nothing, Optional ShowDialog As Object = Nothing, Optional NewSession As Object = Nothing)
+    End Interface
+
+    <ComImport, Guid("00063034-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsDual)>
+    Public Interface _MailItem
+        Property Subject As String
+        Property HTMLBody As String
+        Sub Display(Optional Modal As Object = Nothing)
+    End Interface
+
+    <ComImport, Guid("00063034-0000-0000-C000-000000000046")>
+    Public Interface MailItem
+        Inherits _MailItem
+    End Interface
+
+End Namespace

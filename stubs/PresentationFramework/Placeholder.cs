@@ -1,1 +1,0 @@
-namespace PlaceholderPresentationFramework { class P {} }

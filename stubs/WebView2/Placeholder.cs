@@ -1,1 +1,0 @@
-namespace PlaceholderWebView2 { class P {} }
