@@ -749,7 +749,7 @@ namespace LorraRex
                 switch (importSystem)
                 {
                     case "Xero - API":
-                        // Both API importers get Enums.Action.Import and the balance date read
+                        // Both API importers get Action.Import and the balance date read
                         // from the workbook. The true argument passed to ImportGLData is passed
                         // through as given.
                         X_ImportGL xgl = new X_ImportGL(Action.Import, BalanceDateRetriever.GetBalanceDate_EWS());
@@ -806,7 +806,7 @@ namespace LorraRex
 
         /// <summary>
         /// Refreshes previously imported ledger data for the system named in qSystem. The three
-        /// named systems use their importers with Enums.Action.Refresh, and any other value runs
+        /// named systems use their importers with Action.Refresh, and any other value runs
         /// the workbook's RefreshData macro.
         /// </summary>
         private void btnRefresh_OnClick(object sender, IRibbonControl control, bool pressed)
