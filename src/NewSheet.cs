@@ -116,7 +116,7 @@ namespace LorraRex
             if (this.sheetData.FileName == "Q4.xlsm")
                 this.sheetData.FileName = "Q4b.xlsm";
 
-            string URL = "https://sheetstore.example/sheets2026/" + this.sheetData.FileName;
+            string URL = Settings.Default.SheetStoreURL + this.sheetData.FileName;
 
             EWSBaseSheet setup = new EWSBaseSheet("Setup");
             string qDownloadAsString = setup.GetRangeValue("qDownload");

@@ -26,5 +26,12 @@ namespace LorraRex.Properties
         {
             get { return (string)this["DeleteConnectionsURL"]; }
         }
+
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("https://sheetstore.example/sheets2026/")]
+        public string SheetStoreURL
+        {
+            get { return (string)this["SheetStoreURL"]; }
+        }
     }
 }
