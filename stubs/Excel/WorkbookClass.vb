@@ -61,7 +61,7 @@ Namespace ExcelStandIn
         Public Function Add(Optional Template As Object = Nothing) As Excel.Workbook Implements Excel.Workbooks.Add
             Dim xl As XLWorkbook
             If Given(Template) AndAlso TypeOf Template Is String Then
-                xl = New XLWorkbook(LocalPath(CStr(Template)))
+                xl = New XLWorkbook(New MemoryStream(File.ReadAllBytes(LocalPath(CStr(Template)))))
             Else
                 xl = New XLWorkbook()
                 xl.AddWorksheet("Sheet1")
@@ -82,10 +82,8 @@ Namespace ExcelStandIn
                 End If
             Next
             If Not IO.File.Exists(full) Then Throw New Runtime.InteropServices.COMException("Sorry, we couldn't find " & Filename & ". Is it possible it was moved, renamed or deleted?", &H800A03EC)
-            Dim xl As XLWorkbook
-            Using stream = New FileStream(full, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)
-                xl = New XLWorkbook(stream)
-            End Using
+            ' read into memory: the file stays free and ClosedXML keeps the stream for SaveAs
+            Dim xl = New XLWorkbook(New MemoryStream(IO.File.ReadAllBytes(full)))
             Dim wb = New WorkbookClass(app, xl, full, Path.GetFileName(full))
             app.AddBook(wb)
             Return wb

@@ -14,6 +14,7 @@ Namespace ExcelStandIn
         Private enableSel As Excel.XlEnableSelection = Excel.XlEnableSelection.xlNoRestrictions
         Private ReadOnly liveRanges As New List(Of WeakReference(Of RangeClass))
         Private sortObj As SortClass
+        Friend ReadOnly StyleNames As New Dictionary(Of String, String)
 
         ''' <summary>The ClosedXML worksheet underneath.</summary>
         Public ReadOnly Property XL As IXLWorksheet
@@ -464,7 +465,7 @@ Namespace ExcelStandIn
                 Catch ex As Exception
                     text = "#ERR " & ex.Message
                 End Try
-                sb.Append(cell.Address.ToString()).Append(vbTab).Append(text)
+                sb.Append(cell.Address.ToStringRelative()).Append(vbTab).Append(text)
                 If cell.HasFormula Then sb.Append(vbTab).Append("=").Append(cell.FormulaA1)
                 If XL.Row(cell.Address.RowNumber).IsHidden Then sb.Append(vbTab).Append("(hidden row)")
                 sb.AppendLine()
@@ -502,7 +503,7 @@ Namespace ExcelStandIn
             Me.getter = getter
         End Sub
 
-        Default Public ReadOnly Property Item(Optional Arg1 As Object = Nothing, Optional Arg2 As Object = Nothing) As RangeClass
+        Default Public ReadOnly Property Item(Arg1 As Object, Optional Arg2 As Object = Nothing) As RangeClass
             Get
                 Return getter(Arg1, Arg2)
             End Get

@@ -6,7 +6,7 @@ Namespace Microsoft.Office.Interop.Excel
 
     <ComImport, Guid("000208D5-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsDual)>
     Public Interface _Application
-        <Dynamic> ReadOnly Property ActiveSheet As Object
+        <Dynamic> ReadOnly Property ActiveSheet As <Dynamic> Object
         ReadOnly Property ActiveWorkbook As Workbook
         ReadOnly Property ActiveCell As Range
         ReadOnly Property ActiveWindow As Window

@@ -25,17 +25,39 @@ Namespace Microsoft.Office.Interop.Outlook
         Inherits _Application
     End Interface
 
-    ' Stand-in for Outlook's application object; no Outlook here.
+    ' Stand-in for Outlook's application object: a mail item's Display writes the mail to the host's output.
     Public Class ApplicationClass
         Implements Application
 
         Public Overridable Function CreateItem(ItemType As OlItemType) As Object Implements _Application.CreateItem
-            Throw New NotImplementedException("Outlook is not available.")
+            If ItemType <> OlItemType.olMailItem Then Throw New NotImplementedException("Only mail items are available in the Outlook stand-in.")
+            Return New MailItemClass()
         End Function
 
         Public Overridable Function GetNamespace(Type As String) As [NameSpace] Implements _Application.GetNamespace
-            Throw New NotImplementedException("Outlook is not available.")
+            Return New NameSpaceClass()
         End Function
+    End Class
+
+    Public Class NameSpaceClass
+        Implements [NameSpace]
+
+        Public Sub Logon(Optional Profile As Object = Nothing, Optional Password As Object = Nothing, Optional ShowDialog As Object = Nothing, Optional NewSession As Object = Nothing) Implements [NameSpace].Logon
+        End Sub
+    End Class
+
+    Public Class MailItemClass
+        Implements MailItem
+
+        Public Property [To] As String
+        Public Property Subject As String Implements _MailItem.Subject
+        Public Property HTMLBody As String Implements _MailItem.HTMLBody
+
+        Public Sub Display(Optional Modal As Object = Nothing) Implements _MailItem.Display
+            Console.Out.WriteLine("Mail: to " & [To])
+            Console.Out.WriteLine("Subject: " & Subject)
+            Console.Out.WriteLine(HTMLBody)
+        End Sub
     End Class
 
     <ComImport, Guid("00063002-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsDual)>
