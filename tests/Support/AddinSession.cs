@@ -1,0 +1,117 @@
+// Test helper: the add-in as the host example joins it — the stand-in Excel, the module created from its
+// ProgId and connected, the local sheet store, and a copy of a sample workpaper — plus the user's answers to dialogs.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Windows.Forms;
+using AddinExpress.MSO;
+using ExcelStandIn;
+using LocalServers;
+using LorraRex;
+
+namespace LorraRex.Tests
+{
+    public sealed class AddinSession : IDisposable
+    {
+        public static readonly string Root = FindRoot();
+        public readonly ApplicationClass Excel = new ApplicationClass();
+        public readonly StringWriter Output = new StringWriter();
+        public readonly LocalServer Server;
+        public readonly AddinModule Module;
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "lorrarex-" + Guid.NewGuid().ToString("N"));
+        /// <summary>The text of every dialog answered so far.</summary>
+        public readonly List<string> Dialogs = new List<string>();
+        /// <summary>How the next dialogs are answered: the caption of the button to click, in order; an empty queue closes them.</summary>
+        public readonly Queue<string> Answers = new Queue<string>();
+
+        public AddinSession()
+        {
+            Directory.CreateDirectory(Folder);
+            Excel.Output = Output;
+            int port = FreePort();
+            Server = LocalServers.Program.Create(port, Path.Combine(Root, "stubs", "Servers", "data"));
+            Server.Start();
+            SetSetting("SheetStoreURL", "http://127.0.0.1:" + port + "/sheets2026/");
+            Module = (AddinModule)ADXAddinModule.CreateModule("LorraRex.AddinModule", typeof(AddinModule).Assembly);
+            Module.Connect(Excel);
+        }
+
+        /// <summary>Opens a copy of a sample from samples/, answering the dialogs its activation shows.</summary>
+        public WorkbookClass Open(string sample = "EWS Workpaper.xlsm")
+        {
+            string copy = Path.Combine(Folder, sample);
+            File.Copy(Path.Combine(Root, "samples", sample), copy, true);
+            return WithDialogs(() => Excel.OpenWorkbook(copy));
+        }
+
+        /// <summary>Runs an action as the user would meet it: each modal dialog it opens is read and answered from Answers.</summary>
+        public T WithDialogs<T>(Func<T> action)
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+                {
+                    Dialogs.Add(string.Join(" | ", new[] { form.Text }.Concat(Texts(form))));
+                    string caption = Answers.Count > 0 ? Answers.Dequeue() : null;
+                    Control button = caption == null ? null : All(form).FirstOrDefault(c => c is IButtonControl && c.Text.Replace("&", "") == caption);
+                    if (button != null) ((IButtonControl)button).PerformClick();
+                    else form.Close();
+                }
+            };
+            timer.Start();
+            try { return action(); }
+            finally { timer.Stop(); timer.Dispose(); }
+        }
+
+        public void WithDialogs(System.Action action) => WithDialogs<object>(() => { action(); return null; });
+
+        /// <summary>A ribbon control of the module, by its Id.</summary>
+        public T Control<T>(string id) where T : ADXRibbonCustomControl => (T)Module.FindRibbonControl(id);
+
+        private static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        /// <summary>The texts a dialog shows; Mono's message box keeps its message in a field of its own.</summary>
+        private static IEnumerable<string> Texts(Form form)
+        {
+            var message = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string;
+            return new[] { message }.Concat(All(form).Where(c => !(c is IButtonControl)).Select(c => c.Text)).Where(t => !string.IsNullOrWhiteSpace(t));
+        }
+
+        /// <summary>Points one of the add-in's application settings at this machine, as the host's .config does.</summary>
+        private static void SetSetting(string name, string value)
+        {
+            Type settings = typeof(AddinModule).Assembly.GetType("LorraRex.Properties.Settings");
+            object instance = settings.GetProperty("Default", BindingFlags.Public | BindingFlags.Static).GetValue(null);
+            settings.GetProperty("Item", new[] { typeof(string) }).SetValue(instance, value, new object[] { name });
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static string FindRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (dir != null && !File.Exists(Path.Combine(dir, "LorraRex.sln")))
+                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            return dir;
+        }
+
+        public void Dispose()
+        {
+            WithDialogs((System.Action)(() => { Excel.Quit(); Module.Disconnect(); }));
+            Server.Dispose();
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+}
