@@ -70,6 +70,18 @@ namespace LorraRex.Tests
 
         public void WithDialogs(System.Action action) => WithDialogs<object>(() => { action(); return null; });
 
+        /// <summary>
+        /// Starts behind the licence check, as the add-in runs once licensed: the ribbon of the open EWS
+        /// workpaper enabled and the sheet events attached. The licence itself stays refused.
+        /// </summary>
+        public EWSEvents AttachAsLicensed()
+        {
+            var workpapers = Module.wsWorkpapers;
+            workpapers.ewsEvents.AttachEvents();
+            workpapers.thisRibbon.RibbonEnabled = true;
+            return workpapers.ewsEvents;
+        }
+
         /// <summary>A ribbon control of the module, by its Id.</summary>
         public T Control<T>(string id) where T : ADXRibbonCustomControl => (T)Module.FindRibbonControl(id);
 
