@@ -595,7 +595,7 @@ namespace LorraRex
             this.ddStatus.Items.Add(this.complete);
             this.ddStatus.Items.Add(this.not_applicable);
             this.ddStatus.Ribbons = AddinExpress.MSO.ADXRibbons.msrExcelWorkbook;
-            this.ddStatus.SelectedItemId = "partner_review";
+            this.ddStatus.SelectedItemId = "not_started";
             // 
             // not_started
             // 

@@ -409,7 +409,7 @@ namespace LorraRex
 
                 for (double r = firstRow; r <= lastRow; r++)
                 {
-                    if (GetRangeValue_R1C1(r, sValNoCol) == question.ID.ToString() && GetRangeValue_R1C1(r, sSheetCol) == val)
+                    if (GetRangeValue_R1C1(r, sValNoCol) == question.ID.ToString() && (GetRangeValue_R1C1(r, sSheetCol) == val || GetRangeValue_R1C1(r, sSheetCol) == question.SheetType))
                     {
                         this.SetRangeValue_R1C1(1, r, question.YesResponse ? sYesCol : sNoCol);
                         this.SetRangeValue_R1C1(0, r, !question.YesResponse ? sYesCol : sNoCol);

@@ -340,7 +340,7 @@ namespace LorraRex
         {
             try
             {
-                AddinModule.CurrentInstance.notesVM.RetrieveNotes(sheetName, false, "", false);
+                AddinModule.CurrentInstance.notesVM.RetrieveNotes(sheetName, false, "", AddinModule.CurrentInstance.notesVM.UnresolvedOnly);
             }
             catch (Exception ex)
             {
@@ -372,7 +372,8 @@ namespace LorraRex
         {
             try
             {
-                AddinModule.CurrentInstance.supportingDocsVM.LoadSections(sheetName);
+                if (new SupportingDocsSheet("Supporting Docs").GetHyperlinkRangeForSheet(sheetName) != "")
+                    AddinModule.CurrentInstance.supportingDocsVM.LoadSections(sheetName);
             }
             catch (Exception ex)
             {

@@ -251,7 +251,7 @@ namespace LorraRex
                         // Failing to unlock leaves the sheet untouched but the dropdown already
                         // shows the new choice. The else branch puts the dropdown back to
                         // wss.Status so the ribbon does not show a status the sheet does not have.
-                        ReviewerControlSet.ToggleReviewerButtons_StatusId(ess);
+                        ReviewerControlSet.ToggleReviewerButtons_StatusId(wss.Status);
                     }
                     else
                     { RibbonControlSetter.SetDropdownSelectedId("ddStatus", wss.Status); }
@@ -262,7 +262,7 @@ namespace LorraRex
                     wss.SetSheetStatus(ess);
                     // Below the lock threshold any user may change status. The reviewer buttons
                     // are still updated so the toggles match the dropdown.
-                    ReviewerControlSet.ToggleReviewerButtons_StatusId(ess);
+                    ReviewerControlSet.ToggleReviewerButtons_StatusId(wss.Status);
                 }
 
             }
@@ -371,8 +371,8 @@ namespace LorraRex
                             wss.SetSheetStatus(newStatus);
                             Functions.Events_ScreenUpdating(false);
                             // Keeps the ddStatus dropdown in step with the toggle just pressed, so
-                            // both controls show newStatus.
-                            RibbonControlSetter.SetDropdownSelectedId("ddStatus", newStatus);
+                            // both controls show the status the sheet now has.
+                            RibbonControlSetter.SetDropdownSelectedId("ddStatus", wss.Status);
 
                         }
                         else
@@ -646,9 +646,9 @@ namespace LorraRex
                     // The view model flag is true only when the Setup sheet's rollforward_settings
                     // value is exactly "R". Any other value, including an empty one, gives false.
                     RollForwardVM vm = new RollForwardVM(ewss.GetRangeValue("rollforward_settings") == "R");
-                    frmRollForward frm = new frmRollForward();
-                    frm.SetDataContext(vm);
-                    frm.ShowDialog();
+                    // The form is made in a method of its own, so this handler still runs where its WPF view cannot load.
+                    void ShowForm() { frmRollForward frm = new frmRollForward(); frm.SetDataContext(vm); frm.ShowDialog(); }
+                    ShowForm();
                 }
                 else
                 {   //workbook is blank so open the rollforward option straight away.
@@ -723,7 +723,8 @@ namespace LorraRex
                 JournalUploadVM vm = new JournalUploadVM();
                 frmJournalUpload split = new frmJournalUpload();
                 split.SetDataContext(vm);
-                split.ShowDialog();
+                if (!vm.Cancelled)
+                    split.ShowDialog();
             }
             catch (Exception ex)
             {
@@ -1095,9 +1096,9 @@ namespace LorraRex
 
                     if (pressed) { sdvm.LoadSections(sheetName); }
 
-                    // The pane is shown only for a pressed, non-attach call. Attach-only calls
-                    // load sections and add a document but keep the pane hidden.
-                    AddinModule.CurrentInstance.ctpSupportingDocs.Visible = (pressed && !AttachOnly);
+                    // The pane is shown or hidden only for a non-attach call. Attach-only calls
+                    // load sections and add a document and leave the pane as it is.
+                    if (!AttachOnly) { AddinModule.CurrentInstance.ctpSupportingDocs.Visible = pressed; }
                     if (AttachOnly) { sdvm.AddNewDocument(); };
                 }
                 else

@@ -1,9 +1,14 @@
 // Stands in for the missing FYIBrowserVM: the FYI document picker behind the DriveBrowser view.
-// Declared members only: the FYI service calls (cabinets, clients, search, download links) are
-// not written yet and throw NotImplementedException.
+// Signs in with Setup!rFYIID / rFYISecret, lists the cabinets, finds clients by name, searches documents
+// (cabinet, clients, text, a page at a time) and asks for download links, at the FYIApiURL setting.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
+using LorraRex.Properties;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace LorraRex
 {
@@ -59,9 +64,25 @@ namespace LorraRex
             SelectedCabinet = cabinetId == null ? null : Cabinets.Find(c => c.id == cabinetId);
         }
 
-        public Task PopulateLists()
+        private string token;
+
+        public async Task PopulateLists()
         {
-            throw new NotImplementedException("FYI cabinet and client lists are not written yet.");
+            EWSBaseSheet setup = new EWSBaseSheet("Setup");
+            var credentials = new JObject { ["accessKey"] = setup.GetRangeValue("rFYIID"), ["accessSecret"] = setup.GetRangeValue("rFYISecret") };
+            using (WebClient client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.ContentType] = "application/json";
+                token = (string)JObject.Parse(await client.UploadStringTaskAsync(Settings.Default.FYIApiURL + "auth/token", credentials.ToString()))["token"];
+            }
+            Cabinets = JsonConvert.DeserializeObject<List<FYI_Cabinet>>(await GetAsync("cabinets"));
+        }
+
+        private Task<string> GetAsync(string pathAndQuery)
+        {
+            WebClient client = new WebClient();
+            client.Headers[HttpRequestHeader.Authorization] = "Bearer " + token;
+            return client.DownloadStringTaskAsync(Settings.Default.FYIApiURL + pathAndQuery);
         }
 
         public override void Search()
@@ -69,14 +90,37 @@ namespace LorraRex
             Search(1);
         }
 
-        public void Search(int page)
+        public async void Search(int page)
         {
-            throw new NotImplementedException("FYI search is not written yet.");
+            try
+            {
+                ShowWork(true);
+                if (!string.IsNullOrEmpty(ClientSearchText) && ClientIds.Count == 0)
+                    ClientIds = JArray.Parse(await GetAsync("clients?search=" + Uri.EscapeDataString(ClientSearchText))).Select(c => (int)c["id"]).ToList();
+                string query = string.Format("documents?page={0}&cabinetId={1}&clientIds={2}&search={3}", page, SelectedCabinet == null ? "" : SelectedCabinet.id.ToString(),
+                                             string.Join(",", ClientIds), Uri.EscapeDataString(SearchText ?? ""));
+                JObject result = JObject.Parse(await GetAsync(query));
+                CurrentItems = result["items"].Select(i => new MELRILIX_DriveItem
+                {
+                    Id = (string)i["documentId"], Name = (string)i["name"], Url = (string)i["webUrl"], IsFile = true,
+                    ClientId = (int)i["clientId"], CabinetId = (int?)i["cabinetId"], VersionId = (string)i["versionId"],
+                }).ToList();
+            }
+            catch (Exception ex)
+            {
+                ErrorMessage errorMessage = new ErrorMessage("An error has occurred while searching FYI. " + ErrorMessages.ContactSupport, ex.ToString());
+                errorMessage.ShowDialog();
+                new ErrorLog(ex, false);
+            }
+            finally
+            {
+                ShowWork(false);
+            }
         }
 
-        public Task<string> GetDownloadLink(string versionId)
+        public async Task<string> GetDownloadLink(string versionId)
         {
-            throw new NotImplementedException("FYI download links are not written yet.");
+            return (string)JObject.Parse(await GetAsync("documents/" + Uri.EscapeDataString(versionId) + "/download-link"))["url"];
         }
     }
 }

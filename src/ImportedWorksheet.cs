@@ -9,6 +9,7 @@ namespace LorraRex
         public string OldSheetName { get; set; }
         public string WorkpaperTitle { get; set; }
         public string TabName { get; set; }
+        public string SheetType { get; set; }
         public Microsoft.Office.Interop.Excel.Workbook SourceWB { get; set; }
 
         #region Properties
@@ -32,7 +33,7 @@ namespace LorraRex
                 double position = ewsWorkpapers.hiddenSheet.GetNextIndexInSection(Section);
 
                 SheetData sd = new SheetData();
-                sd.SheetType = "Custom";
+                sd.SheetType = SheetType ?? "Custom";
                 sd.TabName = TabName;
                 sd.SheetTitle = WorkpaperTitle;
                 sd.OnOff = 0;

@@ -46,6 +46,8 @@ namespace LorraRex
         /// </summary>
         public Form CurrentForm { get; set; }
 
+        public bool Cancelled { get; private set; }
+
         string headingImage;
         public string HeadingImage
         {
@@ -735,6 +737,7 @@ namespace LorraRex
             {
                 CurrentForm.Close();
             }
+            Cancelled = true;
         }
 
 

@@ -20,12 +20,14 @@ namespace LorraRex
         {
             DetachEvents();
             AddinModule.CurrentInstance.LorraRexEvents.SheetFollowHyperlink += LorraRexEvents_SheetFollowHyperlink;
+            AddinModule.CurrentInstance.LorraRexEvents.WindowActivate += LorraRexEvents_WindowActivate;
             isAttached = true;
         }
 
         public void DetachEvents()
         {
             AddinModule.CurrentInstance.LorraRexEvents.SheetFollowHyperlink -= LorraRexEvents_SheetFollowHyperlink;
+            AddinModule.CurrentInstance.LorraRexEvents.WindowActivate -= LorraRexEvents_WindowActivate;
             isAttached = false;
         }
 
@@ -98,26 +100,28 @@ namespace LorraRex
                     switch (firstCell.Value2 as String)
                     {
                         case "Copy Report":
+                            LORLEDORSheetProtect lorledorSheetProtect = new LORLEDORSheetProtect(currSheet);
                             try
                             {
                                 BaseSheet headerSheet = new BaseSheet("Workpaper Header");
                                 DateTime date = BalanceDateRetriever.GetBalanceDate_LORLEDOR();
                                 string clientName = headerSheet.GetRangeValue("clientname");
 
-                                LORLEDORSheetProtect lorledorSheetProtect = new LORLEDORSheetProtect(currSheet);
                                 lorledorSheetProtect.CheckProtection();
 
                                 LORLEDORTradingReport tradingReport = new LORLEDORTradingReport(currSheet, date, clientName);
                                 string htmlString = tradingReport.BuildHtmlString();
                                 tradingReport.SetHTMLToCLipboard(htmlString);
-
-                                lorledorSheetProtect.Reprotect(false);
                             }
                             catch (Exception ex)
                             {
                                 ErrorMessage errorMsg = new ErrorMessage($"An error has occurred while trying to copy the trading report to clipboard. {ErrorMessages.ContactSupport}.", ex.ToString());
                                 errorMsg.ShowDialog();
                                 ErrorLog errorLog = new ErrorLog(ex);
+                            }
+                            finally
+                            {
+                                lorledorSheetProtect.Reprotect(false);
                             }
                             break;
                     }

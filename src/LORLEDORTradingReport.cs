@@ -40,7 +40,7 @@ namespace LorraRex
         public string BuildHtmlString()
         {
             string htmlString = string.Format("<html>\r\n" +
-                "<body><!–StartFragment–>\r\n" +
+                "<body><!--StartFragment-->\r\n" +
                 "   <h1 class=\"xero-external-report\">{0}</h1>\r\n" +
                 "   <h2 class=\"xero-external-report\">{1}</h2>\r\n" +
                 "   <h2 class=\"xero-external-report\">For the year ended {2}</h2>\r\n" +
@@ -126,11 +126,11 @@ namespace LorraRex
                 htmlString += AddQtyTotalToHtml("rRecPurchases", "Purchases", "");
                 htmlString += AddQtyTotalToHtml("rRecNI", "Natural Increase", "");
                 htmlString += AddQtyTotalToHtml("rRecClosing", "Closing Stock on Hand", "xero-tall xero-bold");
-                htmlString += " </tbody>\r\n" +
-                    "   </table>\r\n" +
-                    "<!–EndFragment–><body>\r\n" +
-                    "<html>";
             }
+            htmlString += " </tbody>\r\n" +
+                "   </table>\r\n" +
+                "<!--EndFragment--></body>\r\n" +
+                "</html>";
             return htmlString;
         }
 

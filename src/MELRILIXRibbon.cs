@@ -79,13 +79,14 @@ namespace LorraRex
 			{
 				if (adxribbonGroup.Id != "Activation")
 				{
+					adxribbonGroup.Visible = true;
 					foreach (ADXRibbonCustomControl adxribbonCustomControl in adxribbonGroup.Controls)
 					{
 						if (adxribbonCustomControl is ADXRibbonButton)
 						{
 							ADXRibbonButton adxribbonButton = adxribbonCustomControl as ADXRibbonButton;
 							string id = adxribbonButton.Id;
-							if (id == "btnLevel1Review" || id == "btnLevel2Review" || id == "btnRework")
+							if (id == "btnLevel1Review" || id == "btnLevel2Review" || id == "btnReworkRequired")
 							{
 							}
 							else if (id == "btnRedFlags")
@@ -320,6 +321,7 @@ namespace LorraRex
 			{
 				if (adxribbonGroup.Id != "Activation")
 				{
+					adxribbonGroup.Visible = true;
 					foreach (ADXRibbonCustomControl adxribbonCustomControl in adxribbonGroup.Controls)
 					{
 						if (adxribbonCustomControl is ADXRibbonButton)

@@ -182,7 +182,7 @@ namespace LorraRex
                 newCellStatus = this.StatusCol == null ? newCellTab.Offset[0, 4] : this.WS.Cells[newCellTab.Row, this.StatusCol.Column];
 
                 newCellTab.Formula = string.Format("=HYPERLINK(\"#{0}!A1\",\"{0}\")", note.RefSheet);
-                newCellDate.Value2 = Convert.ToSingle(DateTime.Now.ToOADate());
+                newCellDate.Value2 = DateTime.Now.ToOADate();
                 newCellAuthor.Value2 = note.Author;
                 newCellComment.Value2 = note.NoteText;
                 newCellStatus.Value2 = note.Status;

@@ -47,6 +47,7 @@ namespace LorraRex
         /// refers to.
         /// </summary>
         public string CurrentSheet { get; set; }
+        public bool UnresolvedOnly { get; set; }
         public string QuerySheet { get; set; }
 
         /// <summary>
@@ -221,6 +222,7 @@ namespace LorraRex
                 // Recorded before any sheet is read, so SaveNote targets this sheet even if
                 // reading later fails.
                 CurrentSheet = sheetName;
+                UnresolvedOnly = unresolvedOnly;
                 SetPanelTitle(sheetName);
                 List<Note> notesCollection = new List<Note>();
 

@@ -72,7 +72,7 @@ namespace LorraRex
                     aInt_NG = cRG[newRow, GetColumnOfRange("colAccruedInt")];
                     aInt_NG.Formula = string.Format("=IFERROR({0}!amountOBalance,\"\")", tabName);
 
-                    if (Int32.Parse(vers) > 2021)
+                    if (Decimal.Parse(vers) > 2021)
                     {
                         currLY_NG = cRG[newRow, GetColumnOfRange("colCurrent_LY")];
                         currLY_NG.Formula = string.Format("=IFERROR(-@INDEX('B1'!A1:W1000,MATCH(\"{0}\",CLTabName,0)+@ROW(CLTabName)-1,11),0)", tabName);

@@ -102,7 +102,7 @@ namespace LorraRex
         {
             List<COA_Account> COA_Accounts = new List<COA_Account>();
 
-            var request_url = $"https://api.reckon.com/R1/{(organisationID == "" ? org.Id : organisationID)}/accounts";
+            var request_url = $"{Properties.Settings.Default.ReckonApiURL}R1/{(organisationID == "" ? org.Id : organisationID)}/accounts";
 
             R_DataRequest dataRequest = new R_DataRequest();
             var response = dataRequest.RequestDataGET(request_url, TokenManager._AccessToken.Token);
@@ -131,7 +131,7 @@ namespace LorraRex
         public override List<TB_Account> GetTB_Accounts(DateTime asAtDate)
         {
             List<TB_Account> TB_Accounts = new List<TB_Account>();
-            var request_url = $"https://api.reckon.com/R1/{org.Id}/reports/trialbalance/false";
+            var request_url = $"{Properties.Settings.Default.ReckonApiURL}R1/{org.Id}/reports/trialbalance/false";
 
             string requestParameter =
                 $"{{ 'Orientation':'Landscape','ReportingBasis':'AccrualsBasis','PeriodFilter':{{ 'PeriodType':'Custom','StartDay':'1900-01-01','EndDay':'{asAtDate.ToString("yyyy-MM-dd")}'}} }}";

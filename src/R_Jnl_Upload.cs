@@ -160,7 +160,7 @@ namespace LorraRex
         {
             
 
-            string requestURI = string.Format("https://api.reckon.com/R1/{0}/journals",org.Id);
+            string requestURI = string.Format(Properties.Settings.Default.ReckonApiURL + "R1/{0}/journals",org.Id);
             string postData = journal;
 
             R_DataRequest _dataRequest = new R_DataRequest();
@@ -188,7 +188,7 @@ namespace LorraRex
         {
             List<R_TaxGroup> taxGroups = new List<R_TaxGroup>();
             string asAtdate = DateTime.Now.ToString("yyyy-MM-dd");
-            string requestURI = string.Format("https://api.reckon.com/R1/{0}/taxgroups/{1}",org.Id,asAtdate);
+            string requestURI = string.Format(Properties.Settings.Default.ReckonApiURL + "R1/{0}/taxgroups/{1}",org.Id,asAtdate);
 
             R_DataRequest _dataRequest = new R_DataRequest();
             string response = _dataRequest.RequestDataGET(requestURI, TokenManager._AccessToken.Token);

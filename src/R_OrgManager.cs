@@ -60,7 +60,7 @@ namespace LorraRex
             List<Organisation> organisations = new List<Organisation>();
 
             R_DataRequest dataRequest = new R_DataRequest();
-            string bookResult = dataRequest.RequestDataGET("https://api.reckon.com/R1/cashbooks", TokenManager._AccessToken.Token);
+            string bookResult = dataRequest.RequestDataGET(Properties.Settings.Default.ReckonApiURL + "R1/cashbooks", TokenManager._AccessToken.Token);
 
             return DeserialiseBooks(bookResult);
         }

@@ -11,8 +11,8 @@ namespace LorraRex
 
         public R_TokenRequest(string rToken = "")
         {
-            authorizationEndpoint = "https://identity.reckon.com/connect/authorize";
-            tokenEndpoint = "https://identity.reckon.com/connect/token";
+            authorizationEndpoint = Properties.Settings.Default.ReckonIdentityURL + "connect/authorize";
+            tokenEndpoint = Properties.Settings.Default.ReckonIdentityURL + "connect/token";
             clientID = "YOUR_RECKON_CLIENT_ID";
             clientSecret = "YOUR_RECKON_CLIENT_SECRET";
 

@@ -43,8 +43,8 @@ namespace LorraRex
 
                                     TY.SetRangeValue(LY.GetRangeValue("rAutoValues"), "rAutoValues");
                                     TY.SetRangeValue(LY.GetRangeValue("rA1Code"), "rA1Code");
-                                    TY.SetRangeValue(LY.GetRangeValue("colCurrent"), "colYr1");
-                                    TY.SetRangeValue(LY.GetRangeValue("colYr1"), "colYr2");
+                                    TYWorksheet.Range["colYr1"].Value2 = LYWorksheet.Range["colCurrent"].Value2;
+                                    TYWorksheet.Range["colYr2"].Value2 = LYWorksheet.Range["colYr1"].Value2;
 
                                     for (var i = 1; i <= 8; i++)
                                     {

@@ -52,15 +52,14 @@ namespace LorraRex
                         if (CheckSheetExistsLY(tabName)) RollForwardCustomSheet(sheetData, rollSD);
                     }
                 }
-                // Links come after all sheets and are filtered by the same existence check on
-                // their tab name.
+                // Links come after all sheets; a link's tab name is its link id, not a sheet.
                 for (int i = 0; i < linkNumbers.Count; i++)
                 {
                     string tabName = hiddenSheet.GetRangeValue_R1C1((double)linkNumbers[i], tabNameCol);
                     SheetData sheetData = hiddenSheet.RetrieveSheetData(tabName);
                     if (sheetData != null)
                     {
-                        if (CheckSheetExistsLY(tabName)) RollForwardLink(sheetData);
+                        RollForwardLink(sheetData);
                     }
                 }
             }
@@ -79,6 +78,7 @@ namespace LorraRex
         {
             var importedSheet = new ImportedWorksheet();
             importedSheet.TabName = sheetData.TabName;
+            importedSheet.SheetType = sheetData.SheetType;
             importedSheet.WorkpaperTitle = sheetData.SheetTitle;
             importedSheet.OldSheetName = sheetData.TabName;
             // WB_LY is the source, and AddNow places the copy in the section the row recorded.

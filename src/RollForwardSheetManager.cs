@@ -132,6 +132,7 @@ namespace LorraRex
                 {
                     RollForwardSD rollForwardSD = new RollForwardSD(WB_TY, WB_LY);
                     rollForwardSD.RollForward(sheetName);
+                    ErrorMessage += rollForwardSD.ErrorMessage;
                 }
                 if(rollForwardSheet.ErrorMessage != null)
                 {
@@ -140,10 +141,7 @@ namespace LorraRex
             }
             catch (Exception ex)
             {
-                if (rollForwardSheet.ErrorMessage != null)
-                {
-                    ErrorMessage += rollForwardSheet.ErrorMessage + "\n";
-                }
+                ErrorMessage += (rollForwardSheet?.ErrorMessage ?? sheetName + ": " + ex.Message) + "\n";
             }
         }
     }

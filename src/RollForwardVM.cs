@@ -607,11 +607,12 @@ namespace LorraRex
                 // spaces still resolve.
                 int version = AddinModule.CurrentInstance.ExcelApp.Run(wbString, oldWB);
 
-                // A result of -1 stops the run before any sheet is touched; the return still
-                // passes through finally, so screen updating, calculation mode and the cursor are
-                // restored and the COM references are released.
+                // A result of -1 stops the run before any sheet is touched and closes the source
+                // workbook; the return still passes through finally, so screen updating,
+                // calculation mode and the cursor are restored and the COM references are released.
                 if (version == -1)
                 {
+                    oldWB.Close(false, Type.Missing, Type.Missing);
                     MessageBox.Show("Import failed.  Check that the file you are importing from is closed and has a different name to this workbook.  Otherwise, check that the file you are importing from is a valid MELRILIX workpaper file.", "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     return;
                 }
@@ -749,9 +750,10 @@ namespace LorraRex
             }
             catch (Exception ex)
             {
-                // When events are reported off, the failure is put down to disabled macros and
-                // shown without exception detail or logging; otherwise the full exception is shown
-                // and logged.
+                // The source workbook is closed unsaved first. When events are reported off, the
+                // failure is put down to disabled macros and shown without exception detail or
+                // logging; otherwise the full exception is shown and logged.
+                try { oldWB?.Close(false, Type.Missing, Type.Missing); } catch { }
                 if (!Functions.AreEventsEnabled())
                 {
                     var w = new ErrorMessage(ErrorMessages.MacrosDisabled + ErrorMessages.ContactSupport, "");

@@ -522,7 +522,7 @@ namespace LorraRex
                 string weblLinkLower = WebLink.ToLower();
                 if (weblLinkLower.IndexOf("http") == -1)
                 {
-                    if (weblLinkLower.IndexOf(".nz") > -1 || weblLinkLower.IndexOf(".com") > -1)
+                    if (weblLinkLower.IndexOf("\\") == -1 && weblLinkLower.IndexOf(":") == -1)
                     {
                         fullWebLink = string.Format("http://{0}", WebLink);
                     }

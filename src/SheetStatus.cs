@@ -148,7 +148,7 @@ namespace LorraRex
                 if (this.TabName == "Workbench")
                 {
                     if (MessageBox.Show(string.Format("Are you sure you want to update all sheets to {0}", (object)Functions.GetEnumDescription((Enum)_status)), "Update status - all sheets", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
-                        return;
+                    { this.ewsWorkpapers.thisRibbon.CheckRibbon(this.TabName); return; }
                     sheets = wb.Worksheets;
                     // Excel interop collections are 1-based, so index runs from 1 to Count.
                     for (int index = 1; index <= sheets.Count; ++index)

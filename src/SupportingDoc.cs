@@ -7,6 +7,7 @@ namespace LorraRex
         public string Name { get; set; }
         public string Path { get; set; }
         public string Icon { get; set; }
+        public string CellAddress { get; set; }
 
         public bool IsChecked { get; set; }
 

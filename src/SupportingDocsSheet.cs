@@ -650,6 +650,7 @@ namespace LorraRex
                     {
                         SupportingDoc doc = new SupportingDoc();
                         doc.Name = heading.get_Value(Type.Missing).ToString();
+                        doc.CellAddress = heading.Address[Type.Missing, Type.Missing, Excel.XlReferenceStyle.xlA1];
                         oHeadingLinks = heading.Hyperlinks;
                         if (oHeadingLinks.Count > 0)
                         {

@@ -299,9 +299,9 @@ namespace LorraRex
 
                     this.Sections = new System.Collections.ObjectModel.ObservableCollection<SDSection>(nSections);
 
-                    // An existing selection is kept across reloads; only a load with no selection
-                    // picks the first section.
-                    if (this.SelectedSection == null) this.SelectedSection = this.Sections[0];
+                    // An existing selection is kept across reloads of the same sheet; a load with no
+                    // selection, or with a section of another sheet, picks the first section.
+                    if (this.SelectedSection == null || !nSections.Exists(s => s.Name == this.SelectedSection.Name)) this.SelectedSection = this.Sections[0];
                     // The ribbon is refreshed for the sheet only when that sheet has at least one
                     // section.
                     AddinModule.CurrentInstance.wsWorkpapers.thisRibbon.CheckRibbon(sheetName);
@@ -403,7 +403,7 @@ namespace LorraRex
                             {
                                 if (d.IsChecked == true)
                                 {
-                                    supportingDocsSheet.FindAndDeleteValueInRange(d.Name, rng);
+                                    supportingDocsSheet.FindAndDeleteValueInRange(d.Name, d.CellAddress);
                                     // Entries whose name starts with _Object also have an embedded
                                     // file removed, identified by the text before the first colon;
                                     // for example, a name of _Object2:Notes deletes the file

@@ -44,8 +44,8 @@ namespace LorraRex
                                 for (int share = 1; share <= LyNumShares; share++)
                                 {
                                     TyI2.HideShowRows("rShare" + share.ToString(), false);
-                                    int LyVersion;
-                                    int.TryParse(LyI2.GetRangeValue("version"), out LyVersion);
+                                    double LyVersion;
+                                    double.TryParse(LyI2.GetRangeValue("version"), out LyVersion);
                                     string Name;
                                     string Date;
                                     decimal Number;

@@ -46,7 +46,7 @@ namespace LorraRex
                         TyValPts.CopyAndInsertRow<double>(lastRow);
                     }
                     lyValData = LyValPoints.Range["CVValidationTableData"];
-                    tyValData = TyValPoints.Range["CVValidationTableData"];
+                    tyValData = TyValPoints.Range["CVValidationTableData"].Resize[LyValRows, Type.Missing];
                     tyValData.Value2 = lyValData.Value2;
 
                     double LyAssRows = LyValPts.GetRowCountForRange("CVAssignmentTableData");
@@ -57,7 +57,7 @@ namespace LorraRex
                         TyValPts.CopyAndInsertRow<double>(lastRow);
                     }
                     lyAssData = LyValPoints.Range["CVAssignmentTableData"];
-                    tyAssData = TyValPoints.Range["CVAssignmentTableData"];
+                    tyAssData = TyValPoints.Range["CVAssignmentTableData"].Resize[LyAssRows, Type.Missing];
                     tyAssData.Value2 = lyAssData.Value2;
 
                     lyHeading = LyValPoints.Range["rCVHeading"];

@@ -112,7 +112,7 @@ namespace LorraRex
         public override List<COA_Account> GetCOA_Accounts(string organisationID = "")
         {
             List<COA_Account> COAs = new List<COA_Account>();
-            string RequestURL = "https://api.xero.com/api.xro/2.0/Accounts";
+            string RequestURL = Properties.Settings.Default.XeroApiURL + "api.xro/2.0/Accounts";
             X_DataRequest dataRequest = new X_DataRequest();
             //Get the accounts from Xero
             dynamic jsonResponse = JsonConvert.DeserializeObject(dataRequest.RequestDataGET(RequestURL, TokenManager._AccessToken.Token, organisationID == "" ? org.Id : organisationID));
@@ -143,7 +143,7 @@ namespace LorraRex
         public override List<TB_Account> GetTB_Accounts(DateTime asAtDate)
         {
             List<TB_Account> values = new List<TB_Account>();
-            string RequestURL = $"https://api.xero.com/api.xro/2.0/Reports/TrialBalance?date={asAtDate.ToString("yyyy-MM-dd")}";
+            string RequestURL = $"{Properties.Settings.Default.XeroApiURL}api.xro/2.0/Reports/TrialBalance?date={asAtDate.ToString("yyyy-MM-dd")}";
             X_DataRequest dataRequest = new X_DataRequest();
             string TBResponse = dataRequest.RequestDataGET(RequestURL, TokenManager._AccessToken.Token, org.Id);
             if (TBResponse != "null")

@@ -173,13 +173,10 @@ namespace LorraRex
                 if (line.TaxCode == "NONE")
                     jsonString = jsonString + ",\"TaxType\": \"NONE\"";
                 
-                // Each tracking entry appends its own Tracking array to the current line.
-                if (line.Trackings != null)
+                // The tracking entries go in one Tracking array on the current line.
+                if (line.Trackings != null && line.Trackings.Count > 0)
                 {
-                    foreach (Tracking track in line.Trackings)
-                    {
-                        jsonString = jsonString + string.Format(", \"Tracking\": [{{\"Name\": \"{0}\",\"Option\":\"{1}\"}}]", track.Name, track.Option);
-                    }
+                    jsonString = jsonString + ", \"Tracking\": [" + string.Join(",", line.Trackings.ConvertAll(track => string.Format("{{\"Name\": \"{0}\",\"Option\":\"{1}\"}}", track.Name, track.Option))) + "]";
                 }
                 jsonString = jsonString + "}";
 
@@ -196,7 +193,7 @@ namespace LorraRex
         /// </summary>
         public void PostJournal(string journal)
         {
-            string url = "https://api.xero.com/api.xro/2.0/ManualJournals";
+            string url = Properties.Settings.Default.XeroApiURL + "api.xro/2.0/ManualJournals";
             string postData = journal;
             X_DataRequest requestWrapper = new X_DataRequest();
             requestWrapper.RequestDataPOST(url, TokenManager._AccessToken.Token, postData, org.Id);

@@ -17,7 +17,7 @@ namespace LorraRex
         public void Disconnect()
         {
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create($"https://api.xero.com/connections/{ConnectionID}");
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create($"{Properties.Settings.Default.XeroApiURL}connections/{ConnectionID}");
             request.Method = "DELETE";
             request.Headers["Authorization"] = "Bearer " + AccessToken;
             using (WebResponse response = request.GetResponse())

@@ -63,10 +63,11 @@ namespace LorraRex
                 for (int r = 2; r <= LastRow; r++)
                 {
                     cells.SetCellValue(r, 1, "J");  // col A
-                    cells.GetValueFromOtherCellIfBlank(r, 6, 0, 4);    // gross
-                    cells.GetValueFromOtherCellIfBlank(r, 7, 0, 4);    // FX
+                    cells.GetValueFromOtherCellIfBlank(r, 6, r, 10);    // gross
+                    cells.GetValueFromOtherCellIfBlank(r, 7, r, 11);    // FX
                     cells.GetValueFromOtherCellIfBlank(r, 4, -1, 0);    // ref1 from merge
                     cells.GetValueFromOtherCellIfBlank(r, 5, -1, 0);    // ref2 from merge
+                    cells.GetValueFromOtherCellIfBlank(r, 3, -1, 0);    // journal no from merge
 
 
                     double gross = cells.GetCellValueDouble(r, 6);  

@@ -111,6 +111,7 @@ namespace LorraRex
                 rngWorksheetArea.AutoFilter(8, "=", XlAutoFilterOperator.xlAnd);
                 rngNoValue = rngWorksheetArea.SpecialCells(Excel.XlCellType.xlCellTypeVisible);
                 rngNoValue.EntireRow.Delete(System.Type.Missing);
+                CSVSheet.AutoFilterMode = false;
             }
             finally
             {

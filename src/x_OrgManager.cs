@@ -77,7 +77,7 @@ namespace LorraRex
         public List<Organisation> GetBooks_AllConnections()
         {
             X_DataRequest dr = new X_DataRequest();
-            string bookInfo = dr.RequestDataGET("https://api.xero.com/connections", TokenManager._AccessToken.Token);
+            string bookInfo = dr.RequestDataGET(Properties.Settings.Default.XeroApiURL + "connections", TokenManager._AccessToken.Token);
 
             return DeserialiseBooks(bookInfo);
 
@@ -86,7 +86,7 @@ namespace LorraRex
         private List<Organisation> GetBooks_EventConnection()
         {
             X_DataRequest dr = new X_DataRequest();
-            string bookInfo = dr.RequestDataGET($"https://api.xero.com/connections?authEventId={TokenManager._AccessToken.Event_ID}", TokenManager._AccessToken.Token);
+            string bookInfo = dr.RequestDataGET($"{Properties.Settings.Default.XeroApiURL}connections?authEventId={TokenManager._AccessToken.Event_ID}", TokenManager._AccessToken.Token);
 
             return DeserialiseBooks(bookInfo);
         }

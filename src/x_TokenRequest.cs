@@ -11,8 +11,8 @@ namespace LorraRex
 
         public X_TokenRequest(string rToken = "")
         {
-            authorizationEndpoint = "https://login.xero.com/identity/connect/authorize";
-            tokenEndpoint = "https://identity.xero.com/connect/token";
+            authorizationEndpoint = Properties.Settings.Default.XeroLoginURL + "identity/connect/authorize";
+            tokenEndpoint = Properties.Settings.Default.XeroIdentityURL + "connect/token";
             clientID = "YOUR_XERO_CLIENT_ID";
 
             string response, output;

@@ -28,6 +28,7 @@ namespace LorraRex
             else
             {
                 CSVSet.CopyColumns(22, 3);
+                CSVSet.CopyColumns(8, 11);  // blank: no tracking option 2
             }
             CSVSet.CopyColumns(18, 4);
             CSVSet.CopyColumns(20, 6);
@@ -150,7 +151,7 @@ namespace LorraRex
                 {
                     CSVSet.CopyColumns(31, 9);
                 }
-                CSVSet.DeleteColumns("U:IV");
+                CSVSet.DeleteColumns("T:IV");
                 int i;
                 CSVCells CSVCell = new CSVCells(CSVSheet);
                 for (i = 2; i <= LastRow; i++)

@@ -18,8 +18,12 @@ namespace SamplesMake
             Save(MakeEws(), Path.Combine(samples, "EWS Workpaper.xlsm"));
             Save(MakeLorledor(), Path.Combine(samples, "LORLEDOR Workpaper.xlsm"));
             Save(MakePlain(), Path.Combine(samples, "Plain workbook.xlsx"));
+            Save(RollForward.MakeLastYear(), Path.Combine(samples, "EWS Workpaper LY.xlsm"));
             Save(MakeQ4b(), Path.Combine(store, "Q4b.xlsm"));
             Save(MakeF1(), Path.Combine(store, "F1.xlsm"));
+            Journals.MakeStore(store);
+            Save(LetterSheets.MakeO1(), Path.Combine(store, "O1.xlsm"));
+            Save(LetterSheets.MakeP2(), Path.Combine(store, "P2.xlsm"));
             return 0;
         }
 
@@ -239,6 +243,14 @@ namespace SamplesMake
             errorLog.Cell("C1").Value = "Stack trace";
             errorLog.Visibility = XLWorksheetVisibility.Hidden;
 
+            NotesFlags.Extend(wb);
+            EwsNavigation.Extend(wb);
+            Journals.Extend(wb);
+            LetterSheets.Extend(wb);
+            Review.Extend(wb);
+            SupportingDocs.Extend(wb);
+            GlServices.Extend(wb);
+            RollForward.Extend(wb);
             workbench.SetTabActive();
             return wb;
         }
@@ -290,6 +302,7 @@ namespace SamplesMake
             errorLog.Cell("B1").Value = "Message";
             errorLog.Cell("C1").Value = "Stack trace";
             errorLog.Visibility = XLWorksheetVisibility.Hidden;
+            Lorledor.Extend(wb);
 
             header.SetTabActive();
             return wb;

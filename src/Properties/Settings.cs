@@ -28,10 +28,52 @@ namespace LorraRex.Properties
         }
 
         [ApplicationScopedSetting]
+        [DefaultSettingValue("https://api.fyi.app/v1/")]
+        public string FYIApiURL
+        {
+            get { return (string)this["FYIApiURL"]; }
+        }
+
+        [ApplicationScopedSetting]
         [DefaultSettingValue("https://sheetstore.example/sheets2026/")]
         public string SheetStoreURL
         {
             get { return (string)this["SheetStoreURL"]; }
+        }
+
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("https://login.xero.com/")]
+        public string XeroLoginURL
+        {
+            get { return (string)this["XeroLoginURL"]; }
+        }
+
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("https://identity.xero.com/")]
+        public string XeroIdentityURL
+        {
+            get { return (string)this["XeroIdentityURL"]; }
+        }
+
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("https://api.xero.com/")]
+        public string XeroApiURL
+        {
+            get { return (string)this["XeroApiURL"]; }
+        }
+
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("https://identity.reckon.com/")]
+        public string ReckonIdentityURL
+        {
+            get { return (string)this["ReckonIdentityURL"]; }
+        }
+
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("https://api.reckon.com/")]
+        public string ReckonApiURL
+        {
+            get { return (string)this["ReckonApiURL"]; }
         }
     }
 }

@@ -210,7 +210,10 @@ Namespace ExcelStandIn
             End If
             If book Is Nothing Then book = activeBook
             If book Is Nothing Then Return Nothing
-            Return book.NameValue(name)
+            ' A whole number answers as a VBA Integer/Long function's result would (an Int32), not as a cell's Double.
+            Dim value = book.NameValue(name)
+            If TypeOf value Is Double AndAlso CDbl(value) = Math.Truncate(CDbl(value)) AndAlso Math.Abs(CDbl(value)) <= Integer.MaxValue Then Return CInt(value)
+            Return value
         End Function
 
         Private Shared Function Describe(a As Object) As String

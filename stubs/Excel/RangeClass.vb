@@ -568,7 +568,16 @@ Namespace ExcelStandIn
                 Return f
             End Get
             Set(value As Object)
-                XLRange.Style.NumberFormat.Format = CStr(value)
+                ' whole sheets/columns/rows through their own styles: a range that size would be walked cell by cell
+                If IsEntireRows AndAlso R1 = 1 AndAlso R2 = MaxRows Then
+                    Sheet.XL.Style.NumberFormat.Format = CStr(value)
+                ElseIf IsEntireColumns Then
+                    Sheet.XL.Columns(C1, C2).Style.NumberFormat.Format = CStr(value)
+                ElseIf IsEntireRows Then
+                    Sheet.XL.Rows(R1, R2).Style.NumberFormat.Format = CStr(value)
+                Else
+                    XLRange.Style.NumberFormat.Format = CStr(value)
+                End If
             End Set
         End Property
 
@@ -718,7 +727,11 @@ Namespace ExcelStandIn
             Dim atRow = R1, atCol = C1
             Dim inserted As RangeClass
             If down Then
-                If IsEntireRows OrElse (clip IsNot Nothing AndAlso clip.IsEntireRows) Then
+                ' ClosedXML fails to move adjacent hyperlinks down (duplicate key): they are taken off and put back moved.
+                Dim links = Sheet.XL.Hyperlinks.Where(Function(h) h.Cell.Address.RowNumber >= atRow).Select(Function(h) Tuple.Create(h.Cell.Address.RowNumber, h.Cell.Address.ColumnNumber, h)).ToList()
+                For Each l In links : Sheet.XL.Hyperlinks.Delete(l.Item3.Cell.Address) : Next
+                Dim full = IsEntireRows OrElse (clip IsNot Nothing AndAlso clip.IsEntireRows)
+                If full Then
                     Sheet.XL.Row(atRow).InsertRowsAbove(rows)
                     Sheet.ShiftForInsertedRows(atRow, rows, 1, MaxCols)
                     inserted = Sheet.Area(atRow, 1, atRow + rows - 1, MaxCols)
@@ -728,6 +741,10 @@ Namespace ExcelStandIn
                     Sheet.ShiftForInsertedRows(atRow, rows, C1, lastCol)
                     inserted = Sheet.Area(atRow, C1, atRow + rows - 1, lastCol)
                 End If
+                For Each l In links
+                    Dim moves = full OrElse (l.Item2 >= C1 AndAlso l.Item2 <= C1 + cols - 1)
+                    Sheet.XL.Cell(l.Item1 + If(moves, rows, 0), l.Item2).SetHyperlink(l.Item3)
+                Next
             Else
                 If IsEntireColumns OrElse (clip IsNot Nothing AndAlso clip.IsEntireColumns) Then
                     Sheet.XL.Column(atCol).InsertColumnsBefore(cols)

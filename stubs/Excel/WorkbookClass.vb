@@ -421,7 +421,7 @@ Namespace ExcelStandIn
         End Sub
 
         ''' <summary>Adds a blank worksheet before/after a sheet (default: before the active one) and activates it.</summary>
-        Public Function Add(Optional Before As Object = Nothing, Optional After As Object = Nothing, Optional Count As Object = Nothing, Optional Type As Object = Nothing) As Object
+        Public Function Add(Optional Before As Object = Nothing, Optional After As Object = Nothing, Optional Count As Object = Nothing, Optional Type As Object = Nothing) As Object Implements Excel.Sheets.Add
             Dim position As Integer
             If Given(Before) Then
                 position = CType(Before, WorksheetClass).XL.Position

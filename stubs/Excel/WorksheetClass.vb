@@ -58,6 +58,7 @@ Namespace ExcelStandIn
         Friend Sub ShiftForInsertedRows(atRow As Integer, count As Integer, c1 As Integer, c2 As Integer)
             For Each r In LiveList()
                 If r.C1 < c1 OrElse r.C2 > c2 Then Continue For
+                If r.R1 = 1 AndAlso r.R2 = MaxRows Then Continue For ' whole columns stay whole
                 If r.R1 >= atRow Then
                     r.R1 = Math.Min(MaxRows, r.R1 + count) : r.R2 = Math.Min(MaxRows, r.R2 + count)
                 ElseIf r.R2 >= atRow Then
@@ -69,6 +70,7 @@ Namespace ExcelStandIn
         Friend Sub ShiftForInsertedColumns(atCol As Integer, count As Integer, r1 As Integer, r2 As Integer)
             For Each r In LiveList()
                 If r.R1 < r1 OrElse r.R2 > r2 Then Continue For
+                If r.C1 = 1 AndAlso r.C2 = MaxCols Then Continue For ' whole rows stay whole
                 If r.C1 >= atCol Then
                     r.C1 = Math.Min(MaxCols, r.C1 + count) : r.C2 = Math.Min(MaxCols, r.C2 + count)
                 ElseIf r.C2 >= atCol Then
@@ -436,12 +438,17 @@ Namespace ExcelStandIn
             XL.PageSetup.ColumnBreaks.Clear()
         End Sub
 
+        Private oleObjs As OLEObjectsClass
+
+        ''' <summary>The sheet's embedded objects (kept plainly: name, file name and the file's bytes; not saved into the file), or one of them by name or number.</summary>
         Public Function OLEObjects(Optional Index As Object = Nothing) As Object Implements Excel._Worksheet.OLEObjects
-            Throw New NotImplementedException("Embedded OLE objects are not available in the Excel stand-in.")
+            If oleObjs Is Nothing Then oleObjs = New OLEObjectsClass(Me)
+            If Not Given(Index) Then Return oleObjs
+            Return oleObjs.Item(Index)
         End Function
 
         ''' <summary>Writes what would be printed (the sheet's cells) to the host's output.</summary>
-        Public Sub PrintOut(Optional From As Object = Nothing, Optional [To] As Object = Nothing, Optional Copies As Object = Nothing, Optional Preview As Object = Nothing)
+        Public Sub PrintOut(Optional From As Object = Nothing, Optional [To] As Object = Nothing, Optional Copies As Object = Nothing, Optional Preview As Object = Nothing) Implements Excel._Worksheet.PrintOut
             Book.App.Output.WriteLine("PrintOut: " & Name)
             Book.App.Output.Write(Describe(Nothing))
         End Sub
@@ -634,6 +641,10 @@ Namespace ExcelStandIn
             Dim r1 = sortRange.R1 + If(Header = Excel.XlYesNoGuess.xlYes, 1, 0)
             Dim r2 = Math.Min(sortRange.R2, Math.Max(r1, sheet.LastUsedRow()))
             Dim c2 = If(sortRange.C2 = MaxCols, Math.Max(sortRange.C1, sheet.LastUsedColumn()), sortRange.C2)
+            ' Excel sorts blank rows last: leave the range's trailing blank rows where they are.
+            While r2 > r1 AndAlso sheet.XL.Range(r2, sortRange.C1, r2, c2).IsEmpty()
+                r2 -= 1
+            End While
             If r1 > r2 Then Return
             Dim xr = sheet.XL.Range(r1, sortRange.C1, r2, c2)
             xr.SortColumns.Clear()
@@ -670,6 +681,66 @@ Namespace ExcelStandIn
         Friend Sub New(key As RangeClass, order As Excel.XlSortOrder)
             Me.Key = key
             Me.Order = order
+        End Sub
+    End Class
+
+    ''' <summary>Excel's OLEObjects collection: files embedded in a sheet, shown as icons.</summary>
+    Public Class OLEObjectsClass
+        Implements IEnumerable
+
+        Private ReadOnly sheet As WorksheetClass
+        Friend ReadOnly List As New List(Of OLEObjectClass)
+
+        Friend Sub New(sheet As WorksheetClass)
+            Me.sheet = sheet
+        End Sub
+
+        ''' <summary>Embeds a copy of the file; Excel names it "Object n" until the caller renames it.</summary>
+        Public Function Add(Optional ClassType As Object = Nothing, Optional Filename As Object = Nothing, Optional Link As Object = Nothing, Optional DisplayAsIcon As Object = Nothing, Optional IconFileName As Object = Nothing, Optional IconIndex As Object = Nothing, Optional IconLabel As Object = Nothing, Optional Left As Object = Nothing, Optional Top As Object = Nothing, Optional Width As Object = Nothing, Optional Height As Object = Nothing) As OLEObjectClass
+            Dim file As String = CStr(Filename)
+            Dim obj As New OLEObjectClass(sheet, Me) With {.Name = "Object " & (List.Count + 1), .SourceFile = file, .Data = IO.File.ReadAllBytes(file), .IconLabel = If(Given(IconLabel), CStr(IconLabel), IO.Path.GetFileName(file))}
+            List.Add(obj)
+            Return obj
+        End Function
+
+        Public ReadOnly Property Count As Integer
+            Get
+                Return List.Count
+            End Get
+        End Property
+
+        Public Function Item(Index As Object) As OLEObjectClass
+            Dim found As OLEObjectClass = If(TypeOf Index Is String, List.FirstOrDefault(Function(o) String.Equals(o.Name, CStr(Index), StringComparison.OrdinalIgnoreCase)), List.ElementAtOrDefault(CInt(Index) - 1))
+            If found Is Nothing Then Throw New Runtime.InteropServices.COMException("Unable to get the OLEObjects property of the Worksheet class")
+            Return found
+        End Function
+
+        Public Function GetEnumerator() As IEnumerator Implements IEnumerable.GetEnumerator
+            Return List.ToList().GetEnumerator()
+        End Function
+    End Class
+
+    ''' <summary>One embedded object: opening it (Verb) writes to the host's output what Excel would open.</summary>
+    Public Class OLEObjectClass
+        Private ReadOnly sheet As WorksheetClass
+        Private ReadOnly owner As OLEObjectsClass
+
+        Friend Sub New(sheet As WorksheetClass, owner As OLEObjectsClass)
+            Me.sheet = sheet
+            Me.owner = owner
+        End Sub
+
+        Public Property Name As String
+        Public Property SourceFile As String
+        Public Property IconLabel As String
+        Public Property Data As Byte()
+
+        Public Sub Verb(Optional Verb As Object = Nothing)
+            sheet.Book.App.Output.WriteLine("OpenEmbedded: " & sheet.Name & "!" & Name & " (" & IconLabel & ", " & Data.Length & " bytes)")
+        End Sub
+
+        Public Sub Delete()
+            owner.List.Remove(Me)
         End Sub
     End Class
 

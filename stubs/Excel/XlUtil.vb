@@ -166,7 +166,8 @@ Namespace ExcelStandIn
             If TypeOf v Is String Then
                 Dim s = CStr(v)
                 If s.Length > 1 AndAlso s.StartsWith("=") Then
-                    cell.FormulaA1 = s.Substring(1)
+                    ' Formula is read with implicit intersection, as Excel's Range.Formula: a "@" before a function or name is the default, and ClosedXML cannot parse it.
+                    cell.FormulaA1 = Text.RegularExpressions.Regex.Replace(s.Substring(1), "(?<![A-Za-z0-9_.""'])@(?=[A-Za-z_])", "")
                 ElseIf s.StartsWith("'") Then
                     cell.Value = s.Substring(1)
                 ElseIf s = "" Then
@@ -189,6 +190,9 @@ Namespace ExcelStandIn
                 cell.Value = CDate(v)
             ElseIf TypeOf v Is Integer Then
                 cell.Value = CDbl(CInt(v))
+            ElseIf TypeOf v Is [Enum] Then
+                ' COM passes an enum as its integer value
+                cell.Value = Convert.ToDouble(v, CultureInfo.InvariantCulture)
             ElseIf IsNumericValue(v) Then
                 cell.Value = Convert.ToDouble(v, CultureInfo.InvariantCulture)
             Else

@@ -36,6 +36,8 @@ namespace ExcelHost
             LocalServer server = LocalServers.Program.Create(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"));
             server.Start();
             Console.WriteLine("local server on " + server.BaseAddress);
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("BROWSER")))
+                Environment.SetEnvironmentVariable("BROWSER", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../bin/browser")));
 
             ApplicationClass excel = new ApplicationClass();
             ADXAddinModule module = ADXAddinModule.CreateModule(ProgId, typeof(LorraRex.AddinModule).Assembly);

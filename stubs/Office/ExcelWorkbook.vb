@@ -29,6 +29,7 @@ Namespace Microsoft.Office.Interop.Excel
         <Dynamic> Default ReadOnly Property _Default(Index As Object) As <Dynamic> Object
         ReadOnly Property Count As Integer
         Sub Copy(Optional Before As Object = Nothing, Optional After As Object = Nothing)
+        Function Add(Optional Before As Object = Nothing, Optional After As Object = Nothing, Optional Count As Object = Nothing, Optional Type As Object = Nothing) As <Dynamic> Object
     End Interface
 
     <ComImport, Guid("000208B8-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsDual)>

@@ -41,6 +41,9 @@ namespace LocalServers
         {
             LocalServer server = new LocalServer(port);
             SheetStore.Register(server, Path.Combine(dataDir, "sheets2026"));
+            Xero.Register(server, Path.Combine(dataDir, "xero"));
+            Reckon.Register(server, Path.Combine(dataDir, "reckon"));
+            Fyi.Register(server, Path.Combine(dataDir, "fyi"));
             return server;
         }
     }

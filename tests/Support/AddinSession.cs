@@ -13,6 +13,9 @@ using ExcelStandIn;
 using LocalServers;
 using LorraRex;
 
+// One add-in module per process (AddinModule.CurrentInstance) and one set of open forms: sessions cannot run side by side.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace LorraRex.Tests
 {
     public sealed class AddinSession : IDisposable
@@ -27,6 +30,8 @@ namespace LorraRex.Tests
         public readonly List<string> Dialogs = new List<string>();
         /// <summary>How the next dialogs are answered: the caption of the button to click, in order; an empty queue closes them.</summary>
         public readonly Queue<string> Answers = new Queue<string>();
+        /// <summary>What the user types into the next dialogs that have a text box (e.g. a password), in order, before answering them.</summary>
+        public readonly Queue<string> Entries = new Queue<string>();
 
         public AddinSession()
         {
@@ -36,6 +41,10 @@ namespace LorraRex.Tests
             Server = LocalServers.Program.Create(port, Path.Combine(Root, "stubs", "Servers", "data"));
             Server.Start();
             SetSetting("SheetStoreURL", "http://127.0.0.1:" + port + "/sheets2026/");
+            foreach (string[] setting in new[] { new[] { "DeleteConnectionsURL", "cleanup/api/DeleteConnections?code=YOUR_FUNCTION_KEY" }, new[] { "XeroLoginURL", "xero/login/" },
+                new[] { "XeroIdentityURL", "xero/identity/" }, new[] { "XeroApiURL", "xero/api/" }, new[] { "ReckonIdentityURL", "reckon/identity/" }, new[] { "ReckonApiURL", "reckon/api/" }, new[] { "FYIApiURL", "fyi/v1/" } })
+                SetSetting(setting[0], "http://127.0.0.1:" + port + "/" + setting[1]);
+            Environment.SetEnvironmentVariable("BROWSER", Path.Combine(Root, "stubs", "bin", "browser"));
             Module = (AddinModule)ADXAddinModule.CreateModule("LorraRex.AddinModule", typeof(AddinModule).Assembly);
             Module.Connect(Excel);
         }
@@ -57,9 +66,14 @@ namespace LorraRex.Tests
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
                 {
                     Dialogs.Add(string.Join(" | ", new[] { form.Text }.Concat(Texts(form))));
+                    TextBox box = All(form).OfType<TextBox>().FirstOrDefault();
+                    bool typed = box != null && Entries.Count > 0;
+                    if (typed) box.Text = Entries.Dequeue();
                     string caption = Answers.Count > 0 ? Answers.Dequeue() : null;
                     Control button = caption == null ? null : All(form).FirstOrDefault(c => c is IButtonControl && c.Text.Replace("&", "") == caption);
-                    if (button != null) ((IButtonControl)button).PerformClick();
+                    // after typing, the click may open a further dialog (e.g. a refused password): click outside the tick, where Mono's timer keeps firing
+                    if (button != null && typed) form.BeginInvoke((System.Action)(() => ((IButtonControl)button).PerformClick()));
+                    else if (button != null) ((IButtonControl)button).PerformClick();
                     else form.Close();
                 }
             };
@@ -80,6 +94,15 @@ namespace LorraRex.Tests
             workpapers.ewsEvents.AttachEvents();
             workpapers.thisRibbon.RibbonEnabled = true;
             return workpapers.ewsEvents;
+        }
+
+        /// <summary>The same for an open LORLEDOR workpaper: its hyperlink and window events attached and its ribbon enabled.</summary>
+        public LORLEDOREvents AttachLorledorAsLicensed()
+        {
+            var workpapers = Module.wsWorkpapers;
+            workpapers.lorledorEvents.AttachEvents();
+            workpapers.thisRibbon.RibbonEnabled = true;
+            return workpapers.lorledorEvents;
         }
 
         /// <summary>A ribbon control of the module, by its Id.</summary>
