@@ -58,8 +58,29 @@ namespace LorraRex.Tests
             using (var session = Start(out var wb))
             {
                 session.WithDialogs(() => session.Excel.ActivateSheet("F"));
-                session.WithDialogs(() => session.Control<ADXRibbonButton>("btnHelp").Click());
-                Assert.DoesNotContain(session.Dialogs, d => d.Contains("browser"));
+                string seen = System.IO.Path.Combine(session.Folder, "browser.txt");
+                string browser = System.IO.Path.Combine(session.Folder, "browser");
+                System.IO.File.WriteAllText(browser, "#!/bin/sh\nprintf '%s' \"$1\" > '" + seen + "'\n");
+                System.Diagnostics.Process.Start("chmod", "+x '" + browser + "'").WaitForExit();
+                string old = System.Environment.GetEnvironmentVariable("BROWSER");
+                System.Environment.SetEnvironmentVariable("BROWSER", browser);
+                try
+                {
+                    session.WithDialogs(() => session.Control<ADXRibbonButton>("btnHelp").Click());
+                    for (int i = 0; i < 50 && !System.IO.File.Exists(seen); i++) System.Threading.Thread.Sleep(100);
+                    Assert.Equal("http://help.example/helpfiles/help.html?helpfile=Content/F.htm", System.IO.File.ReadAllText(seen));
+                }
+                finally { System.Environment.SetEnvironmentVariable("BROWSER", old); }
+            }
+        }
+
+        [Fact]
+        public void UpdateAvailableOffersNothingWhenNoUpdateIsReported()
+        {
+            using (var session = Start(out var wb))
+            {
+                session.WithDialogs(() => session.Module.btnUpdateAddin.Click());
+                Assert.DoesNotContain(session.Dialogs, d => d.StartsWith("Update Available"));
             }
         }
 
@@ -136,6 +157,24 @@ namespace LorraRex.Tests
                 Assert.False(wb.XL.Worksheet("Workbench").Row(7).IsHidden);
                 session.WithDialogs(() => session.Excel.ClickHyperlink("Workbench", "C19"));
                 Assert.False(wb.XL.Worksheet("Workbench").Row(8).IsHidden);
+            }
+        }
+
+        [Fact]
+        public void WorkbenchAddsABlankCustomWorkpaperAndDeletesIt()
+        {
+            using (var session = Start(out var wb))
+            {
+                session.Entries.Enqueue("X1");
+                session.Answers.Enqueue("Add");
+                session.WithDialogs(() => session.Excel.ClickHyperlink("Workbench", "B13"));
+                Assert.True(wb.XL.Worksheets.Contains("X1"));
+                var row = wb.XL.Worksheet("Workbench").Column("C").CellsUsed().First(c => c.GetString() == "X1").WorksheetRow();
+                Assert.Equal("O", row.Cell("B").GetString());
+                session.Answers.Enqueue("OK");
+                session.WithDialogs(() => session.Excel.ClickHyperlink("Workbench", "B" + row.RowNumber()));
+                Assert.False(wb.XL.Worksheets.Contains("X1"));
+                Assert.DoesNotContain(wb.XL.Worksheet("Workbench").Column("C").CellsUsed(), c => c.GetString() == "X1");
             }
         }
 
