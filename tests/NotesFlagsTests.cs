@@ -239,8 +239,8 @@ namespace LorraRex.Tests
                 session.WithDialogs(() => session.Excel.SetCell("Custom Validation Points", "B11", "Sheet"));
                 Assert.Equal("A3", Value(session, "Custom Validation Points", "A13"));
 
-                // add a validation point row above the table's blank last row: numbered max + 1 (the handler of the "Ì add row" link)
-                session.WithDialogs(() => cv.AddRow_ValidationPoints((Microsoft.Office.Interop.Excel.Range)ws.Range["A9"]));
+                // add a validation point row above the table's blank last row: numbered max + 1 (the "Ì add row" link)
+                session.WithDialogs(() => session.Excel.ClickHyperlink("Custom Validation Points", "B9"));
                 Assert.Equal("3", Value(session, "Custom Validation Points", "A8"));
                 Assert.Equal("", Value(session, "Custom Validation Points", "A9"));
                 Assert.Equal("A3", Value(session, "Custom Validation Points", "A14")); // the assignments moved down a row
@@ -249,7 +249,9 @@ namespace LorraRex.Tests
                 session.WithDialogs(() => session.Excel.ClickHyperlink("Custom Validation Points", "F14"));
                 Assert.Equal("F", Value(session, "Custom Validation Points", "A14"));
                 Assert.Equal("F", Value(session, "Custom Validation Points", "A15"));
-
+                // the sheet is left open to later links: "Ì add row" (now in B10) still adds point 4
+                session.WithDialogs(() => session.Excel.ClickHyperlink("Custom Validation Points", "B10"));
+                Assert.Equal("4", Value(session, "Custom Validation Points", "A9"));
             }
         }
 

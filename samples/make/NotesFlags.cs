@@ -57,7 +57,7 @@ namespace SamplesMake
             cv.Cell("C5").Value = "URL";
             ValidationPoint(cv, 6, 1, "Has the client signed the bank authority?", "http://127.0.0.1:9/help/bank-authority");
             ValidationPoint(cv, 7, 2, "Has the partner reviewed the cash position?", "");
-            Link(cv.Cell("A9")).Value = "Ì add row"; // the tables keep a blank last row that new rows are inserted above
+            Link(cv.Cell("B9")).Value = "Ì add row"; // the tables keep a blank last row that new rows are inserted above; in B: every link reads the cell to its left
             wb.DefinedNames.Add("colValNo", "'Custom Validation Points'!$A$6:$A$8");
             wb.DefinedNames.Add("colValQ", "'Custom Validation Points'!$B$6:$B$8");
             wb.DefinedNames.Add("colValUrl", "'Custom Validation Points'!$C$6:$C$8");
