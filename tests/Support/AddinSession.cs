@@ -47,6 +47,10 @@ namespace LorraRex.Tests
             Environment.SetEnvironmentVariable("BROWSER", Path.Combine(Root, "stubs", "bin", "browser"));
             Module = (AddinModule)ADXAddinModule.CreateModule("LorraRex.AddinModule", typeof(AddinModule).Assembly);
             Module.Connect(Excel);
+            // Earlier sessions' licences drop their lease in their finalizers, and the status change then closes the
+            // task panes of whichever module is current: let those finalizers run now, before this session's panes open.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
 
         /// <summary>Opens a copy of a sample from samples/, answering the dialogs its activation shows.</summary>
