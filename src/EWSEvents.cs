@@ -176,6 +176,11 @@ namespace LorraRex
                         var lRESheet = new LandRichEntitiesSheet(workSheet.Name);
                         lRESheet.HandleSheetActivate();
                         break;
+                    case "D1":
+                    case "D2":
+                    case "D3":
+                        new JournalSheet(sheetName).HandleSheetActivate();
+                        goto default;
                     default:
                         var workSheetBase = new EWSBaseSheet(sheetName);
                         workSheetBase.HandleSheetActivate();
@@ -230,7 +235,8 @@ namespace LorraRex
                     if (wbCount == 1)
                     {
                         var status = DeleteConnections();
-                        if (status)
+                        // the tokens are the last sign-in's, Xero's or Reckon One's: only a Xero token carries an authentication event
+                        if (status && TokenManager._AccessToken.Event_ID != null)
                         {
                             var accessToken = TokenManager._AccessToken.Token;
 

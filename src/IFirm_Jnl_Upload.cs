@@ -28,6 +28,8 @@ namespace LorraRex
         public override int UploadJournals(bool postToLedger, bool keepToken = true)
         {
             int lastPostedJournal = 0;
+            if (string.IsNullOrEmpty(LedgerId))
+                return lastPostedJournal; // no ledger chosen: nothing to post
 
             try
             {
@@ -110,7 +112,7 @@ namespace LorraRex
 
         public void PostJournal(string journal)
         {
-            string endpoint = "/ledgers/api/WorkPaperIntegration/Transaction";
+            string endpoint = "ledgers/api/WorkPaperIntegration/Transaction";
             ledgerManager.connect.PostData(endpoint, journal);
         }
     }

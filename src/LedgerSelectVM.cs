@@ -326,12 +326,13 @@ namespace LorraRex
 		}
 
 		/// <summary>
-		/// Ends the connection and closes the form; the contact and ledger selections are left as
-		/// they were.
+		/// Ends the connection and closes the form; the ledger selection is cleared, so the caller
+		/// does not use it without a connection.
 		/// </summary>
 		public void Disconnect()
 		{
 			this.connection.Disconnect();
+			this.SelectedLedger = null;
 			this.CurrentForm.Close();
 		}
 

@@ -50,6 +50,7 @@ namespace LorraRex
                         lr.CheckProtection();
 
                         sheetTY_LandRich.HideShowSheet(true);
+                        AddinModule.CurrentInstance.wsWorkpapers.hiddenSheet.UpdateHiddenOnOff("Land Rich Entities", true);
 
                         string strOwnerCount = wsLY_LandRich.GetRangeValue("rOwnerCount");
                         double iOwnerCount = (strOwnerCount == "") ? 0 : Convert.ToDouble(strOwnerCount);

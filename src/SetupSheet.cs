@@ -119,6 +119,7 @@ namespace LorraRex
                         import.ImportSettingsOldVersion();
                         break;
                     default: //import failed
+                        import.OldWorkbook.Close(false);
                         MessageBox.Show("Check the workbook you are trying to import from - it may not be a valid Electronic Workpapers file." , "Incorrect file format",MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         break;
                 }

@@ -235,7 +235,8 @@ namespace LorraRex
             if (!(rangeValue != str))
                 return;
             workBenchSheet.SetRangeValue<string>(str, "qJobStatus");
-            workBenchSheet.SyncStatus();
+            if (((AddinExpress.MSO.ADXRibbonCustomDropDown)ButtonRetrieval.GetDropDownFromRibbon(AddinModule.CurrentInstance.tabLorraRex, "ddiFirmSync")).SelectedItemId == "autosyncon")
+                workBenchSheet.SyncStatus();
             workBenchSheet.UpdateJobStatusUpdateDate();
         }
 

@@ -84,7 +84,7 @@ namespace LorraRex
         {
             try
             {
-                if (CheckIntercept("rV1ChkACC", rg)) ToggleExpandRange("rV1ACC", val == "R", val == "£");
+                if (CheckIntercept("rT2ChkACC", rg)) ToggleExpandRange("rV1ACC", val == "R", val == "£");
                 else if (CheckIntercept("rV1ChkEnt", rg)) ToggleExpandRange("rV1Ent", val == "R", val == "£");
                 else if (CheckIntercept("rV1ChkFBT", rg)) ToggleExpandRange("rV1FBT", val == "R", val == "£");
                 else if (CheckIntercept("rV1ChkIns", rg)) ToggleExpandRange("rV1Ins", val == "R", val == "£");

@@ -208,6 +208,173 @@ namespace LorraRex.Tests
         }
 
         [Fact]
+        public void EntityTypeSwitchesTheEntitySheetsOfTheSets()
+        {
+            using (var session = Start(out var wb))
+            {
+                session.WithDialogs(() => session.Excel.SetCell("Workbench", "C3", "Trust"));
+                var hidden = session.Module.wsWorkpapers.hiddenSheet;
+                Assert.Equal("B3t", hidden.RetrieveSheetData("B3").TabName);
+                var a2 = hidden.RetrieveSheetData("A2");
+                Assert.Equal(new[] { "A2t", "Trust Distribution", "A2t.xlsm" }, new[] { a2.TabName, a2.SheetTitle, a2.FileName });
+                Assert.Equal(XLWorksheetVisibility.Hidden, wb.XL.Worksheet("A2").Visibility);
+                Assert.Equal(XLWorksheetVisibility.Visible, wb.XL.Worksheet("A2t").Visibility);
+            }
+        }
+
+        [Fact]
+        public void MultiSheetQuantityAddsAndHidesTheNumberedSheets()
+        {
+            using (var session = Start(out var wb))
+            {
+                session.WithDialogs(() => session.Excel.SetCell("Workbench", "G12", "2"));
+                Assert.True(wb.XL.Worksheets.Contains("F1.1") && wb.XL.Worksheets.Contains("F1.2"));
+                Assert.Equal(2, session.Module.wsWorkpapers.hiddenSheet.RetrieveSheetData("F1").SheetCount);
+                session.WithDialogs(() => session.Excel.SetCell("Workbench", "G12", "1"));
+                Assert.Equal(XLWorksheetVisibility.Hidden, wb.XL.Worksheet("F1.2").Visibility);
+                Assert.Equal(XLWorksheetVisibility.Visible, wb.XL.Worksheet("F1.1").Visibility);
+            }
+        }
+
+        [Fact]
+        public void JobStatusChangeStampsTheUpdateTime()
+        {
+            using (var session = Start(out var wb))
+            {
+                var before = System.DateTime.Now.AddSeconds(-1);
+                session.WithDialogs(() => session.Excel.SetCell("Workbench", "C4", "In progress"));
+                var stamped = Cell(wb, "Workbench", "D4").GetDateTime();
+                Assert.InRange(stamped, before, System.DateTime.Now.AddSeconds(1));
+            }
+        }
+
+        [Fact]
+        public void CustomWorkpaperDialogAddsALink()
+        {
+            using (var session = Start(out var wb))
+            {
+                var vm = new CustomVM("Current Assets") { ItemType = "Link", TabName = "Portal", Title = "Client portal", Source = "portal.example/client" };
+                Assert.Equal(1, session.WithDialogs(() => vm.Add()));
+                Assert.Equal("http://portal.example/client", session.Module.wsWorkpapers.hiddenSheet.RetrieveSheetData("Portal").Hyperlink);
+                var row = wb.XL.Worksheet("Workbench").Column("C").CellsUsed().First(c => c.GetString() == "Portal").WorksheetRow();
+                Assert.Equal("Client portal", row.Cell("E").GetString());
+                Assert.Contains(wb.XL.Worksheet("B1").Column("B").CellsUsed(), c => c.GetString() == "Portal");
+            }
+        }
+
+        [Fact]
+        public void CustomWorkpaperDialogImportsASheetOfAnOpenWorkbook()
+        {
+            using (var session = new AddinSession())
+            {
+                session.Open("Plain workbook.xlsx");
+                var wb = session.Open();
+                session.AttachAsLicensed();
+                var vm = new CustomVM("Current Assets") { ItemType = "Import", TabName = "X2", Title = "Imported schedule", Source = "Plain workbook.xlsx!Sheet1" };
+                Assert.Equal(1, session.WithDialogs(() => vm.Add()));
+                Assert.Equal("Not a workpaper", Cell(wb, "X2", "A1").GetString());
+                var data = session.Module.wsWorkpapers.hiddenSheet.RetrieveSheetData("X2");
+                Assert.Equal(new object[] { "Custom", 1 }, new object[] { data.SheetType, data.OnOff });
+                Assert.Contains(wb.XL.Worksheet("Workbench").Column("C").CellsUsed(), c => c.GetString() == "X2");
+            }
+        }
+
+        [Fact]
+        public void DeletingASheetOfASetWarnsAboutTheOthers()
+        {
+            using (var session = Start(out var wb))
+            {
+                var a4 = (Microsoft.Office.Interop.Excel.Worksheet)wb.Worksheets["A4"];
+                a4.Visible = Microsoft.Office.Interop.Excel.XlSheetVisibility.xlSheetVisible;
+                session.WithDialogs(() =>
+                {
+                    session.Excel.ActivateSheet("A4");
+                    a4.Delete();
+                    for (int i = 0; i < 30 && !session.Dialogs.Any(d => d.Contains("part of a set")); i++)
+                    {
+                        System.Windows.Forms.Application.DoEvents();
+                        System.Threading.Thread.Sleep(100);
+                    }
+                });
+                Assert.Contains(session.Dialogs, d => d.StartsWith("Sheet Deletion") && d.Contains("deleted sheet A4") && d.Contains("IRD benchmarks"));
+            }
+        }
+
+        [Fact]
+        public void GlyphsChangePreparerViewAndTest()
+        {
+            using (var session = Start(out var wb))
+            {
+                session.WithDialogs(() => session.Excel.ClickHyperlink("F", "J3"));
+                Assert.Contains("Run: ShowFormPrepRev", session.Output.ToString());
+                session.WithDialogs(() => new SupportingDocsSheet("Supporting Docs").AddLinkToSection("F", "F", "http://docs.example/statement.pdf", "statement.pdf"));
+                session.WithDialogs(() => session.Excel.ClickHyperlink("F", "K3"));
+                Assert.Contains("FollowHyperlink: http://docs.example/statement.pdf", session.Output.ToString());
+                session.WithDialogs(() => session.Excel.ClickHyperlink("F", "H3"));
+                Assert.Equal(70, wb.XL.Worksheet("F").PageSetup.Scale);
+                Assert.NotEmpty(wb.XL.Worksheet("F").PageSetup.RowBreaks);
+            }
+        }
+
+        [Fact]
+        public void SetupSystemTypeShowsItsRowsAndGstCodes()
+        {
+            using (var session = Start(out var wb))
+            {
+                Cell(wb, "Setup", "C53").Value = "";
+                session.WithDialogs(() => session.Excel.SetCell("Setup", "C2", "APS"));
+                var setup = wb.XL.Worksheet("Setup");
+                Assert.False(setup.Row(50).IsHidden || setup.Row(51).IsHidden || setup.Row(53).IsHidden);
+                Assert.True(setup.Row(52).IsHidden);
+                Assert.True(wb.XL.Worksheet("B1").Row(3).IsHidden);
+                Assert.Equal("1", Cell(wb, "Setup", "C53").GetValue<string>());
+                Assert.DoesNotContain(session.Dialogs, d => d.Contains("error"));
+            }
+        }
+
+        [Fact]
+        public void SetupBrowseLinksRunTheWorkbookMacros()
+        {
+            using (var session = Start(out var wb))
+            {
+                foreach (string cell in new[] { "D50", "D51", "D52" })
+                    session.WithDialogs(() => session.Excel.ClickHyperlink("Setup", cell));
+                string output = session.Output.ToString();
+                Assert.Contains("Run: btnBrowseGL_Click", output);
+                Assert.Contains("Run: btnBrowseCSV_Click", output);
+                Assert.Contains("Run: btnBrowseRCSV_Click", output);
+            }
+        }
+
+        // Rules the jobs rest on, on the sample's Hidden index and F's expandable ranges.
+        [Fact]
+        public void HiddenIndexRules()
+        {
+            using (var session = Start(out var wb))
+            {
+                var hidden = session.Module.wsWorkpapers.hiddenSheet;
+                Assert.Equal("B3", hidden.RetrieveSheetData("B3c").SheetType);
+                Assert.Equal("B3c", hidden.RetrieveSheetData("B3").TabName);
+                Assert.Null(hidden.RetrieveSheetData("ZZ9"));
+                Assert.Equal("F", hidden.GetInsertBeforeSheet("A4", 10));
+                Assert.Equal(21.01, hidden.GetNextIndexInSection("Current Assets"), 6);
+            }
+        }
+
+        [Fact]
+        public void ExpandableRangeIsFoundAmongTheNumberedRanges()
+        {
+            using (var session = Start(out var wb))
+            {
+                var f = new EWSBaseSheet("F");
+                var sheet = (Microsoft.Office.Interop.Excel.Worksheet)wb.Worksheets["F"];
+                Assert.Equal("rExpand1", f.GetSelectedExpandableRangeName(sheet.Range["C12"]));
+                Assert.Equal("", f.GetSelectedExpandableRangeName(sheet.Range["C14"]));
+                Assert.Equal("rExpand2", f.GetSelectedExpandableRangeName(sheet.Range["C16"]));
+            }
+        }
+
+        [Fact]
         public void ErrorsAreAppendedToTheErrorLogSheet()
         {
             using (var session = Start(out var wb))

@@ -83,6 +83,28 @@ namespace LorraRex.Tests
         }
 
         [Fact]
+        public void JournalSheetEventsRelayToTheWorkbookAndAddRowsNearTheBottom()
+        {
+            using (var session = new AddinSession())
+            {
+                session.Open();
+                session.AttachAsLicensed();
+                session.WithDialogs(() => session.Excel.ActivateSheet("D1"));
+                Assert.Contains("Run: JSActivate(\"D1\")", session.Output.ToString());
+
+                session.WithDialogs(() => session.Excel.SelectRange("D1", "K10"));
+                Assert.True(session.Control<ADXRibbonButton>("btnDeleteJournal").Enabled);
+                session.WithDialogs(() => session.Excel.SelectRange("D1", "K11"));
+                Assert.False(session.Control<ADXRibbonButton>("btnDeleteJournal").Enabled);
+
+                session.WithDialogs(() => session.Excel.SetCell("D1", "C25", "Opening balance"));
+                Assert.Contains("Run: JSChange(\"D1\", 'D1'!$C$25)", session.Output.ToString());
+                var d1 = (Microsoft.Office.Interop.Excel.Worksheet)session.Excel.ActiveSheet;
+                Assert.Equal(51, d1.Range["rJournalUnder"].Row);    // 21 rows added above the table's last row
+            }
+        }
+
+        [Fact]
         public void DeleteJournalRemovesAnOpenJournalAndStrikesOutAPostedOne()
         {
             using (var session = new AddinSession())
@@ -176,6 +198,20 @@ namespace LorraRex.Tests
             }
         }
 
+        // APS checks its own CSV amounts (not the sheet's variance); OK on the warning still writes the file.
+        [Fact]
+        public void ApsBalanceCheckSumsTheCsvAmounts()
+        {
+            using (var session = new AddinSession())
+            {
+                var vm = Prepare(session, "APS", "D3", "J9", "1001");
+                session.Answers.Enqueue("OK");
+                string[] csv = Upload(session, vm);
+                Assert.Contains(session.Dialogs, d => d.Contains("does not balance"));
+                Assert.StartsWith("J,31/03/2026,3000,ADJ1,310,1001.00,", csv[1]);
+            }
+        }
+
         [Fact]
         public void MyobAoCsvAndItsReversalFile()
         {
@@ -189,6 +225,25 @@ namespace LorraRex.Tests
                 string reversal = Directory.GetFiles(Path.Combine(session.Folder, "reversals"), "*.csv").Single();
                 Assert.EndsWith("reversal v1.csv", reversal);
                 Assert.Contains("405,01/04/2026,3001,Accrual of audit fee,-200.00,-2,-30.00,G,,202604,,,,,,,,", File.ReadAllLines(reversal));
+            }
+        }
+
+        // The layout is the sample's Hidden!CSVLayout (header, order, format) and CSVSetup_Formula (placeholders *Val).
+        [Fact]
+        public void MyobAoNewCsvFollowsTheHiddenSheetsLayout()
+        {
+            using (var session = new AddinSession())
+            {
+                // journal 3000 was reversed before: its tick column holds the indicator (the export needs column A in use,
+                // its first column being the layout's row labels)
+                var vm = Prepare(session, "MYOB AO (new)", "D3", "A9", "=IF(F9=3000,\"R\",\"\")");
+                string[] csv = Upload(session, vm);
+                Assert.Equal("Date,JournalNo,Reference,AccountCode,AccountName,Amount,TaxAmount,Memo,TaxCode,Quantity", csv[0]);
+                Assert.Equal("31/03/2026,3000,ADJ1,720,Accumulated depreciation,-1000.00,0.00,Year-end depreciation,N,0", csv[2]);
+                Assert.Equal("31/03/2026,3001,ADJ2,405,Accrued expenses,200.00,30.00,Accrual of audit fee,G,2", csv[3]);
+                Assert.Equal("31/03/2026,3002,ADJ3,200,Sales,-500.00,-75.00,Sales not invoiced,G,0", csv[5]);
+                Assert.Equal(7, csv.Length);
+                Assert.Equal(3002.0, LastPosted(vm));
             }
         }
 

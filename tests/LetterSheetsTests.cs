@@ -72,6 +72,37 @@ namespace LorraRex.Tests
                 Assert.Contains("<br/>1. Please send the power accounts<br/>2. Explain the loan from the shareholder", text);
                 Assert.DoesNotContain("dividends", text);
                 Assert.Equal(new[] { "A2", "Q1", "V2" }, new[] { "A5", "A6", "A7" }.Select(a => Text(wb, "A3", a)));
+                session.WithDialogs(() => session.Excel.ClickHyperlink("A3", "H3"));
+                Assert.Equal(new[] { "Q1", "A2", "V2" }, new[] { "A5", "A6", "A7" }.Select(a => Text(wb, "A3", a)));
+            }
+        }
+
+        [Fact]
+        public void ReviewPointsSortByTheirSheetAndDateHeaders()
+        {
+            using (var session = new AddinSession())
+            {
+                var wb = OpenAttached(session);
+                session.WithDialogs(() =>
+                {
+                    foreach (string b2 in new[] { "B2a", "B2c" })
+                    {
+                        session.Excel.SetCell(b2, "A5", "V2");
+                        session.Excel.SetCell(b2, "B5", "2026-05-03");
+                        session.Excel.SetCell(b2, "A6", "A2");
+                        session.Excel.SetCell(b2, "B6", "2026-05-10");
+                    }
+                    session.Excel.ClickHyperlink("B2a", "G3");
+                });
+                Assert.Equal(new[] { "A2", "V2" }, new[] { "A5", "A6" }.Select(a => Text(wb, "B2a", a)));
+                session.WithDialogs(() =>
+                {
+                    session.Excel.ClickHyperlink("B2a", "H3");
+                    session.Excel.ClickHyperlink("B2c", "G3");
+                });
+                Assert.Equal(new[] { "V2", "A2" }, new[] { "A5", "A6" }.Select(a => Text(wb, "B2a", a)));
+                Assert.Equal(new[] { "A2", "V2" }, new[] { "A5", "A6" }.Select(a => Text(wb, "B2c", a)));
+                Assert.DoesNotContain(session.Dialogs, d => d.Contains("error"));
             }
         }
 
@@ -92,6 +123,60 @@ namespace LorraRex.Tests
                 Assert.Equal("=MMA_AccountBal($F$6,True,False)", Cell(wb, "A4", "C6").Formula);
                 Assert.Equal("=MMA_AccountBal($F$17,False,False)", Cell(wb, "A4", "C17").Formula);
                 Assert.Equal("=MMA_AccountBal($F$9,False,False)", Cell(wb, "A4", "C9").Formula);
+            }
+        }
+
+        [Fact]
+        public void A4ExportsTheIR10BoxesToANewWorkbook()
+        {
+            using (var session = new AddinSession())
+            {
+                OpenAttached(session);
+                session.WithDialogs(() =>
+                {
+                    session.Excel.SetCell("A4", "C5", "1500");
+                    session.Excel.ClickHyperlink("A4", "D2");
+                });
+                var export = (Worksheet)session.Excel.OpenWorkbooks.Last().Worksheets[1];
+                Assert.Equal("KP1", Convert.ToString(export.Range["A1"].Value2));
+                Assert.Equal("KP60", Convert.ToString(export.Range["BH1"].Value2));
+                Assert.Equal("1500", Convert.ToString(export.Range["A2"].Value2));
+            }
+        }
+
+        [Fact]
+        public void A4CodeFillAppendsEachCodeOnce()
+        {
+            using (var session = new AddinSession())
+            {
+                var wb = OpenAttached(session);
+                session.Excel.EnableEvents = false;
+                Cell(wb, "A4", "F6").Value2 = "090";
+                session.Excel.EnableEvents = true;
+                session.WithDialogs(() =>
+                {
+                    new A4Sheet("A4").GetCodesFromB1();
+                    new A4Sheet("A4").GetCodesFromB1();
+                });
+                Assert.Equal("090,100", Text(wb, "A4", "F6"));
+                Assert.Equal("400", Text(wb, "A4", "F17"));
+            }
+        }
+
+        [Fact]
+        public void ImportGLDataWritesTheA4FormulasForItsCodes()
+        {
+            using (var session = new AddinSession())
+            {
+                var wb = session.Open();
+                TokenManager.DeleteTokens();
+                TokenManager._RefreshToken = null;
+                session.Excel.SetCell("Hidden", "BB60", "7c2d5e1a-4b7f-4d7e-9c1a-2f5b8e3d6a01");
+                session.AttachAsLicensed();
+                Assert.Null(Cell(wb, "A4", "C7").Value2);
+                session.WithDialogs(() => session.Control<ADXRibbonButton>("btnImportGL").Click());
+                Assert.Equal("Sample Client Limited", Text(wb, "COA", "A1"));
+                Assert.Equal("=MMA_AccountBal($F$7,True,False)", Cell(wb, "A4", "C7").Formula);
             }
         }
 
@@ -133,6 +218,25 @@ namespace LorraRex.Tests
                 Assert.Equal("=IFERROR(O1.1!amountOBalance,\"\")", Cell(wb, "O", "H6").Formula);
                 Assert.StartsWith("=IFERROR(-INDEX('B1'!A1:W1000,MATCH(\"O1.1\",CLTabName,0)", Cell(wb, "O", "I6").Formula);
                 Assert.DoesNotContain(session.Dialogs, d => d.Contains("error"));
+            }
+        }
+
+        [Fact]
+        public void MultiSheetNumbersGoOnFromTheLastAndFewerHideTheRest()
+        {
+            using (var session = new AddinSession())
+            {
+                var wb = OpenAttached(session);
+                session.WithDialogs(() => session.Module.ShowMultiSheets("F1", 2, 0));
+                SheetData data = session.Module.wsWorkpapers.hiddenSheet.RetrieveSheetData("F1");
+                var more = new NewSheetMulti(data, "F1", 4, 2);
+                more.GetSheetsToAddFromWeb();
+                Assert.Equal(new[] { "F1.3", "F1.4" }, more.SheetsToAdd);
+                var fewer = new NewSheetMulti(data, "F1", 1, 2);
+                session.WithDialogs(() => fewer.GetSheetsToAddFromWeb());
+                Assert.Empty(fewer.SheetsToAdd);
+                Assert.Equal(XlSheetVisibility.xlSheetVisible, ((Worksheet)wb.Worksheets["F1.1"]).Visible);
+                Assert.Equal(XlSheetVisibility.xlSheetHidden, ((Worksheet)wb.Worksheets["F1.2"]).Visible);
             }
         }
 
@@ -180,6 +284,108 @@ namespace LorraRex.Tests
                 Assert.False(Hidden(wb, "U1", "A4"));
                 Assert.Equal("R", Text(wb, "V1", "B3"));
                 Assert.False(Hidden(wb, "V1", "A4"));
+            }
+        }
+
+        [Fact]
+        public void Q1ShowsTheTrustRowsForATrust()
+        {
+            using (var session = new AddinSession())
+            {
+                var wb = OpenAttached(session);
+                session.Excel.EnableEvents = false;
+                Cell(wb, "Workbench", "C3").Value2 = "Trust";
+                session.Excel.EnableEvents = true;
+                session.WithDialogs(() => session.Excel.ActivateSheet("Q1"));
+                Assert.False(Hidden(wb, "Q1", "A5"));
+            }
+        }
+
+        [Fact]
+        public void Q3bShowsItsPre1990Columns()
+        {
+            using (var session = new AddinSession())
+            {
+                var wb = OpenAttached(session);
+                session.WithDialogs(() => session.Excel.ClickHyperlink("Q3b", "B3"));
+                Assert.False((bool)Cell(wb, "Q3b", "E4").EntireColumn.Hidden);
+                Assert.False((bool)Cell(wb, "Q3b", "F4").EntireColumn.Hidden);
+            }
+        }
+
+        [Fact]
+        public void T1AndT2SectionsFollowTheirChecksAndTheExtraRowsLink()
+        {
+            using (var session = new AddinSession())
+            {
+                var wb = OpenAttached(session);
+                session.WithDialogs(() =>
+                {
+                    session.Excel.ClickHyperlink("T1", "B3");
+                    session.Excel.ClickHyperlink("T2", "B3");
+                });
+                Assert.Equal("R", Text(wb, "T1", "B3"));
+                Assert.False(Hidden(wb, "T1", "A4"));
+                Assert.True(Hidden(wb, "T1", "A6"));
+                Assert.False(Hidden(wb, "T2", "A5"));
+                Assert.True(Hidden(wb, "T2", "A6"));
+                session.WithDialogs(() => session.Excel.ClickHyperlink("T1", "C5"));
+                Assert.False(Hidden(wb, "T1", "A6"));
+                session.WithDialogs(() => session.Excel.ClickHyperlink("T1", "B3"));
+                Assert.True(Hidden(wb, "T1", "A4"));
+                Assert.True(Hidden(wb, "T1", "A6"));
+            }
+        }
+
+        [Fact]
+        public void V2aFollowsTheJournalTypeTheFarmTypeAndItsQuestion()
+        {
+            using (var session = new AddinSession())
+            {
+                var wb = OpenAttached(session);
+                session.WithDialogs(() => session.Excel.ActivateSheet("V2a"));
+                Assert.True(Hidden(wb, "V2a", "A12"));
+                Assert.Equal("Gross", Text(wb, "V2a", "C13"));
+                session.WithDialogs(() =>
+                {
+                    session.Control<ADXRibbonDropDown>("ddJournalType").Select("netD1");
+                    session.Excel.SetCell("V2a", "C2", "250000");
+                });
+                Assert.False(Hidden(wb, "V2a", "A12"));
+                Assert.Equal("Net", Text(wb, "V2a", "C13"));
+                Assert.Equal(new[] { false, true, false, true }, new[] { "A5", "A6", "A7", "A8" }.Select(a => Hidden(wb, "V2a", a)));
+                session.WithDialogs(() => session.Excel.SetCell("V2a", "C5", "Yes"));
+                Assert.False(Hidden(wb, "V2a", "A6"));
+            }
+        }
+
+        [Fact]
+        public void I2ShowsAShareBlockForEachInvestment()
+        {
+            using (var session = new AddinSession())
+            {
+                var wb = OpenAttached(session);
+                session.WithDialogs(() => session.Excel.SetCell("I2", "C3", "2"));
+                Assert.Equal(new[] { false, false, true }, new[] { "A5", "A28", "A29" }.Select(a => Hidden(wb, "I2", a)));
+                session.WithDialogs(() => session.Excel.SetCell("I2", "C3", "1"));
+                Assert.Equal(new[] { false, true }, new[] { "A16", "A17" }.Select(a => Hidden(wb, "I2", a)));
+            }
+        }
+
+        [Fact]
+        public void AddRowOnL1InsertsATemplateRowInItsSection()
+        {
+            using (var session = new AddinSession())
+            {
+                var wb = OpenAttached(session);
+                session.WithDialogs(() =>
+                {
+                    session.Excel.SelectRange("L1", "C5");
+                    session.Control<ADXRibbonButton>("btnAddRow").Click();
+                });
+                Assert.Equal("$B$5:$E$7", ((Worksheet)wb.Worksheets["L1"]).Range["rExpand1"].Address[true, true]);
+                Assert.Equal("Accrued expenses", Text(wb, "L1", "B5"));
+                Assert.DoesNotContain(session.Dialogs, d => d.Contains("error"));
             }
         }
 

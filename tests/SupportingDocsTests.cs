@@ -28,6 +28,17 @@ namespace LorraRex.Tests
             return Convert.ToString((object)session.Excel.ActiveWorkbook.Worksheets["Supporting Docs"].Range[address].Formula);
         }
 
+        // Attach File(s) from the computer as the dialog's view would choose it: Mono's file dialog takes the names.
+        // The dialog form itself (WPF) cannot be made here, so closing it afterwards reports an error, after the links are written.
+        private static void AttachFromComputer(AddinSession session, params string[] paths)
+        {
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory)); // where Mono's dialog opens, as on a user's machine
+            session.Entries.Enqueue(string.Join(" ", paths.Select(p => "\"" + p + "\"")));
+            session.Answers.Enqueue("Open");
+            session.WithDialogs(() => new SDSelectVM("F", "F").SelectedItem = "Computer");
+            Assert.Contains(session.Dialogs, d => d.StartsWith("Open |"));
+        }
+
         [Fact]
         public void AttachedDocsShowInThePaneOpenDeleteAndQuickViewOpensTheRest()
         {
@@ -37,19 +48,20 @@ namespace LorraRex.Tests
                 session.AttachAsLicensed();
                 session.Excel.ActivateSheet("F");
                 string a = TempFile(session, "bank.pdf"), b = TempFile(session, "loan.txt");
+                AttachFromComputer(session, a, b);
                 var sds = new SupportingDocsSheet("Supporting Docs");
-                sds.AddLinkToSection("F", "F", HyperlinkHelper.GetPath_TypeDependingOnSetup(a), "bank.pdf");
-                sds.AddLinkToSection("F", "F", HyperlinkHelper.GetPath_TypeDependingOnSetup(b), "loan.txt");
+                Assert.Equal(session.Folder, sds.GetRangeValue("rSupportLink"));
                 var select = new SDSelectVM("F", "F") { WebLink = "example.org", WebID = "Registry" };
                 Assert.True(select.AddWebLinkCommand.CanExecute(null));
                 session.WithDialogs(() => select.AddWebLink());
-                Assert.Equal("=HYPERLINK(\"" + a + "\",\"bank.pdf\")", Cell(session, "B6"));
+                // The link text is what follows the last backslash: a path here has none, so it is the whole path.
+                Assert.Equal("=HYPERLINK(\"" + a + "\",\"" + a + "\")", Cell(session, "B6"));
                 Assert.Equal("=HYPERLINK(\"http://example.org\",\"Registry\")", Cell(session, "D6"));
 
                 SupportingDocsVM vm = session.Module.supportingDocsVM;
                 session.WithDialogs(() => vm.LoadSections("F"));
                 SDSection section = Assert.Single(vm.Sections);
-                Assert.Equal(new[] { "bank.pdf", "loan.txt", "Registry" }, section.Documents.Select(d => d.Name));
+                Assert.Equal(new[] { a, b, "Registry" }, section.Documents.Select(d => d.Name));
                 Assert.Equal(new[] { a, b, "http://example.org" }, section.Documents.Select(d => d.Path));
 
                 vm.SelectedDocument = section.Documents[0];
@@ -59,7 +71,7 @@ namespace LorraRex.Tests
                 section.Documents[0].IsChecked = true;
                 session.Answers.Enqueue("OK");
                 session.WithDialogs(() => vm.DeleteSelected());
-                Assert.Equal(new[] { "loan.txt", "Registry" }, vm.Sections[0].Documents.Select(d => d.Name));
+                Assert.Equal(new[] { b, "Registry" }, vm.Sections[0].Documents.Select(d => d.Name));
 
                 var viewAll = session.Control<ADXRibbonButton>("btnViewAll");
                 Assert.Equal("View All (2)", viewAll.Caption);
@@ -72,32 +84,56 @@ namespace LorraRex.Tests
         }
 
         [Fact]
-        public void EmbeddedDocIsSavedAsObjectTextAndOpensFromThePane()
+        public void EmbedOptionEmbedsTheChosenFileAndItOpensFromThePane()
         {
             using (var session = new AddinSession())
             {
                 session.Open();
                 session.AttachAsLicensed();
+                session.WithDialogs(() => session.Excel.SetCell("Setup", "C12", "Embed"));   // warns that printing is not available with Embed
                 session.Excel.ActivateSheet("F");
                 string a = TempFile(session, "invoice.pdf");
-                var sds = new SupportingDocsSheet("Supporting Docs");
-                session.WithDialogs(() => sds.AddLinkToSection("F", "F", a, "invoice.pdf", embed: true));
-                Assert.Equal("_Object1:invoice.pdf", Cell(session, "B6"));
-
-                // The three kinds of link a row holds: the HYPERLINK formula, an Excel hyperlink (long addresses) and "_Object" text.
-                string longUrl = "http://127.0.0.1/docs/" + new string('x', 260);
-                sds.AddLink(session.Excel.ActiveWorkbook.Worksheets["Supporting Docs"].Range["C6"], longUrl, "long.pdf");
-                sds.AddLink(session.Excel.ActiveWorkbook.Worksheets["Supporting Docs"].Range["D6"], "http://127.0.0.1/a.pdf", "a.pdf");
-                Assert.Equal("$B$6:$F$6", sds.GetHyperlinkRangeAddressForSection("F"));
-                Assert.Equal("", sds.GetHyperlinkRangeAddressForSection("Q9"));
-                var docs = sds.GetHyperlinkSectionsForSheet("F").Single().Documents;
-                Assert.Equal(new[] { "_Object1:invoice.pdf", longUrl, "http://127.0.0.1/a.pdf" }, docs.Select(d => d.Path));
+                AttachFromComputer(session, a);
+                Assert.Equal("_Object1:" + a, Cell(session, "B6"));
 
                 SupportingDocsVM vm = session.Module.supportingDocsVM;
                 session.WithDialogs(() => vm.LoadSections("F"));
                 vm.SelectedDocument = vm.Sections[0].Documents[0];
                 session.WithDialogs(() => vm.OpenDocument());
-                Assert.Contains("OpenEmbedded: F!_Object1 (invoice.pdf", session.Output.ToString());
+                Assert.Contains("OpenEmbedded: F!_Object1 (" + a, session.Output.ToString());
+            }
+        }
+
+        [Fact]
+        public void SectionRowsAreFoundAndTheirThreeKindsOfLinkRead()
+        {
+            using (var session = new AddinSession())
+            {
+                session.Open();
+                var sds = new SupportingDocsSheet("Supporting Docs");
+                Worksheet ws = session.Excel.ActiveWorkbook.Worksheets["Supporting Docs"];
+                // A sheet's rows: the contiguous rows holding its name in the owner column (H), else its rSDTabNames row.
+                Assert.Equal("$B$6:$F$6", sds.GetHyperlinkRangeForSheet("F"));
+                Assert.Equal("", sds.GetHyperlinkRangeForSheet("Q9"));
+                ws.Range["H8"].Value2 = "O1";
+                ws.Range["H9"].Value2 = "O1";
+                Assert.Equal("$B$8:$F$9", sds.GetHyperlinkRangeForSheet("O1"));
+                Assert.Equal("$B$6:$F$6", sds.GetHyperlinkRangeAddressForSection("F"));
+
+                // "_Object" text, an Excel hyperlink (addresses over 255 characters) and a HYPERLINK formula.
+                string longUrl = "http://127.0.0.1/docs/" + new string('x', 260);
+                ws.Range["B6"].Value2 = "_Object1:invoice.pdf";
+                sds.AddLink(ws.Range["C6"], longUrl, "long.pdf");
+                sds.AddLink(ws.Range["D6"], "http://127.0.0.1/a.pdf", "a.pdf");
+                var docs = sds.GetHyperlinkSectionsForSheet("F").Single().Documents;
+                Assert.Equal(new[] { "_Object1:invoice.pdf", "long.pdf", "a.pdf" }, docs.Select(d => d.Name));
+                Assert.Equal(new[] { "_Object1:invoice.pdf", longUrl, "http://127.0.0.1/a.pdf" }, docs.Select(d => d.Path));
+                var links = sds.GetHyperlinksInRange(ws.Range["B6:F6"]);
+                Assert.Equal(new[] { "_Object1:invoice.pdf", longUrl, "http://127.0.0.1/a.pdf" }, links.Select(l => l.Address));
+
+                // Setup's "Relative" link option: a chosen path relative to the workpaper's folder.
+                session.Excel.ActiveWorkbook.Worksheets["Setup"].Range["C13"].Value2 = "Relative";
+                Assert.Equal(Path.Combine("docs", "bank.pdf"), HyperlinkHelper.GetPath_TypeDependingOnSetup(Path.Combine(session.Folder, "docs", "bank.pdf")));
             }
         }
 

@@ -79,6 +79,41 @@ namespace SamplesMake
             setup.Rows(10, 11).Hide();
             Option(setup, 12, "Supporting docs links", "rEmbedLink", "Link");
             Row(setup, 13, "Hyperlink option", "rHyperlinkOption");
+
+            // F: the preparer, supporting-docs and page-break glyphs; the section column the page breaks follow
+            // ("zoom/page height" in its first cell); a second expandable range (template row 16).
+            Link(f.Cell("J3")).Value = "change preparer";
+            Link(f.Cell("K3")).Value = "view";
+            f.Cell("Y1").Value = "70/100";
+            f.Cell("Y5").Value = "Summary";
+            f.Cell("Y10").Value = "Accounts";
+            f.Cell("Y15").Value = "Loans";
+            Local(f, "SectionIDCol", "$Y$1");
+            f.Cell("B15").Value = "Term loan";
+            Local(f, "rExpand2", "$B$15:$E$16");
+            Local(f, "rExpand2End", "$B$16:$E$16");
+
+            // Setup: the row groups the accounting system shows (GL data source, CSV journals, reversing journals,
+            // D3's GST codes), each with its browse link; B1's refresh rows.
+            Row(setup, 50, "GL data source", "rDataSource");
+            Link(setup.Cell("D50")).Value = "browse";
+            Local(setup, "rBrowseDataSource", "$D$50");
+            Row(setup, 51, "CSV journal file", "rCSVNormal");
+            Link(setup.Cell("D51")).Value = "browse";
+            Local(setup, "rBrowseCSV", "$D$51");
+            Row(setup, 52, "Reversing journal file", "rReversing");
+            Link(setup.Cell("D52")).Value = "browse";
+            Local(setup, "rBrowseCSVRev", "$D$52");
+            Option(setup, 53, "D3 GST input code", "rD3GSTInput", "1");
+            Option(setup, 54, "D3 GST output code", "rD3GSTOutput", "2");
+            Local(setup, "rD3GSTOther", "$A$53:$D$54");
+            setup.Rows(50, 54).Hide();
+            b1.Cell("B3").Value = "Refresh GL balances";
+            Local(b1, "rB1RefreshRows", "$A$3:$H$3");
+
+            // IRD benchmarks: the third sheet of A4's set (deleting one sheet of a set warns about the others).
+            if (!wb.Worksheets.Contains("IRD benchmarks"))
+                wb.AddWorksheet("IRD benchmarks").Visibility = XLWorksheetVisibility.Hidden;
         }
 
         private static void Local(IXLWorksheet ws, string name, string address) => ws.DefinedNames.Add(name, $"'{ws.Name}'!{address}");

@@ -34,6 +34,8 @@ namespace SamplesMake
             setup.Cell(31, 2).Value = "Reversing journal folder";
             setup.DefinedNames.Add("ReverseCSVPath", "'Setup'!$C$31");
 
+            MyobAONewLayout(hidden);
+
             // Workbench: the balance date (reversing journals are dated the day after).
             if (!workbench.DefinedNames.Contains("BalanceDate") && !wb.DefinedNames.Contains("BalanceDate"))
             {
@@ -52,6 +54,43 @@ namespace SamplesMake
                 wb.SaveAs(Path.Combine(store, tab + ".xlsm"));
                 Console.WriteLine(Path.Combine(store, tab + ".xlsm"));
             }
+        }
+
+        // MYOB AO (new): the CSV layout on Hidden CA1:CW6. Column CA+k lines up with CSV-sheet column B+k (the export pastes
+        // CSVLayout at B1 and CSVFormula at B4), so CA..CM sit over the copied journal columns B..N and CN..CW over the output
+        // columns O..X. CSVLayout rows: header, output order, format. CSVSetup_Formula (row 6) holds each output's formula as
+        // text with placeholders; the *Val names point at the journal columns in CSVFormula's row (4), which the export
+        // turns into relative references and fills down.
+        private static void MyobAONewLayout(IXLWorksheet hidden)
+        {
+            string[] vals = { "DateVal:CA", "CodeDescVal:CB", "NoVal:CE", "RefVal:CF", "CodeVal:CG", "QtyVal:CH", "AmountVal:CI", "GSTCodeVal:CK", "GSTVal:CL", "NarrationVal:CM" };
+            foreach (string v in vals)
+                hidden.DefinedNames.Add(v.Split(':')[0], $"Hidden!${v.Split(':')[1]}$4");
+            // column, header, order, format, formula (CJ4 = the credit column K)
+            object[][] outputs =
+            {
+                new object[] { "CN", "Date", 1, "dd/mm/yyyy", "=IF(DateVal=\"\",CN3,DateVal)" },
+                new object[] { "CO", "JournalNo", 2, "0", "=IF(NoVal=\"\",CO3,NoVal)" },
+                new object[] { "CP", "Reference", 3, "general", "=IF(RefVal=\"\",CP3,RefVal)" },
+                new object[] { "CQ", "AccountCode", 4, "", "=CodeVal&\"\"" },
+                new object[] { "CR", "AccountName", 5, "", "=CodeDescVal&\"\"" },
+                new object[] { "CS", "Memo", 8, "", "=NarrationVal&\"\"" },
+                new object[] { "CT", "Amount", 6, "currency", "=AmountVal-CJ4-GSTVal" },
+                new object[] { "CU", "TaxCode", 9, "", "=GSTCodeVal&\"\"" },
+                new object[] { "CV", "TaxAmount", 7, "currency", "=GSTVal+0" },
+                new object[] { "CW", "Quantity", 10, "0", "=QtyVal+0" },
+            };
+            foreach (object[] o in outputs)
+            {
+                string col = (string)o[0];
+                hidden.Cell(col + "1").Value = (string)o[1];
+                hidden.Cell(col + "2").Value = (int)o[2];
+                hidden.Cell(col + "3").Value = (string)o[3];
+                hidden.Cell(col + "6").Value = (string)o[4];
+            }
+            hidden.DefinedNames.Add("CSVLayout", "Hidden!$CA$1:$CW$3");
+            hidden.DefinedNames.Add("CSVFormula", "Hidden!$CA$4:$CW$4");
+            hidden.DefinedNames.Add("CSVSetup_Formula", "Hidden!$CA$6:$CW$6");
         }
 
         private static void IndexRow(IXLWorksheet hidden, int row, string tab, string title, double index)

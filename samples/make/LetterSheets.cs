@@ -1,6 +1,6 @@
 // The letter sheets' part of the samples: the EWS workpaper gains the sheets and names the letter-sheet
-// handlers read (A2, A2t, IR6B, A3, Q1, Q3a, U1, V1, V2, V3, O, D4, and A4's IR10 table), and the sheet
-// store gains the term-loan sheet O1.
+// handlers read (A2, A2t, IR6B, A3, B2a/B2c, Q1, Q3a/Q3b, T1, T2, U1, V1, V2, V2a, V3, I2, L1, O, D4, and A4's IR10
+// table), and the sheet store gains the term-loan sheet O1 and the hire-purchase sheet P2.
 using System;
 using System.Linq;
 using ClosedXML.Excel;
@@ -27,6 +27,12 @@ namespace SamplesMake
             new object[] { "V1", "Expenses", 1, 51, "Tax", 0, "V1.xlsm" },
             new object[] { "V2", "Home office", 1, 52, "Tax", 0, "V2.xlsm" },
             new object[] { "V3", "Nil taxable income", 1, 53, "Tax", 0, "V3.xlsm" },
+            new object[] { "B2a", "Review points (Senior)", 1, 3.9, "n/a", 0, "B2a.xlsm" },
+            new object[] { "B2c", "Review points (Manager)", 1, 4.1, "n/a", 0, "B2c.xlsm" },
+            new object[] { "Q3b", "Capital gains pre 1990", 1, 41.1, "Tax", 0, "Q3b.xlsm" },
+            new object[] { "T1", "Interest and other income", 1, 45, "Tax", 0, "T1.xlsm" },
+            new object[] { "T2", "Investment income", 1, 46, "Tax", 0, "T2.xlsm" },
+            new object[] { "L1", "Adjustments", 1, 16, "Compilation and Review", 0, "L1.xlsm" },
         };
 
         public static void Extend(XLWorkbook wb)
@@ -131,7 +137,7 @@ namespace SamplesMake
             // V1: the ACC section and its R/£ check cell.
             IXLWorksheet v1 = Sheet(wb, "V1", "V1 Expenses");
             Link(v1.Cell("B3")).Value = "£";
-            Local(v1, "rV1ChkACC", "$B$3");
+            Local(v1, "rT2ChkACC", "$B$3");
             v1.Cell("C3").Value = "ACC";
             v1.Cell("C4").Value = "ACC levies paid";
             Local(v1, "rV1ACC", "$A$4:$F$5");
@@ -206,6 +212,7 @@ namespace SamplesMake
             }
             Local(a4, "BoxNos", "$B$5:$B$17");
             Local(a4, "GLCodes", "$F$5:$F$17");
+            a4.Range("F5:F17").Style.NumberFormat.Format = "@";
             Local(a4, "rIR10Box1", "$C$5");
             Local(a4, "CRAccounts", "$F$5:$F$8");
             Local(a4, "LastYearBal", "$F$30:$F$42");
@@ -215,6 +222,98 @@ namespace SamplesMake
             b1.Cell("C40").Value = "Sales";
             b1.Cell("F40").Value = "100";
             Local(b1, "PLTabName", "$B$40:$B$42");
+            // A4: a current-asset code already in box 3, whose formula Import GL Data writes.
+            a4.Cell("F7").Value = "090";
+
+            // B2a / B2c: review-point note sheets (Tab | Date | Author | Comment | Status from row 5, no points yet)
+            // with the "Sheet" and "Date" sort links.
+            foreach (string b2 in new[] { "B2a", "B2c" })
+            {
+                IXLWorksheet ws = Sheet(wb, b2, b2 + " Review points");
+                string[] heads = { "Tab", "Date", "Author", "Comment", "Status" };
+                string[] names = { "TabNameCol", "DateCol", "AuthorCol", "CommentCol", "StatusCol" };
+                for (int c = 0; c < heads.Length; c++)
+                {
+                    ws.Cell(4, c + 1).Value = heads[c];
+                    string col = XLHelper.GetColumnLetterFromNumber(c + 1);
+                    Local(ws, names[c], $"${col}$5:${col}$30");
+                }
+                Link(ws.Cell("G3")).Value = "Sheet";
+                Link(ws.Cell("H3")).Value = "Date";
+                Local(ws, "rTable", "$A$5:$E$30");
+                Local(ws, "sheetCol", "$A$5:$A$30");
+            }
+
+            // Q3b: the pre-1990 columns, hidden until shown.
+            IXLWorksheet q3b = Sheet(wb, "Q3b", "Q3b Capital gains pre 1990");
+            Link(q3b.Cell("B3")).Value = "Show pre 1990";
+            q3b.Cell("E4").Value = "Cost 1990";
+            q3b.Cell("F4").Value = "Value 1990";
+            Local(q3b, "rQ3bPre1990", "$E$4:$F$6");
+            q3b.Columns(5, 6).Hide();
+
+            // T1: the interest section (check cell, rows, extra rows and their +/- rows link); T2: the NZ interest section.
+            IXLWorksheet t1 = Sheet(wb, "T1", "T1 Interest and other income");
+            Link(t1.Cell("B3")).Value = "£";
+            Local(t1, "rT1ChkIR", "$B$3");
+            t1.Cell("C3").Value = "Interest receivable";
+            t1.Cell("C4").Value = "Bank interest";
+            Local(t1, "rT1IR", "$A$4:$F$5");
+            Link(t1.Cell("C5")).Value = "+/- rows";
+            Local(t1, "rHideShowIR", "$C$5");
+            t1.Cell("C6").Value = "Other interest";
+            Local(t1, "rT1IRExtra", "$A$6:$F$6");
+            t1.Rows(4, 6).Hide();
+            IXLWorksheet t2 = Sheet(wb, "T2", "T2 Investment income");
+            Link(t2.Cell("B3")).Value = "£";
+            Local(t2, "rT2ChkNZI", "$B$3");
+            t2.Cell("C3").Value = "NZ interest received";
+            t2.Cell("C4").Value = "Term deposit";
+            Local(t2, "rT2NZI", "$A$4:$F$5");
+            t2.Cell("C6").Value = "Other deposits";
+            Local(t2, "rT2NZIExtra", "$A$6:$F$6");
+            t2.Rows(4, 6).Hide();
+
+            // V2a: the farm's value and type (Type One: question rows 5, table 2 on row 7, table 1 on row 6 when
+            // more than 20% is justified), the GST row and the gross/net cell.
+            IXLWorksheet v2a = Sheet(wb, "V2a", "V2a Farm home office");
+            v2a.Cell("B2").Value = "Farm value";
+            Local(v2a, "rV2Value", "$C$2");
+            v2a.Cell("C3").Value = "Type One Farm";
+            Local(v2a, "rFarmType", "$C$3");
+            v2a.Cell("B5").Value = "More than 20% justified?";
+            Local(v2a, "qMore20Justified", "$C$5");
+            Local(v2a, "rQMore20Justified", "$A$5");
+            Local(v2a, "rTable1", "$A$6");
+            Local(v2a, "rTable2", "$A$7");
+            Local(v2a, "rQExpApportioned", "$A$8");
+            Local(v2a, "rResetRows", "$A$5:$A$8");
+            v2a.Cell("B12").Value = "GST";
+            Local(v2a, "V2GST", "$A$12:$F$12");
+            v2a.Cell("B13").Value = "Journal";
+            Local(v2a, "rGrossNet", "$C$13");
+            v2a.Visibility = XLWorksheetVisibility.Hidden;
+
+            // I2: the number of investments and three share blocks, hidden until counted.
+            IXLWorksheet i2 = Sheet(wb, "I2", "I2 Shares");
+            i2.Cell("C2").Value = 2026;
+            Local(i2, "version", "$C$2");
+            i2.Cell("B3").Value = "Number of investments";
+            Local(i2, "qI2InvestNo", "$C$3");
+            Local(i2, "rShare1", "$A$5:$J$16");
+            Local(i2, "rShare2", "$A$17:$J$28");
+            Local(i2, "rShare3", "$A$29:$J$40");
+            i2.Rows(5, 40).Hide();
+            i2.Visibility = XLWorksheetVisibility.Hidden;
+
+            // L1: the adjustments sheet with one expandable range (rows 5-6, template row 6).
+            IXLWorksheet l1 = Sheet(wb, "L1", "L1 Adjustments");
+            l1.Cell("B4").Value = "Adjustment";
+            l1.Cell("C4").Value = "Debit";
+            l1.Cell("D4").Value = "Credit";
+            l1.Cell("B5").Value = "Accrued expenses";
+            Local(l1, "rExpand1", "$B$5:$E$6");
+            Local(l1, "rExpand1End", "$B$6:$E$6");
         }
 
         // O1.xlsm: one term loan, copied and renamed O1.1, O1.2, ... by ShowMultiSheets.

@@ -24,6 +24,7 @@ namespace SamplesMake
             Journals.MakeStore(store);
             Save(LetterSheets.MakeO1(), Path.Combine(store, "O1.xlsm"));
             Save(LetterSheets.MakeP2(), Path.Combine(store, "P2.xlsm"));
+            MultiSheets.MakeStore(store);
             return 0;
         }
 
@@ -247,9 +248,11 @@ namespace SamplesMake
             EwsNavigation.Extend(wb);
             Journals.Extend(wb);
             LetterSheets.Extend(wb);
+            MultiSheets.Extend(wb);
             Review.Extend(wb);
             SupportingDocs.Extend(wb);
             GlServices.Extend(wb);
+            IFirm.Extend(wb);
             RollForward.Extend(wb);
             workbench.SetTabActive();
             return wb;
@@ -303,6 +306,7 @@ namespace SamplesMake
             errorLog.Cell("C1").Value = "Stack trace";
             errorLog.Visibility = XLWorksheetVisibility.Hidden;
             Lorledor.Extend(wb);
+            IFirm.Extend(wb);
 
             header.SetTabActive();
             return wb;
@@ -343,24 +347,30 @@ namespace SamplesMake
             Local(q4, "colsToInsertBefore", "$E$3:$E$7");
             Local(q4, "rExpand1", "$B$6:$E$7");
             Local(q4, "rExpand1End", "$B$7:$E$7");
+            Local(q4, "rHeader", "$B$5");
+            Local(q4, "colOpeningShares", "$C$3:$C$7");
 
             IXLWorksheet q4b = wb.AddWorksheet("Q4b");
             q4b.Cell("A1").Value = "Q4b Shareholdings register";
             Status(q4b);
-            Link(q4b.Cell("C3")).Value = "+ prior year";
+            Link(q4b.Cell("B3")).Value = "+ prior year";
             q4b.Cell("B4").Value = "Change date";
-            Local(q4b, "change_date", "$D$4");
+            Local(q4b, "change_date", "$E$4");
             q4b.Cell("B5").Value = "Shareholder";
             q4b.Cell("C5").Value = "Prior years";
             q4b.Cell("D5").Value = "This year";
-            q4b.Cell("E5").Value = "Total";
+            q4b.Cell("E5").Value = "Change";
+            q4b.Cell("F5").Value = "Shares";
+            q4b.Cell("G5").Value = "Total";
             Local(q4b, "historical_col", "$C$4:$C$7");
-            Local(q4b, "end_ty", "$E$4");
+            Local(q4b, "end_ty", "$D$4");
             Local(q4b, "start_ty_changes", "$D$4");
-            Local(q4b, "change_cols", "$D$4:$D$7");
+            // a change is two columns (its date, linked to Q4's, and the shares), kept hidden as the template
+            Local(q4b, "change_cols", "$E$4:$F$7");
+            q4b.Columns(5, 6).Hide();
             Local(q4b, "rExpand1Link", "$B$7");
-            q4b.Cell("E6").FormulaA1 = "C6+D6";
-            q4b.Cell("E7").FormulaA1 = "C7+D7";
+            q4b.Cell("G6").FormulaA1 = "SUM(C6:F6)";
+            q4b.Cell("G7").FormulaA1 = "SUM(C7:F7)";
 
             q4.SetTabActive();
             return wb;

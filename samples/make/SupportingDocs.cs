@@ -4,7 +4,7 @@ namespace SamplesMake
 {
     // Supporting Docs sheet additions: the remembered location (rSupportLink), the hidden template column
     // that "+ column" copies (rNewCol, just left of the owner column H), the sheet's action cells,
-    // and Setup's FYI settings.
+    // and Setup's link and FYI settings.
     public static class SupportingDocs
     {
         public static void Extend(XLWorkbook wb)
@@ -21,8 +21,12 @@ namespace SamplesMake
                 cell.SetHyperlink(new XLHyperlink($"'Supporting Docs'!{action.Item1}"));
             }
 
-            // FYI: the practice's API access key and secret (the FYI stand-in's sample credentials) and the link kind.
+            // The link option in the rHyperlinkOption row: "Absolute" keeps chosen paths, "Relative" makes them relative to the workpaper's folder.
             IXLWorksheet setup = wb.Worksheet("Setup");
+            setup.Cell(13, 3).Value = "Absolute";
+            setup.DefinedNames.Add("rRelativeAbsoluteLink", "'Setup'!$C$13");
+
+            // FYI: the practice's API access key and secret (the FYI stand-in's sample credentials) and the link kind.
             foreach (var setting in new[] { (40, "FYI access key", "rFYIID", "sample-fyi-id"), (41, "FYI access secret", "rFYISecret", "sample-fyi-secret"), (42, "FYI link type", "FYILinkType", "Download URL") })
             {
                 setup.Cell(setting.Item1, 2).Value = setting.Item2;

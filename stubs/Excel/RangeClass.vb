@@ -18,6 +18,8 @@ Namespace ExcelStandIn
         Friend ReadOnly Sheet As WorksheetClass
         Friend R1 As Integer, C1 As Integer, R2 As Integer, C2 As Integer
         Friend ReadOnly Mode As RangeMode
+        ''' <summary>The further areas of a multi-area range (SpecialCells(xlCellTypeVisible) over hidden rows), below the first; Nothing for one area.</summary>
+        Friend MoreAreas As List(Of RangeClass)
 
         Friend Sub New(sheet As WorksheetClass, r1 As Integer, c1 As Integer, r2 As Integer, c2 As Integer, mode As RangeMode)
             If r1 < 1 OrElse c1 < 1 OrElse r2 > MaxRows OrElse c2 > MaxCols OrElse r1 > r2 OrElse c1 > c2 Then
@@ -184,7 +186,9 @@ Namespace ExcelStandIn
 
         Public ReadOnly Property EntireRow As Excel.Range Implements Excel.Range.EntireRow
             Get
-                Return Sheet.Area(R1, 1, R2, MaxCols)
+                Dim rows = Sheet.Area(R1, 1, R2, MaxCols)
+                If MoreAreas IsNot Nothing Then rows.MoreAreas = MoreAreas.Select(Function(a) CType(a.EntireRow, RangeClass)).ToList()
+                Return rows
             End Get
         End Property
 
@@ -726,6 +730,7 @@ Namespace ExcelStandIn
             Dim cols = If(clip IsNot Nothing, clip.ColCount, ColCount)
             Dim atRow = R1, atCol = C1
             Dim inserted As RangeClass
+            Dim setAside = SetAsideNumberedSheets()
             If down Then
                 ' ClosedXML fails to move adjacent hyperlinks down (duplicate key): they are taken off and put back moved.
                 Dim links = Sheet.XL.Hyperlinks.Where(Function(h) h.Cell.Address.RowNumber >= atRow).Select(Function(h) Tuple.Create(h.Cell.Address.RowNumber, h.Cell.Address.ColumnNumber, h)).ToList()
@@ -761,11 +766,48 @@ Namespace ExcelStandIn
                 ' the clipboard range followed its cells if they moved
                 CopyBlock(clip, Sheet, inserted.R1, inserted.C1)
             End If
+            PutBackNumberedSheets(setAside)
             App.OnSheetChange(Sheet, inserted)
             Return True
         End Function
 
+        ''' <summary>
+        ''' ClosedXML reads a numbered sheet's name before "!" (R1.2!name, 'F1.1'!name) as a cell and moves it when cells are
+        ''' inserted: while they are, such sheet names are set aside in every formula of the workbook.
+        ''' </summary>
+        Private Function SetAsideNumberedSheets() As List(Of String)
+            Dim names As New List(Of String)
+            For Each ws In Sheet.Book.XL.Worksheets
+                For Each c In ws.CellsUsed(Function(x) x.HasFormula)
+                    Dim f = c.FormulaA1
+                    Dim g = System.Text.RegularExpressions.Regex.Replace(f, "(?<![A-Za-z0-9_.])('?)([A-Za-z]{1,3}[0-9]+(?:\.[0-9]+)+)\1!",
+                        Function(m)
+                            names.Add(m.Value)
+                            Return "'#" & (names.Count - 1).ToString(CultureInfo.InvariantCulture) & "'!"
+                        End Function)
+                    If g <> f Then c.FormulaA1 = g
+                Next
+            Next
+            Return names
+        End Function
+
+        Private Sub PutBackNumberedSheets(names As List(Of String))
+            If names.Count = 0 Then Return
+            For Each ws In Sheet.Book.XL.Worksheets
+                For Each c In ws.CellsUsed(Function(x) x.HasFormula AndAlso x.FormulaA1.Contains("'#"))
+                    c.FormulaA1 = System.Text.RegularExpressions.Regex.Replace(c.FormulaA1, "'#([0-9]+)'!", Function(m) names(Integer.Parse(m.Groups(1).Value, CultureInfo.InvariantCulture)))
+                Next
+            Next
+        End Sub
+
         Public Function Delete(Optional Shift As Object = Nothing) As Object Implements Excel.Range.Delete
+            If MoreAreas IsNot Nothing Then
+                ' a multi-area range: each area from the bottom up, so the ones above keep their rows
+                For Each a In MoreAreas.AsEnumerable().Reverse().Concat({Sheet.Area(R1, C1, R2, C2)})
+                    a.Delete(Shift)
+                Next
+                Return True
+            End If
             Dim target = Sheet.Area(R1, C1, R2, C2)
             If IsEntireRows Then
                 Sheet.XL.Rows(R1, R2).Delete()
@@ -882,15 +924,17 @@ Namespace ExcelStandIn
                     Return Sheet.Area(a.RowNumber, a.ColumnNumber, a.RowNumber, a.ColumnNumber)
                 Case Excel.XlCellType.xlCellTypeVisible
                     Dim last = If(IsEntireColumns OrElse RowCount > 10000, LastRowInUse, R2)
-                    Dim firstVisible = -1, lastVisible = -1
+                    Dim runs As New List(Of Integer())     ' the runs of visible rows, one area each
                     For r = R1 To last
                         If Not Sheet.XL.Row(r).IsHidden Then
-                            If firstVisible < 0 Then firstVisible = r
-                            lastVisible = r
+                            If runs.Count > 0 AndAlso runs(runs.Count - 1)(1) = r - 1 Then runs(runs.Count - 1)(1) = r Else runs.Add({r, r})
                         End If
                     Next
-                    If firstVisible < 0 Then Throw Fail("No cells were found.")
-                    Return Sheet.Area(firstVisible, C1, If(last < R2 AndAlso lastVisible = last, R2, lastVisible), C2)
+                    If runs.Count = 0 Then Throw Fail("No cells were found.")
+                    If last < R2 AndAlso runs(runs.Count - 1)(1) = last Then runs(runs.Count - 1)(1) = R2
+                    Dim visible = Sheet.Area(runs(0)(0), C1, runs(0)(1), C2)
+                    If runs.Count > 1 Then visible.MoreAreas = runs.Skip(1).Select(Function(x) Sheet.Area(x(0), C1, x(1), C2)).ToList()
+                    Return visible
                 Case Else
                     Throw New NotImplementedException("SpecialCells(" & Type.ToString() & ") is not available in the Excel stand-in.")
             End Select

@@ -515,6 +515,8 @@ Namespace ExcelStandIn
             Dim key = If(Given(Index), Index, IndexLocal)
             Dim all = AllNames()
             If TypeOf key Is String Then
+                ' a sheet's own Names also find a local name by its bare name
+                If sheet IsNot Nothing AndAlso Not CStr(key).Contains("!") Then key = QuoteSheet(sheet.Name) & "!" & CStr(key)
                 Dim found = all.FirstOrDefault(Function(n) String.Equals(n.Name, CStr(key), StringComparison.OrdinalIgnoreCase))
                 If found Is Nothing Then Throw Fail("Invalid name: " & CStr(key))
                 Return found

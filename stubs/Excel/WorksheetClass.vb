@@ -367,7 +367,12 @@ Namespace ExcelStandIn
                 Return XL.AutoFilter.IsEnabled
             End Get
             Set(value As Boolean)
-                If Not value AndAlso XL.AutoFilter.IsEnabled Then XL.AutoFilter.IsEnabled = False
+                If Not value AndAlso XL.AutoFilter.IsEnabled Then
+                    ' Excel shows the rows the filter hid
+                    Dim area = XL.AutoFilter.Range
+                    XL.AutoFilter.IsEnabled = False
+                    If area IsNot Nothing Then XL.Rows(area.FirstRow().RowNumber(), area.LastRow().RowNumber()).Unhide()
+                End If
             End Set
         End Property
 #End Region
@@ -638,6 +643,10 @@ Namespace ExcelStandIn
         ''' <summary>Sorts the rows of the set range by the sort fields (the header row stays when Header is xlYes).</summary>
         Public Sub Apply() Implements Excel.Sort.Apply
             If sortRange Is Nothing Then Throw Fail("Apply method of Sort class failed")
+            If Orientation = Excel.XlSortOrientation.xlSortRows Then
+                SortLeftToRight()
+                Return
+            End If
             Dim r1 = sortRange.R1 + If(Header = Excel.XlYesNoGuess.xlYes, 1, 0)
             Dim r2 = Math.Min(sortRange.R2, Math.Max(r1, sheet.LastUsedRow()))
             Dim c2 = If(sortRange.C2 = MaxCols, Math.Max(sortRange.C1, sheet.LastUsedColumn()), sortRange.C2)
@@ -653,6 +662,37 @@ Namespace ExcelStandIn
             Next
             xr.Sort()
             sheet.Book.App.OnSheetChange(sheet, sheet.Area(r1, sortRange.C1, r2, c2))
+        End Sub
+
+        ''' <summary>xlSortRows: the columns change places by the first key's row (numbers, numeric text included, before text;
+        ''' blanks last); the first column stays when Header is xlYes. Moved through scratch columns right of the used area.</summary>
+        Private Sub SortLeftToRight()
+            Dim c1 = sortRange.C1 + If(Header = Excel.XlYesNoGuess.xlYes, 1, 0)
+            Dim c2 = Math.Min(sortRange.C2, Math.Max(c1, sheet.LastUsedColumn()))
+            Dim r1 = sortRange.R1, r2 = Math.Min(sortRange.R2, Math.Max(r1, sheet.LastUsedRow()))
+            If c1 >= c2 OrElse fields.Items.Count = 0 Then Return
+            Dim keyRow = fields.Items(0).Key.R1, down = fields.Items(0).Order = Excel.XlSortOrder.xlDescending
+            Dim rank = Function(c As Integer) As Tuple(Of Integer, Double, String)
+                           Dim v = sheet.XL.Cell(keyRow, c).Value
+                           Dim d As Double
+                           If v.IsBlank Then Return Tuple.Create(3, 0.0, "")
+                           If v.IsNumber Then Return Tuple.Create(0, v.GetNumber(), "")
+                           If v.IsText AndAlso Double.TryParse(v.GetText(), NumberStyles.Float, CultureInfo.InvariantCulture, d) Then Return Tuple.Create(0, d, "")
+                           Return Tuple.Create(If(v.IsBoolean, 2, 1), 0.0, v.ToString().ToUpperInvariant())
+                       End Function
+            Dim cols = Enumerable.Range(c1, c2 - c1 + 1).Select(Function(c) New With {.Col = c, .Rank = rank(c)}).ToList()
+            Dim sorted = cols.Where(Function(x) x.Rank.Item1 < 3).OrderBy(Function(x) x.Rank.Item1).ThenBy(Function(x) x.Rank.Item2).
+                ThenBy(Function(x) x.Rank.Item3, StringComparer.Ordinal).Select(Function(x) x.Col).ToList()
+            If down Then sorted.Reverse()
+            sorted.AddRange(cols.Where(Function(x) x.Rank.Item1 = 3).Select(Function(x) x.Col))
+            Dim scratch = Math.Max(sheet.LastUsedColumn(), c2) + 1
+            For i = 0 To sorted.Count - 1
+                sheet.XL.Range(r1, sorted(i), r2, sorted(i)).CopyTo(sheet.XL.Cell(r1, scratch + i))
+            Next
+            Dim moved = sheet.XL.Range(r1, scratch, r2, scratch + sorted.Count - 1)
+            moved.CopyTo(sheet.XL.Cell(r1, c1))
+            moved.Clear()
+            sheet.Book.App.OnSheetChange(sheet, sheet.Area(r1, c1, r2, c2))
         End Sub
     End Class
 

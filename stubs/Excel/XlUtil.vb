@@ -172,6 +172,9 @@ Namespace ExcelStandIn
                     cell.Value = s.Substring(1)
                 ElseIf s = "" Then
                     cell.Clear(XLClearOptions.Contents)
+                ElseIf cell.Style.NumberFormat.Format = "@" OrElse cell.Style.NumberFormat.NumberFormatId = 49 Then
+                    ' A cell formatted as Text keeps what is typed into it as text, as in Excel.
+                    cell.Value = s
                 Else
                     Dim d As Double
                     If Double.TryParse(s, NumberStyles.Float Or NumberStyles.AllowThousands, CultureInfo.CurrentCulture, d) Then

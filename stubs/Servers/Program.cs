@@ -44,6 +44,7 @@ namespace LocalServers
             Xero.Register(server, Path.Combine(dataDir, "xero"));
             Reckon.Register(server, Path.Combine(dataDir, "reckon"));
             Fyi.Register(server, Path.Combine(dataDir, "fyi"));
+            IFirm.Register(server, Path.Combine(dataDir, "ifirm"));
             return server;
         }
     }

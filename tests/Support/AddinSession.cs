@@ -32,6 +32,8 @@ namespace LorraRex.Tests
         public readonly Queue<string> Answers = new Queue<string>();
         /// <summary>What the user types into the next dialogs that have a text box (e.g. a password), in order, before answering them.</summary>
         public readonly Queue<string> Entries = new Queue<string>();
+        /// <summary>Answers a dialog whose WPF view does not run here by driving its view model (true when it did), before Answers are tried.</summary>
+        public Func<Form, bool> ViewAnswer;
 
         public AddinSession()
         {
@@ -69,8 +71,10 @@ namespace LorraRex.Tests
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
                 {
+                    if (ViewAnswer != null && ViewAnswer(form)) continue;
                     Dialogs.Add(string.Join(" | ", new[] { form.Text }.Concat(Texts(form))));
-                    TextBox box = All(form).OfType<TextBox>().FirstOrDefault();
+                    // Mono's file dialog has no text box: the names go into its editable file-name box ("a" "b" for several)
+                    Control box = All(form).OfType<TextBox>().FirstOrDefault() ?? (Control)All(form).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
                     bool typed = box != null && Entries.Count > 0;
                     if (typed) box.Text = Entries.Dequeue();
                     string caption = Answers.Count > 0 ? Answers.Dequeue() : null;
