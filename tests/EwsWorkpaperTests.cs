@@ -343,6 +343,15 @@ namespace LorraRex.Tests
                 Assert.Contains("Run: btnBrowseGL_Click", output);
                 Assert.Contains("Run: btnBrowseCSV_Click", output);
                 Assert.Contains("Run: btnBrowseRCSV_Click", output);
+
+                // The settings-import "browse" answers Mono's file dialog (it opens on the Desktop, as on a user's machine).
+                string ly = System.IO.Path.Combine(session.Folder, "EWS Workpaper LY.xlsm");
+                System.IO.File.Copy(System.IO.Path.Combine(AddinSession.Root, "samples", "EWS Workpaper LY.xlsm"), ly, true);
+                System.IO.Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory));
+                session.Entries.Enqueue(ly);
+                session.Answers.Enqueue("Open");
+                session.WithDialogs(() => session.Excel.ClickHyperlink("Setup", "C70"));
+                Assert.Equal(ly, Cell(wb, "Setup", "C71").GetValue<string>());
             }
         }
 

@@ -89,6 +89,10 @@ namespace LorraRex.Tests
                 Assert.Equal("340", Cell(ty, "V1", "E8"));
                 Assert.Equal("60", Cell(ty, "V1", "E9"));
                 Assert.False((bool)Sheet(ty, "V1").Range["A8"].EntireRow.Hidden);
+                // V1's ACC section (check cell rT2ChkACC) likewise.
+                Assert.Equal("R", Cell(ty, "V1", "B3"));
+                Assert.Equal("275", Cell(ty, "V1", "E4"));
+                Assert.False((bool)Sheet(ty, "V1").Range["A4"].EntireRow.Hidden);
                 Assert.DoesNotContain(session.Dialogs, d => d.Contains("rror"));
             }
         }
@@ -296,6 +300,29 @@ namespace LorraRex.Tests
                 Assert.Contains(session.Dialogs, d => d.Contains("Import settings complete"));
                 Assert.Equal("Net to D3", Cell(ty, "Setup", "C4"));
                 Assert.Equal("Local computer / network", Cell(ty, "Setup", "C8"));
+            }
+        }
+
+        [Fact]
+        public void SetupImportTakesTheD3GstCodesFromAnOldLayoutWorkpaperAndClosesIt()
+        {
+            using (var session = new AddinSession())
+            {
+                var ty = session.Open();
+                session.AttachAsLicensed();
+                string path = Path.Combine(session.Folder, "EWS Workpaper Old.xlsm");
+                File.Copy(Path.Combine(AddinSession.Root, "samples", "EWS Workpaper Old.xlsm"), path, true);
+                session.Excel.SetCell("Setup", "C71", path);
+                session.Dialogs.Clear();
+                session.WithDialogs(() => session.Excel.ClickHyperlink("Setup", "D70"));
+
+                Assert.Contains(session.Dialogs, d => d.Contains("Import settings complete"));
+                // The six cells above codePL: GST input, output and the four others.
+                Assert.Equal(new[] { "811", "812", "813", "814", "815", "816" },
+                    new[] { "C53", "C54", "C55", "C56", "C57", "C58" }.Select(a => Cell(ty, "Setup", a)));
+                // Not the new layout's import: the default journal sheet stays this year's.
+                Assert.Equal("Gross to D3", Cell(ty, "Setup", "C4"));
+                Assert.Equal(1, session.Excel.Workbooks.Count);
             }
         }
 

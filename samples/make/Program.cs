@@ -19,6 +19,7 @@ namespace SamplesMake
             Save(MakeLorledor(), Path.Combine(samples, "LORLEDOR Workpaper.xlsm"));
             Save(MakePlain(), Path.Combine(samples, "Plain workbook.xlsx"));
             Save(RollForward.MakeLastYear(), Path.Combine(samples, "EWS Workpaper LY.xlsm"));
+            Save(RollForward.MakeOldLayout(), Path.Combine(samples, "EWS Workpaper Old.xlsm"));
             Save(MakeQ4b(), Path.Combine(store, "Q4b.xlsm"));
             Save(MakeF1(), Path.Combine(store, "F1.xlsm"));
             Journals.MakeStore(store);

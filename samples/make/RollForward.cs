@@ -36,6 +36,12 @@ namespace SamplesMake
             setup.DefinedNames.Add("rImportSettings", "'Setup'!$C$70:$D$70");
             setup.DefinedNames.Add("rImportSettingsPath", "'Setup'!$C$71");
             setup.Cell("C4").Style.Protection.Locked = false;
+            // The D3 GST "other" codes the settings import writes.
+            for (int i = 1; i <= 4; i++)
+            {
+                setup.Cell(54 + i, 2).Value = $"D3 GST other code {i}";
+                setup.DefinedNames.Add($"rD3GSTOther{i}", $"'Setup'!$C${54 + i}");
+            }
 
             IXLWorksheet workbench = wb.Worksheet("Workbench");
             workbench.Cell("B5").Value = "IRD number";
@@ -77,12 +83,13 @@ namespace SamplesMake
             IXLWorksheet cf = Sheet(wb, "CF", "CF Carry forward notes");
             cf.Cell("B10").Value = "Comment";
             Name(cf, "CommentCol", "$B$10:$B$14"); Name(cf, "TabNameCol", "$A$10:$A$14"); Name(cf, "StatusCol", "$H$10:$H$14"); // the notes count reads these
-            // I2: one share block (rows 5-16): name and date on its third row, opening/closing values on its twelfth.
+            // I2: one share block (rows 5-16): name and date on its third row, named closing values on its eleventh (the
+            // positional reading of versions before 2026 takes its twelfth row, so only the named path finds them).
             IXLWorksheet i2 = Sheet(wb, "I2", "I2 Shares");
             i2.Cell("C2").Value = 2026;
             Name(i2, "version", "$C$2"); Name(i2, "qI2InvestNo", "$C$3"); Name(i2, "rShare1", "$A$5:$J$16");
             Name(i2, "s1Name", "$C$7"); Name(i2, "s1Date", "$I$7"); Name(i2, "s1OpenNum", "$H$9"); Name(i2, "s1OpenVal", "$I$9");
-            Name(i2, "s1ClosingNum", "$H$16"); Name(i2, "s1ClosingVal", "$I$16");
+            Name(i2, "s1ClosingNum", "$H$15"); Name(i2, "s1ClosingVal", "$I$15");
             i2.Rows(5, 16).Hide();
             // Q2: one loss block; last year's column C and J carry to C and F.
             IXLWorksheet q2 = Sheet(wb, "Q2", "Q2 Tax losses");
@@ -109,6 +116,8 @@ namespace SamplesMake
             v1.Cell("C7").Value = "Insurance";
             Name(v1, "rV1ChkIns", "$B$7"); Name(v1, "rV1Ins", "$A$8:$F$9"); Name(v1, "rInsTY", "$D$8:$D$9"); Name(v1, "rInsLY", "$E$8:$E$9");
             v1.Rows(8, 9).Hide();
+            // V1's ACC section (its check cell and rows come from the letter sheets): last/this year's columns.
+            Name(v1, "rACCTY", "$D$4:$D$5"); Name(v1, "rACCLY", "$E$4:$E$5");
             // V2a: farm type and the rows each type shows.
             IXLWorksheet v2a = Sheet(wb, "V2a", "V2a Farm home office");
             v2a.Cell("C3").Value = "Type One Farm";
@@ -171,6 +180,21 @@ namespace SamplesMake
             return wb;
         }
 
+        // "EWS Workpaper Old.xlsm": last year's workpaper in the old layout for importing settings: no TabNameCol name
+        // on Hidden (the new layout's marker), the D3/GST codes in the six cells 8 to 3 rows above codePL, and the
+        // GSTCodes and TaxationCodes lists the old import reads (empty past their first cells).
+        public static XLWorkbook MakeOldLayout()
+        {
+            XLWorkbook wb = MakeLastYear();
+            wb.Worksheet("Hidden").DefinedNames.Delete("TabNameCol");
+            IXLWorksheet setup = wb.Worksheet("Setup");
+            for (int i = 0; i < 6; i++)
+                setup.Cell(13 + i, 3).Value = (811 + i).ToString();
+            setup.DefinedNames.Add("GSTCodes", "'Setup'!$F$13:$F$18");
+            setup.DefinedNames.Add("TaxationCodes", "'Setup'!$G$13:$G$18");
+            return wb;
+        }
+
         // Last year's values on the sheets that roll, each sheet visible.
         private static void LastYearsRolledSheets(XLWorkbook wb)
         {
@@ -193,6 +217,8 @@ namespace SamplesMake
             v1.Cell("B7").Value = "R";
             v1.Cell("D8").Value = 340;
             v1.Cell("D9").Value = 60;
+            v1.Cell("B3").Value = "R";
+            v1.Cell("D4").Value = 275;
             IXLWorksheet cf = wb.Worksheet("CF");
             cf.Cell("B11").Value = "Debtor circularised";
             cf.Cell("C11").Value = 500;
@@ -202,8 +228,8 @@ namespace SamplesMake
             i2.Cell("C3").Value = 1;
             i2.Cell("C7").Value = "Acme Shares";
             i2.Cell("I7").Value = "1/04/2025";
-            i2.Cell("H16").Value = 1000;
-            i2.Cell("I16").Value = 2500.5;
+            i2.Cell("H15").Value = 1000;
+            i2.Cell("I15").Value = 2500.5;
             IXLWorksheet q2 = wb.Worksheet("Q2");
             q2.Cell("C5").Value = "Loss 2024";
             q2.Cell("J5").Value = 1234;
