@@ -45,7 +45,7 @@ namespace LorraRex.Tests
 
                 Assert.Contains("GetWorkbookVersion(Workbook EWS Workpaper LY.xlsm)", session.Output.ToString());
                 Assert.Equal("Last Year Client Limited", Cell(ty, "Workbench", "C2"));
-                Assert.Equal("123-456-789", Cell(ty, "Workbench", "C5"));
+                Assert.Equal("123-456-789", Cell(ty, "Workbench", "F5"));
                 Assert.Equal("1500", Cell(ty, "H1", "G10"));
                 Assert.Equal(XlSheetVisibility.xlSheetVisible, ((Worksheet)ty.Worksheets["H1"]).Visible);
                 Assert.Equal(1, session.Excel.Workbooks.Count);

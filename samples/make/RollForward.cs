@@ -44,8 +44,8 @@ namespace SamplesMake
             }
 
             IXLWorksheet workbench = wb.Worksheet("Workbench");
-            workbench.Cell("B5").Value = "IRD number";
-            workbench.DefinedNames.Add("IRDNo", "'Workbench'!$C$5");
+            workbench.Cell("E5").Value = "IRD number";
+            workbench.DefinedNames.Add("IRDNo", "'Workbench'!$F$5");
 
             RolledSheets(wb);
         }
@@ -151,7 +151,7 @@ namespace SamplesMake
 
             IXLWorksheet workbench = wb.Worksheet("Workbench");
             workbench.Cell("C2").Value = "Last Year Client Limited";
-            workbench.Cell("C5").Value = "123-456-789";
+            workbench.Cell("F5").Value = "123-456-789";
 
             IXLWorksheet h1 = wb.Worksheet("H1");
             h1.Visibility = XLWorksheetVisibility.Visible;
