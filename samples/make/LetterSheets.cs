@@ -35,11 +35,11 @@ namespace SamplesMake
             new object[] { "L1", "Adjustments", 1, 16, "Compilation and Review", 0, "L1.xlsm" },
         };
 
-        public static void Extend(XLWorkbook wb)
+        // A Hidden row per sheet { tab, title, on/off, index, section, multi, file }, unless the tab has one already.
+        internal static void AddHiddenRows(IXLWorksheet hidden, object[][] rows)
         {
-            IXLWorksheet hidden = wb.Worksheet("Hidden");
             int row = hidden.LastRowUsed().RowNumber() + 1;
-            foreach (object[] r in HiddenRows)
+            foreach (object[] r in rows)
             {
                 if (hidden.Column(1).CellsUsed().Any(c => c.GetString() == (string)r[0])) continue;
                 hidden.Cell(row, 1).Value = (string)r[0];
@@ -58,6 +58,12 @@ namespace SamplesMake
                 hidden.Cell(row, 16).Value = 1;
                 row++;
             }
+        }
+
+        public static void Extend(XLWorkbook wb)
+        {
+            IXLWorksheet hidden = wb.Worksheet("Hidden");
+            AddHiddenRows(hidden, HiddenRows);
             hidden.Cell("BB1").Value = "Sample Accountants";
 
             IXLWorksheet setup = wb.Worksheet("Setup");

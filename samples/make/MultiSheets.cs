@@ -31,26 +31,7 @@ namespace SamplesMake
         public static void Extend(XLWorkbook wb)
         {
             IXLWorksheet hidden = wb.Worksheet("Hidden");
-            int row = hidden.LastRowUsed().RowNumber() + 1;
-            foreach (object[] h in HiddenRows)
-            {
-                if (hidden.Column(2).CellsUsed().Any(c => c.GetString() == (string)h[0])) continue;
-                hidden.Cell(row, 1).Value = (string)h[0];
-                hidden.Cell(row, 2).Value = (string)h[0];
-                hidden.Cell(row, 3).Value = (string)h[1];
-                hidden.Cell(row, 4).Value = Convert.ToDouble(h[2]);
-                hidden.Cell(row, 5).Value = Convert.ToDouble(h[3]);
-                hidden.Cell(row, 6).Value = (string)h[4];
-                hidden.Cell(row, 7).FormulaA1 = $"IF($D{row}=1,\"#'{h[0]}'!A1\",\"#rc\")";
-                hidden.Cell(row, 8).Value = Convert.ToDouble(h[5]);
-                if ((int)h[5] == 1) hidden.Cell(row, 9).Value = 0;
-                hidden.Cell(row, 10).Value = (string)h[6];
-                hidden.Cell(row, 11).Value = 0;
-                hidden.Cell(row, 12).Value = "n/a";
-                hidden.Cell(row, 13).Value = 0;
-                hidden.Cell(row, 16).Value = 1;
-                row++;
-            }
+            LetterSheets.AddHiddenRows(hidden, HiddenRows);
 
             // N: the current accounts lead sheet, a row for N1.1 and one for N2.1, each summary with a blank last row.
             IXLWorksheet n = Sheet(wb, "N", "N Current accounts lead sheet");
