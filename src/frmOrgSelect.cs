@@ -1,13 +1,9 @@
 // Stands in for the missing WinForms shell that hosts the WPF OrgSelect view in an ElementHost and links it to its view model.
-// Where WPF cannot load (Mono), the form opens without its view, and the view model is driven as the view would drive it.
-using System;
-using System.IO;
-using System.Runtime.CompilerServices;
-using System.Windows.Forms;
+// Where WPF cannot load (Mono), the form opens without its view (ViewHostForm).
 
 namespace LorraRex
 {
-    public partial class frmOrgSelect : Form
+    public partial class frmOrgSelect : ViewHostForm
     {
         /// <summary>The view model the view is bound to.</summary>
         public OrgSelectVM DataContext { get; private set; }
@@ -24,21 +20,7 @@ namespace LorraRex
         {
             DataContext = selectVM;
             selectVM.CurrentForm = this;
-            try
-            {
-                HostView(selectVM);
-            }
-            catch (FileNotFoundException) { }
-            catch (TypeLoadException) { }
-        }
-
-        // The WPF types are named only here, so the form itself loads where WPF does not.
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HostView(OrgSelectVM selectVM)
-        {
-            var elementHost1 = new System.Windows.Forms.Integration.ElementHost { AutoSize = true, Dock = DockStyle.Fill, Name = "elementHost1" };
-            elementHost1.Child = new OrgSelect { DataContext = selectVM };
-            this.Controls.Add(elementHost1);
+            HostView(() => new OrgSelect { DataContext = selectVM });
         }
     }
 }
