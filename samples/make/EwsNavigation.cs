@@ -1,5 +1,6 @@
 // Additions to the EWS sample for navigation, the General group and the Workbench, B1 and Setup sheet events.
 using ClosedXML.Excel;
+using static SamplesMake.Program;
 
 namespace SamplesMake
 {
@@ -117,12 +118,6 @@ namespace SamplesMake
         }
 
         private static void Local(IXLWorksheet ws, string name, string address) => ws.DefinedNames.Add(name, $"'{ws.Name}'!{address}");
-
-        private static IXLCell Link(IXLCell cell)
-        {
-            cell.SetHyperlink(new XLHyperlink($"'{cell.Worksheet.Name}'!{cell.Address}"));
-            return cell;
-        }
 
         private static void Value(IXLWorksheet ws, int row, string name, string value)
         {

@@ -4,6 +4,7 @@
 // "Journals" with the links "Import from GL" and "Upload Journal" and two journals (1000-1001).
 using System;
 using ClosedXML.Excel;
+using static SamplesMake.Program;
 
 namespace SamplesMake
 {
@@ -56,12 +57,6 @@ namespace SamplesMake
             Line(ws, 10, null, null, null, "Bank", "090", 0, 0, 4000, "Calves from neighbour");
             Line(ws, 12, 1001, date, "LJ2", "Livestock on hand", "610", 0, 1200, 0, "Stock valuation");
             Line(ws, 13, null, null, null, "Livestock sales", "200", 0, 0, 1200, "Stock valuation");
-        }
-
-        private static IXLCell Link(IXLCell cell)
-        {
-            cell.SetHyperlink(new XLHyperlink($"'{cell.Worksheet.Name}'!{cell.Address}"));
-            return cell;
         }
 
         private static void Line(IXLWorksheet ws, int row, int? no, DateTime? date, string reference, string description, string code,

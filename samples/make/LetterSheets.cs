@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using ClosedXML.Excel;
+using static SamplesMake.Program;
 
 namespace SamplesMake
 {
@@ -373,7 +374,7 @@ namespace SamplesMake
             return wb;
         }
 
-        private static IXLWorksheet Sheet(XLWorkbook wb, string name, string title)
+        internal static IXLWorksheet Sheet(XLWorkbook wb, string name, string title)
         {
             if (wb.TryGetWorksheet(name, out IXLWorksheet ws)) return ws;
             ws = wb.AddWorksheet(name, wb.Worksheet("Supporting Docs").Position);
@@ -382,15 +383,9 @@ namespace SamplesMake
             return ws;
         }
 
-        private static void Local(IXLWorksheet ws, string name, string address)
+        internal static void Local(IXLWorksheet ws, string name, string address)
         {
             if (!ws.DefinedNames.Contains(name)) ws.DefinedNames.Add(name, $"'{ws.Name}'!{address}");
-        }
-
-        private static IXLCell Link(IXLCell cell)
-        {
-            cell.SetHyperlink(new XLHyperlink($"'{cell.Worksheet.Name}'!{cell.Address}"));
-            return cell;
         }
     }
 }

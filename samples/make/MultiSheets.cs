@@ -9,6 +9,8 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text.RegularExpressions;
 using ClosedXML.Excel;
+using static SamplesMake.Program;
+using static SamplesMake.LetterSheets;
 
 namespace SamplesMake
 {
@@ -31,7 +33,7 @@ namespace SamplesMake
         public static void Extend(XLWorkbook wb)
         {
             IXLWorksheet hidden = wb.Worksheet("Hidden");
-            LetterSheets.AddHiddenRows(hidden, HiddenRows);
+            AddHiddenRows(hidden, HiddenRows);
 
             // N: the current accounts lead sheet, a row for N1.1 and one for N2.1, each summary with a blank last row.
             IXLWorksheet n = Sheet(wb, "N", "N Current accounts lead sheet");
@@ -192,32 +194,6 @@ namespace SamplesMake
             Local(ws, "SheetRef", "$C$2");
             fill(ws);
             return wb;
-        }
-
-        private static void Save(XLWorkbook wb, string path)
-        {
-            wb.SaveAs(path, new SaveOptions { EvaluateFormulasBeforeSaving = true });
-            Console.WriteLine(path);
-        }
-
-        private static IXLWorksheet Sheet(XLWorkbook wb, string name, string title)
-        {
-            if (wb.TryGetWorksheet(name, out IXLWorksheet ws)) return ws;
-            ws = wb.AddWorksheet(name, wb.Worksheet("Supporting Docs").Position);
-            ws.Cell("A1").Value = title;
-            Local(ws, "STATUS", "$Z$1");
-            return ws;
-        }
-
-        private static void Local(IXLWorksheet ws, string name, string address)
-        {
-            if (!ws.DefinedNames.Contains(name)) ws.DefinedNames.Add(name, $"'{ws.Name}'!{address}");
-        }
-
-        private static IXLCell Link(IXLCell cell)
-        {
-            cell.SetHyperlink(new XLHyperlink($"'{cell.Worksheet.Name}'!{cell.Address}"));
-            return cell;
         }
     }
 }

@@ -3,6 +3,7 @@
 // Custom Validation Points tables (validation points on top, assignments below; "delete" removes a whole row).
 using System;
 using ClosedXML.Excel;
+using static SamplesMake.Program;
 
 namespace SamplesMake
 {
@@ -135,12 +136,6 @@ namespace SamplesMake
             cv.Cell(row, 2).Value = question;
             cv.Cell(row, 3).Value = url;
             Link(cv.Cell(row, 4)).Value = "assign";
-        }
-
-        private static IXLCell Link(IXLCell cell)
-        {
-            cell.SetHyperlink(new XLHyperlink($"'{cell.Worksheet.Name}'!{cell.Address}"));
-            return cell;
         }
     }
 }

@@ -37,7 +37,7 @@ namespace SamplesMake
             return dir ?? throw new InvalidOperationException("run inside the repository or pass its folder");
         }
 
-        private static void Save(XLWorkbook wb, string path)
+        internal static void Save(XLWorkbook wb, string path)
         {
             wb.SaveAs(path, new SaveOptions { EvaluateFormulasBeforeSaving = true });
             Console.WriteLine(path);
@@ -58,7 +58,7 @@ namespace SamplesMake
         }
 
         // An action cell: the code reacts to SheetFollowHyperlink and reads the cell's text; the link points at the cell itself.
-        private static IXLCell Link(IXLCell cell)
+        internal static IXLCell Link(IXLCell cell)
         {
             cell.SetHyperlink(new XLHyperlink($"'{cell.Worksheet.Name}'!{cell.Address}"));
             return cell;

@@ -5,6 +5,7 @@
 using System;
 using System.Linq;
 using ClosedXML.Excel;
+using static SamplesMake.Program;
 
 namespace SamplesMake
 {
@@ -284,12 +285,6 @@ namespace SamplesMake
             cv.Cell("A14").Value = "H1";
             cv.Cell("B14").Value = 2;
             cv.Cell("C14").Value = "Has the partner reviewed the cash position?";
-        }
-
-        private static IXLCell Link(IXLCell cell)
-        {
-            cell.SetHyperlink(new XLHyperlink($"'{cell.Worksheet.Name}'!{cell.Address}"));
-            return cell;
         }
 
         private static int HiddenRow(IXLWorksheet hidden, string type, string tab, string title, int onOff, double index, string section, string file)
