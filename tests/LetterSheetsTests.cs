@@ -14,18 +14,18 @@ namespace LorraRex.Tests
     // the lead-sheet rows written when multi-sheets are added, and the rules the handlers rest on.
     public class LetterSheetsTests
     {
-        private static WorkbookClass OpenAttached(AddinSession session)
+        internal static WorkbookClass OpenAttached(AddinSession session)
         {
             var wb = session.Open();
             session.AttachAsLicensed();
             return wb;
         }
 
-        private static Range Cell(WorkbookClass wb, string sheet, string address) => ((Worksheet)wb.Worksheets[sheet]).Range[address];
+        internal static Range Cell(WorkbookClass wb, string sheet, string address) => ((Worksheet)wb.Worksheets[sheet]).Range[address];
 
-        private static string Text(WorkbookClass wb, string sheet, string address) => Convert.ToString(Cell(wb, sheet, address).Value2);
+        internal static string Text(WorkbookClass wb, string sheet, string address) => Convert.ToString(Cell(wb, sheet, address).Value2);
 
-        private static bool Hidden(WorkbookClass wb, string sheet, string address) => (bool)Cell(wb, sheet, address).EntireRow.Hidden;
+        internal static bool Hidden(WorkbookClass wb, string sheet, string address) => (bool)Cell(wb, sheet, address).EntireRow.Hidden;
 
         [Fact]
         public void LetterLinksAndChangesRelayToTheWorkbooksMacros()

@@ -6,6 +6,7 @@ using LorraRex;
 using Microsoft.Office.Interop.Excel;
 using Range = Microsoft.Office.Interop.Excel.Range;
 using Xunit;
+using static LorraRex.Tests.LetterSheetsTests;
 
 namespace LorraRex.Tests
 {
@@ -14,22 +15,10 @@ namespace LorraRex.Tests
     // changed and linked through EWSEvents and the ribbon's Add Row.
     public class MultiSheetsTests
     {
-        private static WorkbookClass OpenAttached(AddinSession session)
-        {
-            var wb = session.Open();
-            session.AttachAsLicensed();
-            return wb;
-        }
-
+        // OpenAttached, Cell, Text and Hidden are the letter sheets' tests' own.
         private static Worksheet Sheet(WorkbookClass wb, string sheet) => (Worksheet)wb.Worksheets[sheet];
 
-        private static Range Cell(WorkbookClass wb, string sheet, string address) => Sheet(wb, sheet).Range[address];
-
-        private static string Text(WorkbookClass wb, string sheet, string address) => Convert.ToString(Cell(wb, sheet, address).Value2);
-
         private static string Address(WorkbookClass wb, string sheet, string name) => Cell(wb, sheet, name).Address[true, true];
-
-        private static bool Hidden(WorkbookClass wb, string sheet, string address) => (bool)Cell(wb, sheet, address).EntireRow.Hidden;
 
         [Fact]
         public void ShareholdingChangesPriorYearsAndAddedRowsReachTheRegister()
