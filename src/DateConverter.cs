@@ -7,10 +7,12 @@ namespace LorraRex
     public static class DateConverter
     {
         /// <summary>
-        /// "45107" (Excel serial) or "30/06/2023" (date text) → the date; anything else throws.
+        /// "45107" (Excel serial) or "30/06/2023" (date text) → the date; a blank text gives no date (default); anything else throws.
         /// </summary>
         public static DateTime GetDateFromExcelString(string excelDate)
         {
+            if (string.IsNullOrEmpty(excelDate))
+                return default(DateTime);
             double serial;
             if (double.TryParse(excelDate, out serial))
                 return DateTime.FromOADate(serial);

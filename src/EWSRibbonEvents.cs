@@ -721,10 +721,9 @@ namespace LorraRex
             try
             {
                 JournalUploadVM vm = new JournalUploadVM();
-                frmJournalUpload split = new frmJournalUpload();
-                split.SetDataContext(vm);
-                if (!vm.Cancelled)
-                    split.ShowDialog();
+                // The form is made in a method of its own, so this handler still runs where its WPF view cannot load.
+                void ShowForm() { frmJournalUpload split = new frmJournalUpload(); split.SetDataContext(vm); if (!vm.Cancelled) split.ShowDialog(); }
+                ShowForm();
             }
             catch (Exception ex)
             {

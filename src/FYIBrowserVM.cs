@@ -50,7 +50,8 @@ namespace LorraRex
         public string ClientSearchText
         {
             get { return clientSearchText; }
-            set { if (value != clientSearchText) { clientSearchText = value; NotifyPropertyChanged("ClientSearchText"); } }
+            // other client text: its clients are looked up again on the next search
+            set { if (value != clientSearchText) { clientSearchText = value; ClientIds = new List<int>(); NotifyPropertyChanged("ClientSearchText"); } }
         }
 
         public List<int> ClientIds

@@ -58,6 +58,7 @@ namespace LorraRex
 
         public override void DisableRibbon()
         {
+            UpdateRibbon();
         }
     }
 }

@@ -108,6 +108,19 @@ namespace LorraRex.Tests
         }
 
         [Fact]
+        public void XeroImportWithTheBalanceDateBlankSaysSoAndImportsNothing()
+        {
+            using (var session = new AddinSession())
+            {
+                Start(session, "Xero - API", XeroTenant);
+                session.Excel.SetCell("Workbench", "C5", "");
+                ImportGL(session);
+                Assert.Contains(session.Dialogs, d => d.Contains("The balance date field is blank.  Enter a balance date and try again."));
+                Assert.Equal("", Coa(session, "A1"));
+            }
+        }
+
+        [Fact]
         public void XeroUploadJournalStoresTheJournalsAndTheNextTrialBalanceCountsThem()
         {
             using (var session = new AddinSession())

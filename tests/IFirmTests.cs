@@ -163,6 +163,19 @@ namespace LorraRex.Tests
         }
 
         [Fact]
+        public void ImportGLWithTheBalanceDateBlankSaysSo()
+        {
+            using (var session = new AddinSession())
+            {
+                Start(session);
+                session.Excel.SetCell("Workbench", "C5", "");
+                new iFirmConnect(true);
+                ClickOnSheet(session, "Workbench", "btnImportGL");
+                Assert.Contains(session.Dialogs, d => d.Contains("The balance date field on the Workbench sheet is blank.  Enter a balance date and try again."));
+            }
+        }
+
+        [Fact]
         public void UploadJournalPostsEachJournalAndARefreshShowsThem()
         {
             using (var session = new AddinSession())

@@ -152,6 +152,21 @@ namespace LorraRex.Tests
         }
 
         [Fact]
+        public void UploadJournalWithoutACsvFolderAsksForOne()
+        {
+            using (var session = new AddinSession())
+            {
+                session.Open();
+                session.Excel.SetCell("Setup", "C2", "APS");
+                session.Excel.SetCell("Setup", "C30", "");
+                session.AttachAsLicensed();
+                session.WithDialogs(() => session.Excel.ActivateSheet("D1"));
+                session.WithDialogs(() => session.Control<ADXRibbonButton>("btnUploadJournal").Click());
+                Assert.Contains(session.Dialogs, d => d.Contains("Select a path for CSV export on the Setup sheet"));
+            }
+        }
+
+        [Fact]
         public void UnbalancedJournalsAreWarnedAboutAndCancellingWritesNoFile()
         {
             using (var session = new AddinSession())

@@ -112,6 +112,9 @@ namespace LorraRex.Tests
             {
                 session.Open("Plain workbook.xlsx");
                 session.Open("LORLEDOR Workpaper.xlsm");
+                // unlicensed (the lease refused on opening) it shows no more than licensed
+                Assert.Equal(new[] { "Activation" },
+                    session.Module.tabLorraRex.Controls.Cast<ADXRibbonGroup>().Where(g => g.Visible).Select(g => g.Id));
                 var lorledor = session.Module.wsWorkpapers;
                 var events = session.AttachLorledorAsLicensed();
                 Assert.IsType<LORLEDORWorkpapers>(lorledor);

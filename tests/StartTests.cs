@@ -24,6 +24,16 @@ namespace LorraRex.Tests
             }
         }
 
+        // The host example's configuration: every outside address the add-in reads from its settings goes to the local server.
+        [Fact]
+        public void TheHostPointsEveryOutsideAddressAtTheLocalServer()
+        {
+            var config = System.Xml.Linq.XDocument.Load(System.IO.Path.Combine(AddinSession.Root, "stubs", "ExcelHost", "App.config"));
+            var values = config.Descendants("setting").ToDictionary(s => (string)s.Attribute("name"), s => (string)s.Element("value"));
+            foreach (var url in typeof(AddinModule).Assembly.GetType("LorraRex.Properties.Settings").GetProperties().Where(p => p.Name.EndsWith("URL")))
+                Assert.StartsWith("http://127.0.0.1:5087/", values.TryGetValue(url.Name, out string value) ? value : url.Name + " is not set");
+        }
+
         [Fact]
         public void LorledorAndPlainWorkbooksAreToldApart()
         {

@@ -221,6 +221,14 @@ namespace LorraRex.Tests
                 Assert.Equal(new[] { 11 }, fyi.ClientIds);
                 MELRILIX_DriveItem item = Assert.Single(fyi.CurrentItems);
                 Assert.Equal("Bank statement March.pdf", item.Name);
+                // the view (Mono cannot load it) offers the cabinet list and choice and the client text that the link saves
+                string view = File.ReadAllText(Path.Combine(AddinSession.Root, "src", "DriveBrowser.xaml"));
+                foreach (string bound in new[] { "{Binding Cabinets}", "{Binding SelectedCabinet}", "{Binding ClientSearchText" })
+                    Assert.Contains(bound, view);
+                fyi.ClientSearchText = "farm";
+                session.WithDialogs(() => { fyi.Search(1); Pump(() => !fyi.IsWorking); });
+                Assert.Equal(new[] { 12 }, fyi.ClientIds);
+                Assert.Equal("Bank statement farm.pdf", Assert.Single(fyi.CurrentItems).Name);
 
                 Task<string> link = fyi.GetDownloadLink(item.VersionId);
                 Pump(() => link.IsCompleted);
