@@ -171,10 +171,14 @@ namespace LorraRex.Tests
                 Assert.True(wb.XL.Worksheets.Contains("X1"));
                 var row = wb.XL.Worksheet("Workbench").Column("C").CellsUsed().First(c => c.GetString() == "X1").WorksheetRow();
                 Assert.Equal("O", row.Cell("B").GetString());
+                var below = row.RowBelow().Cell("C").GetString();
                 session.Answers.Enqueue("OK");
                 session.WithDialogs(() => session.Excel.ClickHyperlink("Workbench", "B" + row.RowNumber()));
                 Assert.False(wb.XL.Worksheets.Contains("X1"));
                 Assert.DoesNotContain(wb.XL.Worksheet("Workbench").Column("C").CellsUsed(), c => c.GetString() == "X1");
+                Assert.DoesNotContain(session.Dialogs, d => d.Contains("error"));
+                Assert.Equal(below, Cell(wb, "Workbench", "C" + row.RowNumber()).GetString());
+                Assert.True(Cell(wb, "Workbench", "B" + row.RowNumber()).HasHyperlink);
             }
         }
 
@@ -188,9 +192,10 @@ namespace LorraRex.Tests
                 session.WithDialogs(() => session.Excel.ClickHyperlink("B1", "B2"));
                 Assert.True(wb.XL.Worksheet("B1").Row(6).IsHidden);
                 Assert.False(wb.XL.Worksheet("B1").Row(7).IsHidden);
+                string status = Cell(wb, "B1", "H7").GetString();
                 session.Answers.Enqueue("Cancel");
                 session.WithDialogs(() => session.Excel.SetCell("B1", "H7", "Reviewed"));
-                Assert.Contains("Undo", session.Output.ToString());
+                Assert.Equal(status, Cell(wb, "B1", "H7").GetString()); // the user's entry is taken back
             }
         }
 
@@ -259,6 +264,14 @@ namespace LorraRex.Tests
                 var row = wb.XL.Worksheet("Workbench").Column("C").CellsUsed().First(c => c.GetString() == "Portal").WorksheetRow();
                 Assert.Equal("Client portal", row.Cell("E").GetString());
                 Assert.Contains(wb.XL.Worksheet("B1").Column("B").CellsUsed(), c => c.GetString() == "Portal");
+                // its glyph O deletes it: the rows below move up with their links
+                var below = row.RowBelow().Cell("C").GetString();
+                session.Answers.Enqueue("OK");
+                session.WithDialogs(() => session.Excel.ClickHyperlink("Workbench", "B" + row.RowNumber()));
+                Assert.DoesNotContain(session.Dialogs, d => d.Contains("error"));
+                Assert.Equal(below, Cell(wb, "Workbench", "C" + row.RowNumber()).GetString());
+                Assert.True(Cell(wb, "Workbench", "B" + row.RowNumber()).HasHyperlink);
+                Assert.DoesNotContain(wb.XL.Worksheet("B1").Column("B").CellsUsed(), c => c.GetString() == "Portal");
             }
         }
 

@@ -108,6 +108,14 @@ namespace LorraRex.Tests
                 Assert.Equal("=B13", Cell(wb, "Land Rich Entities", "B17").Formula);
                 Assert.True(Hidden(wb, "Land Rich Entities", "A19"));
                 Assert.DoesNotContain(session.Dialogs, d => d.Contains("error"));
+                // the column inserted for property 2 left R1.x's own names on their sheets: R shows property 2
+                Assert.Equal(new[] { "12 Sample Street", "15000", "24000", "9000" }, new[] { "E18", "E19", "E20", "E21" }.Select(a => Text(wb, "R", a)));
+                Assert.Equal("='R1.1'!$C$3", Sheet(wb, "R1.1").Names.Item("rPropertyName").RefersTo);
+                Assert.Equal("=R1.2!$C$4", Sheet(wb, "R1.2").Names.Item("rPropertyName").RefersTo);
+                int logged = wb.XL.Worksheet("ErrorLog").LastRowUsed().RowNumber();
+                session.WithDialogs(() => session.Excel.SetCell("Land Rich Entities", "C3", "3"));
+                Assert.Equal(logged, wb.XL.Worksheet("ErrorLog").LastRowUsed().RowNumber());
+                Assert.Equal("$A$6:$F$10", Address(wb, "Land Rich Entities", "rLR_OwnerList"));
             }
         }
 

@@ -204,7 +204,7 @@ namespace LorraRex.Tests
         {
             using (var session = new AddinSession())
             {
-                session.Open();
+                var wb = session.Open();
                 session.AttachAsLicensed();
                 var cv = new CustomValidationSheet("Custom Validation Points");
                 var ws = session.Excel.ActiveWorkbook.Worksheets["Custom Validation Points"];
@@ -249,6 +249,8 @@ namespace LorraRex.Tests
                 session.WithDialogs(() => session.Excel.ClickHyperlink("Custom Validation Points", "F14"));
                 Assert.Equal("F", Value(session, "Custom Validation Points", "A14"));
                 Assert.Equal("F", Value(session, "Custom Validation Points", "A15"));
+                Assert.DoesNotContain(session.Dialogs, d => d.Contains("error"));
+                Assert.True(wb.XL.Worksheet("Custom Validation Points").Cell("F15").HasHyperlink); // the rows below kept their "delete" links
                 // the sheet is left open to later links: "Ì add row" (now in B10) still adds point 4
                 session.WithDialogs(() => session.Excel.ClickHyperlink("Custom Validation Points", "B10"));
                 Assert.Equal("4", Value(session, "Custom Validation Points", "A9"));

@@ -18,6 +18,9 @@ Namespace ExcelStandIn
         ''' <summary>The range copied with Range.Copy() and not yet pasted (Excel's marching ants).</summary>
         Friend Clipboard As RangeClass
 
+        ''' <summary>The cells of the last change typed in (SetCell) and what they held before, for Undo.</summary>
+        Private lastChange As Tuple(Of RangeClass, Object)
+
         ''' <summary>Where the stand-in writes what Excel would show or do outside the workbook (Run, FollowHyperlink, PrintOut, mails).</summary>
         Public Property Output As TextWriter = Console.Out
 
@@ -243,8 +246,11 @@ Namespace ExcelStandIn
             If Given(Scroll) AndAlso CBool(Scroll) Then target.Sheet.Book.WindowObj.ScrollRow = target.R1
         End Sub
 
+        ''' <summary>Takes back the last change typed in: its cells get back what they held.</summary>
         Public Sub Undo() Implements Excel._Application.Undo
             Output.WriteLine("Undo")
+            If lastChange IsNot Nothing Then lastChange.Item1.Formula = lastChange.Item2
+            lastChange = Nothing
         End Sub
 
         Public Sub CalculateFull() Implements Excel._Application.CalculateFull
@@ -300,6 +306,7 @@ Namespace ExcelStandIn
             End If
             sheet.Activate()
             target.SelectCore()
+            lastChange = Tuple.Create(target, target.Formula)
             target.SetValue(text, True)
         End Sub
 

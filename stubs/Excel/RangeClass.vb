@@ -773,30 +773,39 @@ Namespace ExcelStandIn
 
         ''' <summary>
         ''' ClosedXML reads a numbered sheet's name before "!" (R1.2!name, 'F1.1'!name) as a cell and moves it when cells are
-        ''' inserted: while they are, such sheet names are set aside in every formula of the workbook.
+        ''' inserted: while they are, such sheet names are set aside in every formula and defined name of the workbook.
         ''' </summary>
         Private Function SetAsideNumberedSheets() As List(Of String)
             Dim names As New List(Of String)
-            For Each ws In Sheet.Book.XL.Worksheets
-                For Each c In ws.CellsUsed(Function(x) x.HasFormula)
-                    Dim f = c.FormulaA1
-                    Dim g = System.Text.RegularExpressions.Regex.Replace(f, "(?<![A-Za-z0-9_.])('?)([A-Za-z]{1,3}[0-9]+(?:\.[0-9]+)+)\1!",
+            Dim setAside = Function(f As String) System.Text.RegularExpressions.Regex.Replace(f, "(?<![A-Za-z0-9_.])('?)([A-Za-z]{1,3}[0-9]+(?:\.[0-9]+)+)\1!",
                         Function(m)
                             names.Add(m.Value)
                             Return "'#" & (names.Count - 1).ToString(CultureInfo.InvariantCulture) & "'!"
                         End Function)
+            For Each ws In Sheet.Book.XL.Worksheets
+                For Each c In ws.CellsUsed(Function(x) x.HasFormula)
+                    Dim f = c.FormulaA1
+                    Dim g = setAside(f)
                     If g <> f Then c.FormulaA1 = g
                 Next
+            Next
+            For Each dn In Sheet.Book.XL.DefinedNames.Concat(Sheet.Book.XL.Worksheets.SelectMany(Function(ws) ws.DefinedNames))
+                Dim g = setAside(dn.RefersTo)
+                If g <> dn.RefersTo Then dn.SetRefersTo(g)
             Next
             Return names
         End Function
 
         Private Sub PutBackNumberedSheets(names As List(Of String))
             If names.Count = 0 Then Return
+            Dim putBack = Function(f As String) System.Text.RegularExpressions.Regex.Replace(f, "'#([0-9]+)'!", Function(m) names(Integer.Parse(m.Groups(1).Value, CultureInfo.InvariantCulture)))
             For Each ws In Sheet.Book.XL.Worksheets
                 For Each c In ws.CellsUsed(Function(x) x.HasFormula AndAlso x.FormulaA1.Contains("'#"))
-                    c.FormulaA1 = System.Text.RegularExpressions.Regex.Replace(c.FormulaA1, "'#([0-9]+)'!", Function(m) names(Integer.Parse(m.Groups(1).Value, CultureInfo.InvariantCulture)))
+                    c.FormulaA1 = putBack(c.FormulaA1)
                 Next
+            Next
+            For Each dn In Sheet.Book.XL.DefinedNames.Concat(Sheet.Book.XL.Worksheets.SelectMany(Function(ws) ws.DefinedNames)).Where(Function(d) d.RefersTo.Contains("'#"))
+                dn.SetRefersTo(putBack(dn.RefersTo))
             Next
         End Sub
 
@@ -809,6 +818,10 @@ Namespace ExcelStandIn
                 Return True
             End If
             Dim target = Sheet.Area(R1, C1, R2, C2)
+            Dim up = IsEntireRows OrElse (Not IsEntireColumns AndAlso If(Given(Shift), Convert.ToInt32(Shift) <> Excel.XlDeleteShiftDirection.xlShiftToLeft, ColCount >= RowCount))
+            ' ClosedXML fails to move hyperlinks up (duplicate key): those below are taken off and put back moved, those deleted are dropped.
+            Dim links = Sheet.XL.Hyperlinks.Where(Function(h) up AndAlso h.Cell.Address.RowNumber >= R1 AndAlso h.Cell.Address.ColumnNumber >= C1 AndAlso h.Cell.Address.ColumnNumber <= C2).Select(Function(h) Tuple.Create(h.Cell.Address.RowNumber, h.Cell.Address.ColumnNumber, h)).ToList()
+            For Each l In links : Sheet.XL.Hyperlinks.Delete(l.Item3.Cell.Address) : Next
             If IsEntireRows Then
                 Sheet.XL.Rows(R1, R2).Delete()
                 Sheet.ShiftForDeletedRows(target.R1, target.R2, 1, MaxCols)
@@ -816,7 +829,6 @@ Namespace ExcelStandIn
                 Sheet.XL.Columns(C1, C2).Delete()
                 Sheet.ShiftForDeletedColumns(target.C1, target.C2, 1, MaxRows)
             Else
-                Dim up = If(Given(Shift), Convert.ToInt32(Shift) <> Excel.XlDeleteShiftDirection.xlShiftToLeft, ColCount >= RowCount)
                 If up Then
                     XLRange.Delete(XLShiftDeletedCells.ShiftCellsUp)
                     Sheet.ShiftForDeletedRows(target.R1, target.R2, target.C1, target.C2)
@@ -825,6 +837,9 @@ Namespace ExcelStandIn
                     Sheet.ShiftForDeletedColumns(target.C1, target.C2, target.R1, target.R2)
                 End If
             End If
+            For Each l In links.Where(Function(x) x.Item1 > target.R2)
+                Sheet.XL.Cell(l.Item1 - RowCount, l.Item2).SetHyperlink(l.Item3)
+            Next
             App.OnSheetChange(Sheet, target)
             Return True
         End Function
