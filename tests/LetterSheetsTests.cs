@@ -260,6 +260,12 @@ namespace LorraRex.Tests
                 Assert.Equal("=IFERROR(P2.1!Lender,\"\")", Cell(wb, "P", "C6").Formula);
                 Assert.False(Hidden(wb, "P2.1", "B12"));
                 Assert.True(Hidden(wb, "P2.1", "B13"));
+                // More periods than the cap: the row-limit box, then the 312 period rows (10-321) show.
+                session.Dialogs.Clear();
+                session.WithDialogs(() => session.Excel.SetCell("P2.1", "C8", "400"));
+                Assert.Contains(session.Dialogs, d => d.Contains("Row limit reached"));
+                Assert.DoesNotContain(session.Dialogs, d => d.Contains("rror"));
+                Assert.DoesNotContain(Enumerable.Range(10, 312), r => Hidden(wb, "P2.1", $"B{r}"));
             }
         }
 

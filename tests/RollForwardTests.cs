@@ -300,6 +300,8 @@ namespace LorraRex.Tests
                 Assert.Contains(session.Dialogs, d => d.Contains("Import settings complete"));
                 Assert.Equal("Net to D3", Cell(ty, "Setup", "C4"));
                 Assert.Equal("Local computer / network", Cell(ty, "Setup", "C8"));
+                Assert.Equal("GST-ZR,GST-EX", Cell(ty, "Setup", "GSTCodes"));
+                Assert.Equal("TAX-NR", Cell(ty, "Setup", "TaxationCodes"));
             }
         }
 
@@ -320,6 +322,9 @@ namespace LorraRex.Tests
                 // The six cells above codePL: GST input, output and the four others.
                 Assert.Equal(new[] { "811", "812", "813", "814", "815", "816" },
                     new[] { "C53", "C54", "C55", "C56", "C57", "C58" }.Select(a => Cell(ty, "Setup", a)));
+                // The GST codes from the list's fourth cell on and the taxation codes from its fifth, joined with commas.
+                Assert.Equal("GST-ZR,GST-EX", Cell(ty, "Setup", "GSTCodes"));
+                Assert.Equal("TAX-NR", Cell(ty, "Setup", "TaxationCodes"));
                 // Not the new layout's import: the default journal sheet stays this year's.
                 Assert.Equal("Gross to D3", Cell(ty, "Setup", "C4"));
                 Assert.Equal(1, session.Excel.Workbooks.Count);

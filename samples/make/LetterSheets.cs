@@ -346,7 +346,7 @@ namespace SamplesMake
             return wb;
         }
 
-        // P2.xlsm: one hire purchase; rPeriodNo numbers the periods 1-40 (rows 10-49), all but 30 hidden.
+        // P2.xlsm: one hire purchase; rPeriodNo numbers the periods 1-312 (rows 10-321, up to P2Sheet's cap), all but 30 hidden.
         public static XLWorkbook MakeP2()
         {
             XLWorkbook wb = new XLWorkbook();
@@ -367,10 +367,10 @@ namespace SamplesMake
             p2.Cell("B8").Value = "Number of periods";
             Local(p2, "rPeriodNoInput", "$C$8");
             p2.Cell("C8").Style.Protection.Locked = false;
-            for (int n = 1; n <= 40; n++)
+            for (int n = 1; n <= 312; n++)
                 p2.Cell(9 + n, 2).Value = n;
-            Local(p2, "rPeriodNo", "$B$10:$B$49");
-            p2.Rows(40, 49).Hide();
+            Local(p2, "rPeriodNo", "$B$10:$B$321");
+            p2.Rows(40, 321).Hide();
             return wb;
         }
 

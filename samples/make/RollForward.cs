@@ -43,6 +43,11 @@ namespace SamplesMake
                 setup.Cell(54 + i, 2).Value = $"D3 GST other code {i}";
                 setup.DefinedNames.Add($"rD3GSTOther{i}", $"'Setup'!$C${54 + i}");
             }
+            // The GST and taxation code lists the settings import writes, each in one cell, codes joined with commas.
+            setup.Cell("B59").Value = "GST codes";
+            setup.DefinedNames.Add("GSTCodes", "'Setup'!$C$59");
+            setup.Cell("B60").Value = "Taxation codes";
+            setup.DefinedNames.Add("TaxationCodes", "'Setup'!$C$60");
 
             IXLWorksheet workbench = wb.Worksheet("Workbench");
             workbench.Cell("E5").Value = "IRD number";
@@ -176,6 +181,8 @@ namespace SamplesMake
             setup.Cell("C4").Value = "Net to D3";
             setup.Cell("C6").Value = "https://ly.ifirm.example";
             setup.Cell("C8").Value = "Sharepoint";
+            setup.Cell("C59").Value = "GST-ZR,GST-EX";
+            setup.Cell("C60").Value = "TAX-NR";
 
             LastYearsRolledSheets(wb);
             return wb;
@@ -183,7 +190,8 @@ namespace SamplesMake
 
         // "EWS Workpaper Old.xlsm": last year's workpaper in the old layout for importing settings: no TabNameCol name
         // on Hidden (the new layout's marker), the D3/GST codes in the six cells 8 to 3 rows above codePL, and the
-        // GSTCodes and TaxationCodes lists the old import reads (empty past their first cells).
+        // GSTCodes and TaxationCodes lists the old import reads (GST codes from the fourth cell on, taxation codes from
+        // the fifth) in place of the new layout's single cells.
         public static XLWorkbook MakeOldLayout()
         {
             XLWorkbook wb = MakeLastYear();
@@ -191,8 +199,13 @@ namespace SamplesMake
             IXLWorksheet setup = wb.Worksheet("Setup");
             for (int i = 0; i < 6; i++)
                 setup.Cell(13 + i, 3).Value = (811 + i).ToString();
+            setup.DefinedNames.Delete("GSTCodes");
+            setup.DefinedNames.Delete("TaxationCodes");
             setup.DefinedNames.Add("GSTCodes", "'Setup'!$F$13:$F$18");
             setup.DefinedNames.Add("TaxationCodes", "'Setup'!$G$13:$G$18");
+            setup.Cell("F16").Value = "GST-ZR";
+            setup.Cell("F17").Value = "GST-EX";
+            setup.Cell("G17").Value = "TAX-NR";
             return wb;
         }
 
