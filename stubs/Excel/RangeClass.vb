@@ -789,7 +789,7 @@ Namespace ExcelStandIn
                     If g <> f Then c.FormulaA1 = g
                 Next
             Next
-            For Each dn In Sheet.Book.XL.DefinedNames.Concat(Sheet.Book.XL.Worksheets.SelectMany(Function(ws) ws.DefinedNames))
+            For Each dn In Sheet.Book.AllDefinedNames()
                 Dim g = setAside(dn.RefersTo)
                 If g <> dn.RefersTo Then dn.SetRefersTo(g)
             Next
@@ -804,7 +804,7 @@ Namespace ExcelStandIn
                     c.FormulaA1 = putBack(c.FormulaA1)
                 Next
             Next
-            For Each dn In Sheet.Book.XL.DefinedNames.Concat(Sheet.Book.XL.Worksheets.SelectMany(Function(ws) ws.DefinedNames)).Where(Function(d) d.RefersTo.Contains("'#"))
+            For Each dn In Sheet.Book.AllDefinedNames().Where(Function(d) d.RefersTo.Contains("'#"))
                 dn.SetRefersTo(putBack(dn.RefersTo))
             Next
         End Sub

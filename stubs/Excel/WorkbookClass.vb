@@ -154,6 +154,11 @@ Namespace ExcelStandIn
             Return XL.Worksheets.OrderBy(Function(w) w.Position).Select(Function(w) SheetOf(w)).ToList()
         End Function
 
+        ''' <summary>Every defined name of the workbook: the workbook's own, then each sheet's.</summary>
+        Friend Function AllDefinedNames() As List(Of IXLDefinedName)
+            Return XL.DefinedNames.Concat(XL.Worksheets.SelectMany(Function(ws) ws.DefinedNames)).ToList()
+        End Function
+
         Public Function SheetByName(name As String) As WorksheetClass
             Dim found = SheetList().FirstOrDefault(Function(s) String.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase))
             If found Is Nothing Then Throw New Runtime.InteropServices.COMException("Subscript out of range", &H8002000B)

@@ -261,11 +261,9 @@ Namespace ExcelStandIn
                 End If
                 XL.Name = value
                 ' names that refer to the sheet follow it, as in Excel
-                For Each store In {Book.XL.DefinedNames}.Concat(Book.SheetList().Select(Function(s) s.XL.DefinedNames))
-                    For Each dn In store.ToList()
-                        Dim updated = WorkbookClass.RetargetRefersTo(dn.RefersTo, old, value)
-                        If updated <> dn.RefersTo.TrimStart("="c) Then dn.SetRefersTo(updated)
-                    Next
+                For Each dn In Book.AllDefinedNames()
+                    Dim updated = WorkbookClass.RetargetRefersTo(dn.RefersTo, old, value)
+                    If updated <> dn.RefersTo.TrimStart("="c) Then dn.SetRefersTo(updated)
                 Next
             End Set
         End Property
