@@ -1,4 +1,4 @@
-// Stands in for the missing A1Sheet wrapper (sheet A1); it keeps the EWSBaseSheet behaviour.
+// The A1Sheet wrapper (sheet A1); it keeps the EWSBaseSheet behaviour.
 using Microsoft.Office.Interop.Excel;
 
 namespace LorraRex

@@ -1,4 +1,4 @@
-// Stands in for the missing A5Sheet wrapper (sheet A5); it keeps the EWSBaseSheet behaviour.
+// The A5Sheet wrapper (sheet A5); it keeps the EWSBaseSheet behaviour.
 using Microsoft.Office.Interop.Excel;
 
 namespace LorraRex

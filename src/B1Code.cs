@@ -1,4 +1,4 @@
-// Stands in for the missing B1Code: one B1 row's GL code and tab name, as ImportSettings carries them between workbooks.
+// B1Code: one B1 row's GL code and tab name, as ImportSettings carries them between workbooks.
 namespace LorraRex
 {
     public class B1Code

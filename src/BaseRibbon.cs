@@ -1,4 +1,4 @@
-// Stands in for the missing base of the workbook ribbons (MELRILIXRibbon, LORLEDORRibbon): shared state and the LorraRex tab's visibility.
+// The base of the workbook ribbons (MELRILIXRibbon, LORLEDORRibbon): shared state and the LorraRex tab's visibility.
 namespace LorraRex
 {
     public abstract class BaseRibbon

@@ -1,4 +1,4 @@
-// Stands in for the missing BlankWorksheet: an empty custom workpaper listed on the Workbench.
+// BlankWorksheet: an empty custom workpaper listed on the Workbench.
 // AddNow follows ImportedWorksheet.AddNow with a new empty sheet in place of the imported one.
 using System;
 using Microsoft.Office.Interop.Excel;

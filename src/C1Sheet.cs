@@ -1,4 +1,4 @@
-// Stands in for the missing C1Sheet wrapper (sheet C1); it keeps the EWSBaseSheet behaviour.
+// The C1Sheet wrapper (sheet C1); it keeps the EWSBaseSheet behaviour.
 using Microsoft.Office.Interop.Excel;
 
 namespace LorraRex

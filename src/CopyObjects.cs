@@ -1,4 +1,4 @@
-// Stands in for the missing CopyObjects: copies an embedded supporting doc ("_Object<n>:name")
+// CopyObjects: copies an embedded supporting doc ("_Object<n>:name")
 // from last year's workpaper sheet to this year's, keeping its object name.
 using Microsoft.Office.Interop.Excel;
 

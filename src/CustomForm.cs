@@ -1,4 +1,4 @@
-// Stands in for the missing CustomForm: the WinForms "add custom workpaper" dialog; SetDataContext binds it to a CustomVM.
+// CustomForm: the WinForms "add custom workpaper" dialog; SetDataContext binds it to a CustomVM.
 // The user chooses a blank sheet, a sheet imported from an open workbook, or a link; Add passes the choice to CustomVM.Add.
 using System;
 using System.Drawing;

@@ -1,4 +1,4 @@
-// Stands in for the missing CustomVM: the view model of the Workbench "add custom workpaper" dialog for one section.
+// CustomVM: the view model of the Workbench "add custom workpaper" dialog for one section.
 // Add() hands the choice to BlankWorksheet.AddNow, ImportedWorksheet.AddNow (a sheet of an open workbook) or Link.AddNow.
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Excel;

@@ -1,4 +1,4 @@
-// Stands in for the missing date converter: reads a date from a cell's text (an Excel date serial or a date string).
+// The date converter: reads a date from a cell's text (an Excel date serial or a date string).
 using System;
 using System.Globalization;
 

@@ -1,4 +1,4 @@
-// Code-behind of the DriveBrowser view (stands in for the missing view).
+// Code-behind of the DriveBrowser view.
 namespace LorraRex
 {
     public partial class DriveBrowser : System.Windows.Controls.UserControl

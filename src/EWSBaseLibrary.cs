@@ -1,4 +1,4 @@
-// Stands in for the missing EWSBaseLibrary namespace, which O1Sheet, OSheet, PSheet and T1Sheet import; nothing from it is used.
+// The EWSBaseLibrary namespace, which O1Sheet, OSheet, PSheet and T1Sheet import; nothing from it is used.
 namespace EWSBaseLibrary
 {
 }

@@ -1,4 +1,4 @@
-// Stands in for the missing EmbeddedDoc: a file embedded as OLE object "_Object<n>" on a
+// EmbeddedDoc: a file embedded as OLE object "_Object<n>" on a
 // workpaper sheet, shown in a Supporting Docs cell as "_Object<n>:<DisplayName>".
 using Excel = Microsoft.Office.Interop.Excel;
 

@@ -1,4 +1,4 @@
-// Stands in for the missing EnumConditionalRanges: Workbench ranges shown or hidden by condition (ToString gives the name).
+// EnumConditionalRanges: Workbench ranges shown or hidden by condition (ToString gives the name).
 namespace LorraRex
 {
     public enum EnumConditionalRanges

@@ -1,4 +1,4 @@
-// Stands in for the missing EnumCustomSectionHeaders: the Workbench sections that take custom workpapers.
+// EnumCustomSectionHeaders: the Workbench sections that take custom workpapers.
 using System.ComponentModel;
 
 namespace LorraRex

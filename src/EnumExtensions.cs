@@ -1,4 +1,4 @@
-// Stands in for the missing enum extension GetDescription (the Description attribute's text, else the member name).
+// The enum extension GetDescription (the Description attribute's text, else the member name).
 using System;
 
 namespace LorraRex

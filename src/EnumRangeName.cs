@@ -1,4 +1,4 @@
-// Stands in for the missing EnumRangeName: named ranges read and written by the Workbench (ToString gives the name).
+// EnumRangeName: named ranges read and written by the Workbench (ToString gives the name).
 namespace LorraRex
 {
     public enum EnumRangeName

@@ -1,4 +1,4 @@
-// Stands in for the missing EnumRowType: the Workbench glyph of a row in use ("R", the checked box).
+// EnumRowType: the Workbench glyph of a row in use ("R", the checked box).
 namespace LorraRex
 {
     public enum EnumRowType

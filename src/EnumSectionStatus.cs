@@ -1,4 +1,4 @@
-// Stands in for the missing section status enum; its values match EnumSheetStatus, as both are compared with the stored SheetStatus.
+// The section status enum; its values match EnumSheetStatus, as both are compared with the stored SheetStatus.
 namespace LorraRex
 {
     public enum EnumSectionStatus

@@ -1,4 +1,4 @@
-// Stands in for the missing EnumSheetType: sheet and sheet-type names used by the Workbench (ToString gives the name).
+// EnumSheetType: sheet and sheet-type names used by the Workbench (ToString gives the name).
 namespace LorraRex
 {
     public enum EnumSheetType

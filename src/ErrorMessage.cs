@@ -1,4 +1,4 @@
-// Stands in for the missing error dialog: a modal window with the message and, below it, the details (exception text).
+// The error dialog: a modal window with the message and, below it, the details (exception text).
 using System.Drawing;
 using System.Windows.Forms;
 

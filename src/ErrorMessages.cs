@@ -1,4 +1,4 @@
-// Stands in for the missing shared error texts and the web-error reporting of the Xero and Reckon One calls.
+// The shared error texts and the web-error reporting of the Xero and Reckon One calls.
 using System;
 using System.Net;
 

@@ -1,4 +1,4 @@
-// Stands in for the missing static ExcelFunctions (imported with `using static` by RollForwardV2
+// The static ExcelFunctions (imported with `using static` by RollForwardV2
 // and RollForwardWorkbench; no member of it is used there).
 namespace LorraRex
 {

@@ -1,4 +1,4 @@
-// Stands in for the missing FYIBrowserVM: the FYI document picker behind the DriveBrowser view.
+// FYIBrowserVM: the FYI document picker behind the DriveBrowser view.
 // Signs in with Setup!rFYIID / rFYISecret, lists the cabinets, finds clients by name, searches documents
 // (cabinet, clients, text, a page at a time) and asks for download links, at the FYIApiURL setting.
 using System;

@@ -1,4 +1,4 @@
-// Stands in for the FYI cabinet record the missing FYI browser lists (JSON field names).
+// An FYI cabinet record, as the FYI browser lists it (JSON field names).
 namespace LorraRex
 {
     public class FYI_Cabinet

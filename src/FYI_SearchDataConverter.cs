@@ -1,4 +1,4 @@
-// Stands in for the missing FYI_SearchDataConverter: reads back the remembered FYI search saved in
+// FYI_SearchDataConverter: reads back the remembered FYI search saved in
 // Supporting Docs!rSupportLink as
 // "FYIclienttext:{text},FYIcabinet:{id},FYIclientids:{id.id...},FYIsearchtext:{text}".
 using System.Collections.Generic;

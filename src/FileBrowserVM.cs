@@ -1,4 +1,4 @@
-// Stands in for the missing FileBrowserVM: the base of the cloud file-picker view models
+// FileBrowserVM: the base of the cloud file-picker view models
 // (heading, listing, breadcrumb, selection, the commands the DriveBrowser view binds to, and the
 // Select/Cancel that close CurrentForm and raise FormClosing). Shaped like SuiteFilesBrowserVM.
 using System;

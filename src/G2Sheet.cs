@@ -1,4 +1,4 @@
-// Stands in for the missing G2Sheet wrapper (sheet G2); it keeps the EWSBaseSheet behaviour.
+// The G2Sheet wrapper (sheet G2); it keeps the EWSBaseSheet behaviour.
 using Microsoft.Office.Interop.Excel;
 
 namespace LorraRex

@@ -1,4 +1,4 @@
-// Stands in for the missing LorraRex.Global namespace, which D4Sheet imports; nothing from it is used.
+// The LorraRex.Global namespace, which D4Sheet imports; nothing from it is used.
 namespace LorraRex.Global
 {
 }

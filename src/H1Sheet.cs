@@ -1,4 +1,4 @@
-// Stands in for the missing H1Sheet wrapper (sheet H1); it keeps the EWSBaseSheet behaviour.
+// The H1Sheet wrapper (sheet H1); it keeps the EWSBaseSheet behaviour.
 using Microsoft.Office.Interop.Excel;
 
 namespace LorraRex

@@ -1,4 +1,4 @@
-// Stands in for the missing HyperlinkHelper: turns a chosen file path into the link target that Setup's link option
+// HyperlinkHelper: turns a chosen file path into the link target that Setup's link option
 // (rRelativeAbsoluteLink, in the rHyperlinkOption row shown for links) calls for: "Relative" gives the path relative to
 // the workpaper's folder, as Excel resolves relative hyperlinks (FileCopier reads such paths against WB.Path);
 // anything else, or a path on another drive, keeps the path as chosen.

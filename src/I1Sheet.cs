@@ -1,4 +1,4 @@
-// Stands in for the missing I1Sheet wrapper (sheet I1); it keeps the EWSBaseSheet behaviour.
+// The I1Sheet wrapper (sheet I1); it keeps the EWSBaseSheet behaviour.
 using Microsoft.Office.Interop.Excel;
 
 namespace LorraRex

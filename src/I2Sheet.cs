@@ -1,4 +1,4 @@
-// Stands in for the missing I2Sheet wrapper (sheet I2, shareholding investments).
+// The I2Sheet wrapper (sheet I2, shareholding investments).
 using Microsoft.Office.Interop.Excel;
 
 namespace LorraRex

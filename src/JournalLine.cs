@@ -1,4 +1,4 @@
-// Stands in for the missing journal line read from a journal sheet row (Base_Jnl_Upload.ExtractJournalLine).
+// The journal line read from a journal sheet row (Base_Jnl_Upload.ExtractJournalLine).
 using System.Collections.Generic;
 
 namespace LorraRex

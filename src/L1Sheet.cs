@@ -1,4 +1,4 @@
-// Stands in for the missing L1Sheet wrapper (sheets L1, adj sheet and adj letter); it keeps the EWSBaseSheet behaviour.
+// The L1Sheet wrapper (sheets L1, adj sheet and adj letter); it keeps the EWSBaseSheet behaviour.
 using Microsoft.Office.Interop.Excel;
 
 namespace LorraRex

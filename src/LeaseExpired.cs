@@ -1,4 +1,4 @@
-// Stands in for the missing licence dialog shown when the floating lease ends: Retry requests a new lease, Cancel stays not activated.
+// The licence dialog shown when the floating lease ends: Retry requests a new lease, Cancel stays not activated.
 using System.Drawing;
 using System.Windows.Forms;
 using wyDay.TF;

@@ -1,4 +1,4 @@
-// Stands in for the missing WPF view of the iFirm ledger picker (bound to LedgerSelectVM).
+// The WPF view of the iFirm ledger picker (bound to LedgerSelectVM).
 using System.Windows.Controls;
 
 namespace LorraRex

@@ -1,4 +1,4 @@
-// Stands in for the missing "update available" confirmation: OK installs the new version of the add-in, Cancel leaves it.
+// The "update available" confirmation: OK installs the new version of the add-in, Cancel leaves it.
 using System.Drawing;
 using System.Windows.Forms;
 

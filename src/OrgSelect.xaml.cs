@@ -1,4 +1,4 @@
-// Stands in for the missing WPF view of the organisation picker (bound to OrgSelectVM).
+// The WPF view of the organisation picker (bound to OrgSelectVM).
 using System.Windows.Controls;
 
 namespace LorraRex

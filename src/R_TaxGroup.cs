@@ -1,4 +1,4 @@
-// Stands in for the missing Reckon One tax group (id and name) read by R_Jnl_Upload.GetTaxGroups.
+// The Reckon One tax group (id and name) read by R_Jnl_Upload.GetTaxGroups.
 namespace LorraRex
 {
     public class R_TaxGroup

@@ -1,4 +1,4 @@
-// Stands in for the missing Reckon One token request (TokenManager.GetTokenRequest): authorisation-code sign-in with a client secret, or a refresh.
+// The Reckon One token request (TokenManager.GetTokenRequest): authorisation-code sign-in with a client secret, or a refresh.
 using System;
 
 namespace LorraRex

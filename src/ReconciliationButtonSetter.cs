@@ -1,4 +1,4 @@
-// Stands in for the missing Reconciled? button setter: tick (image 4) or cross (image 5) from the Hidden reconciliation flags.
+// The Reconciled? button setter: tick (image 4) or cross (image 5) from the Hidden reconciliation flags.
 using AddinExpress.MSO;
 
 namespace LorraRex

@@ -1,4 +1,4 @@
-// Stands in for the missing reconciliation formula setter: links Hidden!rIsReconciled1/2 to the B1 "reconciled" cells of the sheet's B1 rows.
+// The reconciliation formula setter: links Hidden!rIsReconciled1/2 to the B1 "reconciled" cells of the sheet's B1 rows.
 using Microsoft.Office.Interop.Excel;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;

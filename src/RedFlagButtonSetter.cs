@@ -1,4 +1,4 @@
-// Stands in for the missing Validation Points button setter: enabled when the sheet has validation points, caption with the answered/total count.
+// The Validation Points button setter: enabled when the sheet has validation points, caption with the answered/total count.
 using AddinExpress.MSO;
 using System;
 

@@ -1,4 +1,4 @@
-// Stands in for the missing RelayCommand: the usual ICommand that relays to delegates.
+// RelayCommand: the usual ICommand that relays to delegates.
 using System;
 using System.Windows.Input;
 

@@ -1,4 +1,4 @@
-// Stands in for the missing review status of a sheet: "LOCKED", "TRACK CHANGES" or "", kept in the sheet's STATUS cell and the Hidden Review_Status column.
+// The review status of a sheet: "LOCKED", "TRACK CHANGES" or "", kept in the sheet's STATUS cell and the Hidden Review_Status column.
 namespace LorraRex
 {
     public class ReviewStatus

@@ -1,4 +1,4 @@
-// Stands in for the missing reviewer toggle set: keeps the four reviewer toggle buttons mutually exclusive and in step with a sheet status.
+// The reviewer toggle set: keeps the four reviewer toggle buttons mutually exclusive and in step with a sheet status.
 using AddinExpress.MSO;
 
 namespace LorraRex

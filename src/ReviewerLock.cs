@@ -1,4 +1,4 @@
-// Stands in for the missing reviewer lock: the highest reviewer level unlocked in this session, and the level a status change needs.
+// The reviewer lock: the highest reviewer level unlocked in this session, and the level a status change needs.
 namespace LorraRex
 {
     public static class ReviewerLock

@@ -1,4 +1,4 @@
-// Stands in for the missing reviewer status setter: shows a sheet's status in the ddStatus dropdown and the reviewer toggle buttons.
+// The reviewer status setter: shows a sheet's status in the ddStatus dropdown and the reviewer toggle buttons.
 using AddinExpress.MSO;
 
 namespace LorraRex

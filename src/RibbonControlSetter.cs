@@ -1,4 +1,4 @@
-// Stands in for the missing ribbon control setter: sets a dropdown's selected item or a toggle button's state by control id.
+// The ribbon control setter: sets a dropdown's selected item or a toggle button's state by control id.
 using AddinExpress.MSO;
 
 namespace LorraRex

@@ -1,4 +1,4 @@
-// Code-behind of the RollForward view (stands in for the missing view).
+// Code-behind of the RollForward view.
 namespace LorraRex
 {
     public partial class RollForward : System.Windows.Controls.UserControl

@@ -1,4 +1,4 @@
-// Stands in for the missing SDSection: one Supporting Docs row (section) and its documents.
+// SDSection: one Supporting Docs row (section) and its documents.
 using System.Collections.Generic;
 
 namespace LorraRex

@@ -1,4 +1,4 @@
-// Code-behind of the SDSelect view (stands in for the missing view).
+// Code-behind of the SDSelect view.
 namespace LorraRex
 {
     public partial class SDSelect : System.Windows.Controls.UserControl

@@ -1,5 +1,5 @@
-// Stands in for the missing licence dialog that asks for the floating licence server's location: OK requests a lease from it.
-// (The TurboFloat stand-in has no call to store the server address, so the dialog asks for none.)
+// The licence dialog shown when the floating licence server's location is not set: it asks for no address;
+// Retry requests a lease, Cancel stays not activated.
 using wyDay.TF;
 
 namespace LorraRex

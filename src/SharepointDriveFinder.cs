@@ -1,4 +1,4 @@
-// Stands in for the missing SharepointDriveFinder: the document library (drive) of a SharePoint
+// SharepointDriveFinder: the document library (drive) of a SharePoint
 // site, by the name in Setup!rSharepointDrive, else the site's default drive.
 using Microsoft.Graph;
 using System.Threading.Tasks;

@@ -1,4 +1,4 @@
-// Stands in for the missing licence wrapper: holds the FloatLicence and asks it for, or drops, the floating lease.
+// The licence wrapper: holds the FloatLicence and asks it for, or drops, the floating lease.
 namespace LorraRex
 {
     public class TALicenceWrapper

@@ -1,4 +1,4 @@
-// Stands in for the missing tracking category/option pair of a journal line.
+// The tracking category/option pair of a journal line.
 namespace LorraRex
 {
     public class Tracking

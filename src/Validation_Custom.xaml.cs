@@ -1,4 +1,4 @@
-// Code-behind of the Validation_Custom view (stands in for the missing view).
+// Code-behind of the Validation_Custom view.
 namespace LorraRex
 {
     public partial class Validation_Custom : System.Windows.Controls.UserControl

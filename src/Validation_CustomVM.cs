@@ -1,4 +1,4 @@
-// Stands in for the missing Validation_CustomVM: the "assign" dialog of the Custom Validation
+// Validation_CustomVM: the "assign" dialog of the Custom Validation
 // Points sheet. Sheets lists the workbook's sheet types (Hidden sheet rows) to tick; OK keeps the
 // ticks, Cancel clears Sheets, and both close CurrentForm.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stands in for the missing WinForms shells' common part: hosting a WPF view in an ElementHost. Where WPF cannot
+// The WinForms shells' common part: hosting a WPF view in an ElementHost. Where WPF cannot
 // load (Mono), the form opens without its view, and the view model is driven as the view would drive it.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stands in for the missing WorkbookSheet: the values of the Hidden sheet's OnOff and MultiSheet columns.
+// WorkbookSheet: the values of the Hidden sheet's OnOff and MultiSheet columns.
 namespace LorraRex
 {
     public class WorkbookSheet

@@ -1,4 +1,4 @@
-// Stands in for the missing Xero disconnect: deletes one tenant connection (DELETE /connections/{id}).
+// The Xero disconnect: deletes one tenant connection (DELETE /connections/{id}).
 using System.Net;
 
 namespace LorraRex

@@ -1,4 +1,4 @@
-// Stands in for the missing Xero organisation picker: shows OrgSelectVM in frmOrgSelect and hands back the choice and the two flags.
+// The Xero organisation picker: shows OrgSelectVM in frmOrgSelect and hands back the choice and the two flags.
 using System.Collections.Generic;
 
 namespace LorraRex

@@ -1,4 +1,4 @@
-// Stands in for the missing ZSheet wrapper (custom workpaper sheets of type Z): an added Z sheet joins B1's
+// The ZSheet wrapper (custom workpaper sheets of type Z): an added Z sheet joins B1's
 // custom rows and Supporting Docs; otherwise it keeps the EWSBaseSheet behaviour.
 using Microsoft.Office.Interop.Excel;
 

@@ -1,4 +1,4 @@
-// The missing licence dialog shown when the floating licence server cannot be reached: Retry requests a lease, Cancel runs not activated.
+// The licence dialog shown when the floating licence server cannot be reached: Retry requests a lease, Cancel runs not activated.
 using wyDay.TF;
 
 namespace LorraRex

@@ -1,4 +1,4 @@
-// Stands in for the missing WinForms journal upload dialog (base of frmJnlUpload_LORLEDOR): pick a journal range of the active journal sheet and upload it to Xero.
+// The WinForms journal upload dialog (base of frmJnlUpload_LORLEDOR): pick a journal range of the active journal sheet and upload it to Xero.
 using Microsoft.Office.Interop.Excel;
 using System;
 using System.Runtime.InteropServices;

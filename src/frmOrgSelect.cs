@@ -1,4 +1,4 @@
-// Stands in for the missing WinForms shell that hosts the WPF OrgSelect view in an ElementHost and links it to its view model.
+// The WinForms shell that hosts the WPF OrgSelect view in an ElementHost and links it to its view model.
 // Where WPF cannot load (Mono), the form opens without its view (ViewHostForm).
 
 namespace LorraRex

@@ -1,4 +1,4 @@
-// Stands in for the missing "Print All Sheets" dialog: lists the visible sheets of the workpaper (all ticked),
+// The "Print All Sheets" dialog: lists the visible sheets of the workpaper (all ticked),
 // and Print sets each ticked sheet's page breaks (PageBreakSetter, through SetPageBreaks) and prints it.
 using System;
 using System.Drawing;

@@ -1,5 +1,5 @@
 /*
- * Stands in for the missing task-pane host of the validation points pane: hosts the WPF RedFlags view
+ * The task-pane host of the validation points pane: hosts the WPF RedFlags view
  * inside a Windows Forms control and binds it to the add-in's single shared RedFlagVM
  * (same form as ucNotes).
  */

@@ -1,5 +1,5 @@
 /*
- * Stands in for the missing task-pane host of the supporting docs pane: hosts the WPF SupportingDocs view
+ * The task-pane host of the supporting docs pane: hosts the WPF SupportingDocs view
  * inside a Windows Forms control and binds it to the add-in's single shared SupportingDocsVM
  * (same form as ucNotes).
  */

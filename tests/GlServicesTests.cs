@@ -114,6 +114,7 @@ namespace LorraRex.Tests
             {
                 Start(session, "Xero - API", XeroTenant);
                 session.Excel.SetCell("Workbench", "C5", "");
+                session.Answers.Enqueue("OK");
                 ImportGL(session);
                 Assert.Contains(session.Dialogs, d => d.Contains("The balance date field is blank.  Enter a balance date and try again."));
                 Assert.Equal("", Coa(session, "A1"));
@@ -165,6 +166,7 @@ namespace LorraRex.Tests
             {
                 Start(session, "Xero - API", XeroTenant);
                 session.Excel.SetCell("D1", "J9", "900");     // journal 1000 no longer balances
+                session.Answers.Enqueue("OK");
                 Assert.Null(Upload(session, "D1"));
                 Assert.Contains(session.Dialogs, d => d.Contains("import journal # 1000") && d.Contains("the journal must balance"));
             }
@@ -323,6 +325,7 @@ namespace LorraRex.Tests
             {
                 Start(session, "Reckon One", ReckonBook);
                 session.Excel.SetCell("D1", "J9", "900");
+                session.Answers.Enqueue("OK");
                 Assert.Null(Upload(session, "D1"));
                 Assert.Contains(session.Dialogs, d => d.Contains("upload journal # 1000") && d.Contains(ErrorMessages.ValidJournalRequirements_Reckon));
             }

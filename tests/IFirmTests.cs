@@ -157,6 +157,7 @@ namespace LorraRex.Tests
 
                 // a ledger the site no longer has
                 session.Excel.SetCell("Hidden", "A" + new BaseSheet("hidden").GetLastRow_Sheet(), "9999");
+                session.Answers.Enqueue("OK");
                 ClickOnSheet(session, "F", "btnRefresh");
                 Assert.Contains(session.Dialogs, d => d.Contains("The selected ledger id is not valid.  Try selecting the ledger again"));
             }
@@ -170,6 +171,8 @@ namespace LorraRex.Tests
                 Start(session);
                 session.Excel.SetCell("Workbench", "C5", "");
                 new iFirmConnect(true);
+                session.Answers.Enqueue("OK");     // the message, then the caller's own error box
+                session.Answers.Enqueue("OK");
                 ClickOnSheet(session, "Workbench", "btnImportGL");
                 Assert.Contains(session.Dialogs, d => d.Contains("The balance date field on the Workbench sheet is blank.  Enter a balance date and try again."));
             }

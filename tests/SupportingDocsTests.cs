@@ -29,12 +29,13 @@ namespace LorraRex.Tests
         }
 
         // Attach File(s) from the computer as the dialog's view would choose it: Mono's file dialog takes the names.
-        // The dialog form itself (WPF) cannot be made here, so closing it afterwards reports an error, after the links are written.
         private static void AttachFromComputer(AddinSession session, params string[] paths)
         {
             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory)); // where Mono's dialog opens, as on a user's machine
             session.Entries.Enqueue(string.Join(" ", paths.Select(p => "\"" + p + "\"")));
             session.Answers.Enqueue("Open");
+            // frmSDSelect (an ElementHost) cannot load under Mono, so no CurrentForm: closing it after the links are written shows an error box
+            session.Answers.Enqueue("OK");
             session.WithDialogs(() => new SDSelectVM("F", "F").SelectedItem = "Computer");
             Assert.Contains(session.Dialogs, d => d.StartsWith("Open |"));
         }
@@ -53,6 +54,7 @@ namespace LorraRex.Tests
                 Assert.Equal(session.Folder, sds.GetRangeValue("rSupportLink"));
                 var select = new SDSelectVM("F", "F") { WebLink = "example.org", WebID = "Registry" };
                 Assert.True(select.AddWebLinkCommand.CanExecute(null));
+                session.Answers.Enqueue("OK");     // as above: no CurrentForm to close after the web link is written
                 session.WithDialogs(() => select.AddWebLink());
                 // The link text is what follows the last backslash: a path here has none, so it is the whole path.
                 Assert.Equal("=HYPERLINK(\"" + a + "\",\"" + a + "\")", Cell(session, "B6"));

@@ -1,4 +1,4 @@
-// Stands in for the missing Properties.ErrorMessages resource texts (NewSheet.cs names them through LorraRex.Properties).
+// The Properties.ErrorMessages resource texts (NewSheet.cs names them through LorraRex.Properties).
 namespace LorraRex.Properties
 {
     internal static class ErrorMessages

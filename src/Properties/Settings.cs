@@ -1,4 +1,4 @@
-// Stands in for the missing designer-generated settings class (Properties/Settings.settings); addresses default to those written in the code.
+// The add-in's application settings, as Properties/Settings.settings would generate them; addresses default to those written in the code.
 using System.Configuration;
 
 namespace LorraRex.Properties

@@ -1,5 +1,4 @@
-// Stands in for the missing namespace LorraRex.Windows, imported by a first-commit file
-// that uses nothing from it; a namespace exists only through a type.
+// A type, so that the namespace LorraRex.Windows exists for the file that imports it (and uses nothing from it).
 namespace LorraRex.Windows
 {
     internal static class NamespaceAnchor

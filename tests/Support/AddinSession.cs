@@ -28,7 +28,7 @@ namespace LorraRex.Tests
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "lorrarex-" + Guid.NewGuid().ToString("N"));
         /// <summary>The text of every dialog answered so far.</summary>
         public readonly List<string> Dialogs = new List<string>();
-        /// <summary>How the next dialogs are answered: the caption of the button to click, in order; an empty queue closes them.</summary>
+        /// <summary>How the next dialogs are answered: the caption of the button to click, in order; an empty queue closes them (see WithDialogs for error boxes).</summary>
         public readonly Queue<string> Answers = new Queue<string>();
         /// <summary>What the user types into the next dialogs that have a text box (e.g. a password), in order, before answering them.</summary>
         public readonly Queue<string> Entries = new Queue<string>();
@@ -63,16 +63,21 @@ namespace LorraRex.Tests
             return WithDialogs(() => Excel.OpenWorkbook(copy));
         }
 
-        /// <summary>Runs an action as the user would meet it: each modal dialog it opens is read and answered from Answers.</summary>
+        /// <summary>
+        /// Runs an action as the user would meet it: each modal dialog it opens is read and answered from Answers.
+        /// An error box that no queued answer closes fails the action: a test that expects one queues its answer.
+        /// </summary>
         public T WithDialogs<T>(Func<T> action)
         {
+            var unexpected = new List<string>();
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
                 {
                     if (ViewAnswer != null && ViewAnswer(form)) continue;
-                    Dialogs.Add(string.Join(" | ", new[] { form.Text }.Concat(Texts(form))));
+                    string text = string.Join(" | ", new[] { form.Text }.Concat(Texts(form)));
+                    Dialogs.Add(text);
                     // Mono's file dialog has no text box: the names go into its editable file-name box ("a" "b" for several)
                     Control box = All(form).OfType<TextBox>().FirstOrDefault() ?? (Control)All(form).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
                     bool typed = box != null && Entries.Count > 0;
@@ -82,12 +87,19 @@ namespace LorraRex.Tests
                     // after typing, the click may open a further dialog (e.g. a refused password): click outside the tick, where Mono's timer keeps firing
                     if (button != null && typed) form.BeginInvoke((System.Action)(() => ((IButtonControl)button).PerformClick()));
                     else if (button != null) ((IButtonControl)button).PerformClick();
-                    else form.Close();
+                    else
+                    {
+                        if (form is ErrorMessage || text.IndexOf("error has occurred", StringComparison.OrdinalIgnoreCase) >= 0) unexpected.Add(text);
+                        form.Close();
+                    }
                 }
             };
             timer.Start();
-            try { return action(); }
+            T result;
+            try { result = action(); }
             finally { timer.Stop(); timer.Dispose(); }
+            if (unexpected.Count > 0) throw new Xunit.Sdk.XunitException("Error box that no queued answer closes: " + string.Join(Environment.NewLine, unexpected));
+            return result;
         }
 
         public void WithDialogs(System.Action action) => WithDialogs<object>(() => { action(); return null; });
