@@ -83,7 +83,7 @@ namespace LorraRex
                         //IRD Importing
                         r = range.Offset[0, 1];
                         string IRDLookup = r.Value2;
-                        if (IRDLookup != "")
+                        if (!string.IsNullOrEmpty(IRDLookup))
                         {
                             HideShowSheet(range);
                             HandleSheetUpdate_Basic(r);
@@ -95,7 +95,7 @@ namespace LorraRex
                     if (CheckIntercept("rChkIRD", range)) { UpdateIRDNoImportOption(range.Value2); break; }
                     r = range.Offset[0, 1];
                     var IRDLookup2 = r.Value2;
-                    if (IRDLookup2 != "")
+                    if (IRDLookup2 != null && IRDLookup2 != "")
                     {
                         HideShowSheet(range);
                         HandleSheetUpdate_Basic(r);

@@ -161,6 +161,22 @@ namespace LorraRex.Tests
         }
 
         [Fact]
+        public void WorkbenchSheetGlyphBesideAnEmptyCellDoesNothing()
+        {
+            using (var session = Start(out var wb))
+            {
+                int logged = wb.XL.Worksheet("ErrorLog").LastRowUsed()?.RowNumber() ?? 0;
+                foreach (string glyph in new[] { "R", "£" })
+                {
+                    Cell(wb, "Workbench", "B21").Value = glyph;
+                    Cell(wb, "Workbench", "B21").SetHyperlink(new XLHyperlink("'Workbench'!B21"));
+                    session.WithDialogs(() => session.Excel.ClickHyperlink("Workbench", "B21"));
+                }
+                Assert.Equal(logged, wb.XL.Worksheet("ErrorLog").LastRowUsed()?.RowNumber() ?? 0);
+            }
+        }
+
+        [Fact]
         public void WorkbenchAddsABlankCustomWorkpaperAndDeletesIt()
         {
             using (var session = Start(out var wb))
