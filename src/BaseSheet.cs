@@ -731,6 +731,7 @@ namespace LorraRex
                     else
                         WS.Visible = XlSheetVisibility.xlSheetHidden;
                 }
+                tryCount = 0;
             }
             catch (Exception ex)
             {
@@ -738,7 +739,10 @@ namespace LorraRex
                 if (tryCount <= 10)
                     HideShowSheet(show, very);
                 else
+                {
+                    tryCount = 0;
                     new ErrorLog(ex, false);
+                }
             }
         }
 
@@ -929,7 +933,7 @@ namespace LorraRex
                 rngcell = rngRow[1, 1];
                 foundcell = rngcell.End[XlDirection.xlToRight];
 
-                return foundcell.Column;
+                return rngcell.Value2 != null ? rngcell.Column : foundcell.Column;
             }
             finally
             {

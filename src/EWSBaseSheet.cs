@@ -36,10 +36,11 @@ namespace LorraRex
         {
             Microsoft.Office.Interop.Excel.Range rg = null;
             Microsoft.Office.Interop.Excel.Range rngToInsert = null;
+            SheetProtect sp = null;
 
             try
             {
-                SheetProtect sp = new SheetProtect(this);
+                sp = new SheetProtect(this);
                 sp.CheckProtection();
 
                 rngToInsert = WS.Rows;
@@ -50,6 +51,7 @@ namespace LorraRex
             }
             finally
             {
+                sp?.Reprotect(false);
                 if (rg != null) Marshal.ReleaseComObject(rg);
                 if (rngToInsert != null) Marshal.ReleaseComObject(rngToInsert);
             }
@@ -63,19 +65,21 @@ namespace LorraRex
         {
             Microsoft.Office.Interop.Excel.Range rg = null;
             Microsoft.Office.Interop.Excel.Range rngToDelete = null;
+            SheetProtect sp = null;
 
             try
             {
                 rngToDelete = WS.Rows;
                 rg = rngToDelete[rownumber];
 
-                SheetProtect sp = new SheetProtect(this);
+                sp = new SheetProtect(this);
                 sp.CheckProtection();
                 rg.Delete();
                 sp.Reprotect(false);
             }
             finally
             {
+                sp?.Reprotect(false);
                 if (rg != null) Marshal.ReleaseComObject(rg);
                 if (rngToDelete != null) Marshal.ReleaseComObject(rngToDelete);
             }
@@ -349,6 +353,7 @@ namespace LorraRex
         public virtual void CheckForExpandableRange_AddRow(Microsoft.Office.Interop.Excel.Range range)
         {
             Microsoft.Office.Interop.Excel.Range rgNamedRange = null;
+            SheetProtect spSheetProtection = null;
 
             try
             {
@@ -359,7 +364,7 @@ namespace LorraRex
                     rgNamedRange = WS.Range[string.Format("{0}{1}", strExpand, "End")];
 
                     double rowToCopy = rgNamedRange.Row;
-                    SheetProtect spSheetProtection = new SheetProtect(this);
+                    spSheetProtection = new SheetProtect(this);
                     spSheetProtection.CheckProtection();
                     CopyAndInsertRow(rowToCopy);
                     spSheetProtection.Reprotect(false);
@@ -367,6 +372,7 @@ namespace LorraRex
             }
             finally
             {
+                spSheetProtection?.Reprotect(false);
                 if (rgNamedRange != null) Marshal.ReleaseComObject(rgNamedRange);
             }
         }

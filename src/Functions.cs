@@ -112,7 +112,7 @@ namespace LorraRex
                 ws = (Microsoft.Office.Interop.Excel.Worksheet)AddinModule.CurrentInstance.wsWorkpapers.WB.Sheets[sheetName];
                 rg = ws.Range[rgName];
 
-                return rg.Value2;
+                return rg.Value2?.ToString();
             }
             catch { return ""; }
             finally

@@ -280,6 +280,9 @@ namespace LorraRex
                             }
                         }
                     }
+                    if (lookInnerCell != null) { Marshal.ReleaseComObject(lookInnerCell); lookInnerCell = null; }
+                    if (lookIdCell != null) { Marshal.ReleaseComObject(lookIdCell); lookIdCell = null; }
+                    if (multiCell != null) { Marshal.ReleaseComObject(multiCell); multiCell = null; }
                     innerMatch++;
                 } while (s != "");
                 return string.Empty;

@@ -105,6 +105,7 @@ namespace LorraRex
             Worksheet XLSheet = null;
             Worksheet TBDSheet = null;
             Name nm = null;
+            Names names = null;
 
             try
             {
@@ -119,7 +120,8 @@ namespace LorraRex
                 TBDSheet = wsXLDesktop[TabName];
                 XLSheet.Name = OldSheetName;
 
-                foreach (object name in TBDSheet.Names)
+                names = TBDSheet.Names;
+                foreach (object name in names)
                 {
                     nm = (Name)name;
 
@@ -132,11 +134,20 @@ namespace LorraRex
                     if (nm != null)
                     {
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(nm);
+                        nm = null;
                     }
                 }
             }
             finally
             {
+                if (XLSheet != null && XLSheet.Name != OldSheetName)
+                {
+                    XLSheet.Name = OldSheetName;
+                }
+                if (names != null)
+                {
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(names);
+                }
                 if (nm != null)
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(nm);

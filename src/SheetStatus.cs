@@ -156,7 +156,7 @@ namespace LorraRex
                         worksheet = (Worksheet)sheets[(object)index];
                         this.SetSheetStatus_Single(worksheet.Name, _status);
                         if (worksheet != null)
-                            Marshal.ReleaseComObject((object)worksheet);
+                        { Marshal.ReleaseComObject((object)worksheet); worksheet = null; }
                     }
                     // The Workbench job status is refreshed once after all sheets, not once per
                     // sheet.
