@@ -46,8 +46,6 @@ namespace LorraRex
                 rngToInsert = WS.Rows;
                 rg = rngToInsert[rowToInsertAbove];
                 rg.Insert(XlInsertShiftDirection.xlShiftDown, XlInsertFormatOrigin.xlFormatFromRightOrBelow);
-
-                sp.Reprotect(false);
             }
             finally
             {
@@ -75,7 +73,6 @@ namespace LorraRex
                 sp = new SheetProtect(this);
                 sp.CheckProtection();
                 rg.Delete();
-                sp.Reprotect(false);
             }
             finally
             {
@@ -367,7 +364,6 @@ namespace LorraRex
                     spSheetProtection = new SheetProtect(this);
                     spSheetProtection.CheckProtection();
                     CopyAndInsertRow(rowToCopy);
-                    spSheetProtection.Reprotect(false);
                 }
             }
             finally
