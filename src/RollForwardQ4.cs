@@ -57,7 +57,7 @@ namespace LorraRex
 
                             // Definitions columns
                             string lyRangeStr = string.Format("B{0}:B{1}", lyQ4ExpansionStart.Row + 1, lyQ4ExpansionEnd.Row - 1);
-                            string tyRangeStr = string.Format("B{0}:B{1}", tyQ4ExpansionStart.Row + 1, tyQ4ExpansionEnd.Row - 1);
+                            string tyRangeStr = string.Format("B{0}:B{1}", tyQ4ExpansionStart.Row + 1, tyQ4ExpansionStart.Row + lyExpansionRowCount);
                             rTY = tyQ4.get_Range(tyRangeStr);
                             rLY = lyQ4.get_Range(lyRangeStr);
                             rTY.Value = rLY.Value;
@@ -66,7 +66,7 @@ namespace LorraRex
                             if (rLY != null) Marshal.ReleaseComObject(rLY);
 
                             double sharesColNbr = tyQ4Class.GetColumnOfRange("colOpeningShares");
-                            string tyRange = tyQ4Class.GetAddressOfRange_R1C1(tyQ4ExpansionStart.Row + 1, sharesColNbr, tyQ4ExpansionEnd.Row - 1, sharesColNbr);
+                            string tyRange = tyQ4Class.GetAddressOfRange_R1C1(tyQ4ExpansionStart.Row + 1, sharesColNbr, tyQ4ExpansionStart.Row + lyExpansionRowCount, sharesColNbr);
 
                             double lyColNbr;
                             // Versions prior to 2025.1 do not have the share change columns for Q4

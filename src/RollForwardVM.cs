@@ -720,7 +720,7 @@ namespace LorraRex
                 if (ImportSettings)
                 {
                     // Excel prompts are suppressed while settings are pulled from the old workbook
-                    // and switched back on straight after.
+                    // and switched back on straight after (and in finally when the import throws).
                     ExcelApp.DisplayAlerts = false;
                     var importSettings = new ImportSettings(false);
                     importSettings.OldWorkbook = oldWB;
@@ -770,6 +770,7 @@ namespace LorraRex
             {
                 // Turn screen updating back on
                 Functions.Events_ScreenUpdating(true);
+                ExcelApp.DisplayAlerts = true;
 
                 // Process calculation values in case any changes were made
                 AddinModule.CurrentInstance.ExcelApp.Calculation = XlCalculation.xlCalculationAutomatic;

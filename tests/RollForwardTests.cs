@@ -159,6 +159,25 @@ namespace LorraRex.Tests
         }
 
         [Fact]
+        public void RollForwardQ4LeavesThisYearsSurplusExpansionRowsBlank()
+        {
+            using (var session = new AddinSession())
+            {
+                var ty = session.Open();
+                session.AttachAsLicensed();
+                // This year's Q4 is already in, with one expansion row more than last year's.
+                session.WithDialogs(() => session.Module.wsWorkpapers.AddSheet("Q4"));
+                Sheet(ty, "Q4").Range["A7"].EntireRow.Insert();
+                var vm = Untick(new RollForwardVM(false), LastYear(session));
+                vm.ImportQ4 = true;
+                session.WithDialogs(() => vm.ImportCommand.Execute(null));
+
+                Assert.Equal(new[] { "Jane Smith", "120", null, null }, new[] { "B6", "C6", "B7", "C7" }.Select(a => Cell(ty, "Q4", a)));
+                Assert.DoesNotContain(session.Dialogs, d => d.Contains("rror"));
+            }
+        }
+
+        [Fact]
         public void RollForwardRunsTheWorkbookMacroForItsSheetsAndCarriesSupportingDocLinks()
         {
             using (var session = new AddinSession())
@@ -244,6 +263,25 @@ namespace LorraRex.Tests
                 Assert.Equal("Local computer / network", Cell(ty, "Setup", "C8"));
                 Assert.Equal(1, session.Excel.Workbooks.Count);
                 Assert.DoesNotContain(session.Dialogs, d => d.Contains("rror"));
+            }
+        }
+
+        [Fact]
+        public void AFailedSettingsImportInTheRollLeavesExcelAlertsOn()
+        {
+            using (var session = new AddinSession())
+            {
+                var ty = session.Open();
+                session.AttachAsLicensed();
+                // Setup protected with a password the workpaper does not hold: the settings import cannot unprotect it.
+                Sheet(ty, "Setup").Protect("own");
+                var vm = Untick(new RollForwardVM(false), LastYear(session));
+                vm.ImportSettings = true;
+                session.Answers.Enqueue("OK");
+                session.WithDialogs(() => vm.ImportCommand.Execute(null));
+
+                Assert.Contains(session.Dialogs, d => d.Contains("error has occurred"));
+                Assert.True(session.Excel.DisplayAlerts);
             }
         }
 
