@@ -343,6 +343,7 @@ namespace LorraRex
                             validationPoints.Add(q);
                         }
                     }
+                    if (cell != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(cell); cell = null; }
                 }
                 return validationPoints;
             }

@@ -13,6 +13,7 @@ namespace LorraRex
         {
             Excel.Worksheet LYWorksheet = null;
             Excel.Worksheet TYWorksheet = null;
+            SheetProtect protection = null;
 
             try
             {
@@ -38,7 +39,7 @@ namespace LorraRex
                                     double TY_c2 = TY.GetColumnOfRange("colYr2");
                                     double TY_cCodes = TY.GetColumnOfRange("rA1Codes");
 
-                                    var protection = new SheetProtect(TY);
+                                    protection = new SheetProtect(TY);
                                     protection.CheckProtection();
 
                                     TY.SetRangeValue(LY.GetRangeValue("rAutoValues"), "rAutoValues");
@@ -62,7 +63,11 @@ namespace LorraRex
                                                 }
                                             }
                                         }
-                                        catch { }
+                                        catch (Exception e)
+                                        {
+                                            if (LY.CheckIfRangeExists($"rExpand{i}") && TY.CheckIfRangeExists($"rExpand{i}"))
+                                                ErrorMessage = "A1: " + e.Message;
+                                        }
                                     }
 
                                     double TY_rEnd = TY.GetRowNumberForRange("ExternalFormulas");
@@ -96,6 +101,7 @@ namespace LorraRex
             catch (Exception e)
             {
                 ErrorMessage = "A1: " + e.Message;
+                protection?.Reprotect();
             }
             finally
             {

@@ -32,6 +32,7 @@ namespace LorraRex
             Microsoft.Office.Interop.Excel.Range rTargetRange6 = null;
             Microsoft.Office.Interop.Excel.Range rSourcePropertyRange = null;
             Microsoft.Office.Interop.Excel.Range rTargetPropertyRange = null;
+            SheetProtect lr = null;
 
 
             try
@@ -46,7 +47,7 @@ namespace LorraRex
                     {
                         WS_TY_LandRich = WB_TY.Sheets["Land Rich Entities"];
                         EWSBaseSheet sheetTY_LandRich = new EWSBaseSheet(WS_TY_LandRich);
-                        SheetProtect lr = new SheetProtect(sheetTY_LandRich);
+                        lr = new SheetProtect(sheetTY_LandRich);
                         lr.CheckProtection();
 
                         sheetTY_LandRich.HideShowSheet(true);
@@ -108,6 +109,7 @@ namespace LorraRex
             catch (Exception e)
             {
                 ErrorMessage = "Land rich entities: " + e.Message;
+                lr?.Reprotect(false);
             }
             finally
             {

@@ -46,14 +46,10 @@ namespace LorraRex
 
                             toRange.Value2 = fromRange.Value2;
 
-                            if (fromRange != null)
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(fromRange);
-                            if (toRange != null)
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(toRange);
-                            if (wsLY != null)
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(wsLY);
-                            if (wsTY != null)
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(wsTY);
+                            if (fromRange != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(fromRange); fromRange = null; }
+                            if (toRange != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(toRange); toRange = null; }
+                            if (wsLY != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(wsLY); wsLY = null; }
+                            if (wsTY != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(wsTY); wsTY = null; }
                         }
                     }
                     new EWSBaseSheet("Workbench").SetRangeValue<int>(n2Qty - 1, "N2Qty");

@@ -23,6 +23,7 @@ namespace LorraRex
             Microsoft.Office.Interop.Excel.Range changeDateRange = null;
             Microsoft.Office.Interop.Excel.Range copyRange = null;
             Microsoft.Office.Interop.Excel.Range insertRange = null;
+            SheetProtect protTy = null;
             
             try
             {
@@ -105,7 +106,7 @@ namespace LorraRex
 
                                 // Insert a column
                                 AddinModule.CurrentInstance.ExcelApp.DisplayAlerts = false;
-                                SheetProtect protTy = new SheetProtect(tyQ4bBs);
+                                protTy = new SheetProtect(tyQ4bBs);
                                 protTy.CheckProtection();
                                 double endColTY = tyQ4bBs.GetColumnOfRange("end_ty");
                                 string endColTYAddress = tyQ4bBs.GetAddressOfColumnRange(endColTY, endColTY);
@@ -132,7 +133,7 @@ namespace LorraRex
                 }
             }
             catch (Exception ex)
-            { ErrorMessage = "Q4: " + ex.Message; }
+            { ErrorMessage = "Q4: " + ex.Message; protTy?.Reprotect(false); }
             finally
             {
                 AddinModule.CurrentInstance.ExcelApp.DisplayAlerts = true;

@@ -99,7 +99,7 @@ namespace LorraRex
                         rHyperlinks_LY = rSD_LY[ropSD_LYint];
                         rHyperlinks_TY = rSD_TY[tyPos];
 
-                        if (rHyperlinks_LY.Value2 != "" && rHyperlinks_LY.Value2 != null)
+                        if (Convert.ToString((object)rHyperlinks_LY.Value2) != "" && rHyperlinks_LY.Value2 != null)
                         {
                             rHyperlinks_TY.Formula = rHyperlinks_LY.Formula;
                             rHyperlinks_TY.Font.Name = rHyperlinks_LY.Font.Name;

@@ -141,7 +141,7 @@ namespace LorraRex
             }
             catch (Exception ex)
             {
-                ErrorMessage += (rollForwardSheet?.ErrorMessage ?? sheetName + ": " + ex.Message) + "\n";
+                ErrorMessage += (rollForwardSheet?.ErrorMessage != null ? rollForwardSheet.ErrorMessage + "\n" : "") + sheetName + ": " + ex.Message + "\n";
             }
         }
     }

@@ -29,7 +29,8 @@ namespace LorraRex
         public EWSBaseSheet bsTYV1 { get; set; }
       
         public override void RollForwardSheetData()
-        {            try
+        {            SheetProtect lySheetProt = null;
+            try
             {
                 if (CheckSheetExists(WB_LY, "V1"))            {
                     int rc = AddinModule.CurrentInstance.wsWorkpapers.AddSheet("V1", "");
@@ -41,7 +42,7 @@ namespace LorraRex
                     string strStatus = bsTYV1.reviewStatus.Status;
                     if (strStatus != "LOCKED" && strStatus != "TRACK CHANGES")
                     {
-                        SheetProtect lySheetProt = new SheetProtect("V1");
+                        lySheetProt = new SheetProtect("V1");
                         lySheetProt.CheckProtection();
 
                         if (bsLYV1.GetRangeValue("rT2ChkACC") == "R")
@@ -147,14 +148,14 @@ namespace LorraRex
              }
             }
             catch (Exception ex)
-            { ErrorMessage = "V1: " + ex.Message; }
+            { ErrorMessage = "V1: " + ex.Message; lySheetProt?.Reprotect(false); }
             finally
             {
                 if (lyV1 != null)
-                { Marshal.ReleaseComObject(lyV1); }
+                { Marshal.ReleaseComObject(lyV1); lyV1 = null; }
 
                 if (tyV1 != null)
-                { Marshal.ReleaseComObject(tyV1); }
+                { Marshal.ReleaseComObject(tyV1); tyV1 = null; }
             }
         }
 

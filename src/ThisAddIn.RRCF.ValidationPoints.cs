@@ -24,6 +24,7 @@ namespace LorraRex
             Range tyAssData = null;
             Range lyHeading = null;
             Range lyDescription = null;
+            SheetProtect tySheetProtect = null;
 
             try
             {
@@ -35,7 +36,7 @@ namespace LorraRex
                     EWSBaseSheet LyValPts = new EWSBaseSheet(LyValPoints);
                     EWSBaseSheet TyValPts  = new EWSBaseSheet(TyValPoints);
 
-                    SheetProtect tySheetProtect = new SheetProtect(TyValPts);
+                    tySheetProtect = new SheetProtect(TyValPts);
                     tySheetProtect.CheckProtection();
 
                     double LyValRows = LyValPts.GetRowCountForRange("CVValidationTableData");
@@ -75,6 +76,7 @@ namespace LorraRex
             catch (Exception ex)
             {
                 this.ErrorMessage = "Custom Validation Points: " + ex.Message;
+                tySheetProtect?.Reprotect();
             }
             finally
             {
