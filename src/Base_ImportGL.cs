@@ -136,7 +136,7 @@ namespace LorraRex
                     {
                             rng = COAColumns[rowToInsert, month];
                             rng.Value2 = acc.Balance;
-                        if (rng != null) { Marshal.ReleaseComObject(rng); }
+                        if (rng != null) { Marshal.ReleaseComObject(rng); rng = null; }
                     }
                 }
             }
@@ -190,7 +190,7 @@ namespace LorraRex
                         COAPrefixSuffixRange[i, j] = suffix == string.Empty ? "0" : suffix; j++;
                     }
                     i++;
-                    if (rng != null) { Marshal.ReleaseComObject(rng); }
+                    if (rng != null) { Marshal.ReleaseComObject(rng); rng = null; }
                 }
 
                 firstAccountCellInRange = COA.WS.Cells[2, 1];

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using LorraRex.Properties;
 using Newtonsoft.Json;
@@ -92,7 +93,7 @@ namespace LorraRex
                 string taxCode = "null";
                 if (l.TaxCode != "NONE")
                 {
-                    taxCode = String.Format("\"{0}\"", l.TaxCode);
+                    taxCode = JsonConvert.ToString(l.TaxCode);
                 }
                 if (!firstrow)
                 {
@@ -102,7 +103,7 @@ namespace LorraRex
                 {
                     firstrow = false;
                 }
-                jnlJSON += String.Format("{{\"Date\": \"{0}\",\"AccountCode\": \"{1}\",\"Description\":\"{2}\",\"Amount\":{3},\"TaxAmount\":{4},\"Quantity\":{5},\"Comment\":\"{6}\",\"Reference\":\"{7}\",\"AccountCodeId\":1,\"gstType\":{8}", jnl.JnlDate.ToString("dd/MM/yyyy"), l.Code, l.Description, l.Amount, l.TaxAmount, l.Quantity, l.Narration, jnl.JnlRef, taxCode);
+                jnlJSON += String.Format(CultureInfo.InvariantCulture, "{{\"Date\": \"{0}\",\"AccountCode\": {1},\"Description\":{2},\"Amount\":{3},\"TaxAmount\":{4},\"Quantity\":{5},\"Comment\":{6},\"Reference\":{7},\"AccountCodeId\":1,\"gstType\":{8}", jnl.JnlDate.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), JsonConvert.ToString(l.Code), JsonConvert.ToString(l.Description), l.Amount, l.TaxAmount, l.Quantity, JsonConvert.ToString(l.Narration), JsonConvert.ToString(jnl.JnlRef), taxCode);
                 jnlJSON += "}";
             }
             jnlJSON += "]}";

@@ -342,6 +342,7 @@ namespace LorraRex
                     double topJournalRow = cell.Row + 1;
 
                     Marshal.ReleaseComObject(cell);
+                    cell = null;
 
                     double bottomRow = range.Row;//The row we are passing in
 
@@ -355,6 +356,7 @@ namespace LorraRex
                     double bottomJournalRow = cell.Row;
 
                     Marshal.ReleaseComObject(cell);
+                    cell = null;
 
 
                     currentCell = WS.Cells[topJournalRow, DateCol];
@@ -427,10 +429,11 @@ namespace LorraRex
         {
             Range namedRange = null;
             Range entireRow = null;
+            SheetProtect sheetProtect = null;
 
             try
             {
-                SheetProtect sheetProtect = new SheetProtect(this);
+                sheetProtect = new SheetProtect(this);
                 
                 sheetProtect.CheckProtection();
 
@@ -456,6 +459,7 @@ namespace LorraRex
             }
             catch (Exception ex)
             {
+                sheetProtect?.Reprotect(false);
                 ErrorMessage oError = new ErrorMessage("An error has occurred while trying to add rows to this journal sheet. " + ErrorMessages.ContactSupport, ex.Message);
                 oError.ShowDialog();
                 ErrorLog newErr = new ErrorLog(ex, false);

@@ -431,7 +431,7 @@ namespace LorraRex
                         break;
                 }
                 // Check if last closed is the same as last journal number
-                if ((closedNo == maxNo) || (maxNo == 0))
+                if ((closedNo >= maxNo) || (maxNo == 0))
                 {
                     Cancel();
                     return;

@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using System.Windows.Forms;
@@ -114,7 +115,7 @@ namespace LorraRex
         /// } 
         {
 
-            string convertedJournal = string.Format("{{AmountTaxStatus: 2,JournalStatus: 2,Summary: '{0}',JournalDate: '{1}',Transactions: [", jnl.JnlRef, jnl.JnlDate.ToString("MM/dd/yyyy"));
+            string convertedJournal = string.Format("{{AmountTaxStatus: 2,JournalStatus: 2,Summary: {0},JournalDate: '{1}',Transactions: [", JsonConvert.ToString(jnl.JnlRef), jnl.JnlDate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture));
             bool isFirstJournalLine = true;
 
             foreach (JournalLine journalLine in jnl.JournalLines)
@@ -125,19 +126,19 @@ namespace LorraRex
                 string debitCredit = journalLine.Amount < 0 ? "Credit" : "Debit";
                 decimal journalLineTaxAmount = Math.Abs(journalLine.TaxAmount);
                 decimal journalLineAmount = Math.Abs(journalLine.Amount) - journalLineTaxAmount;
-                string debitCreditAmountStatement = string.Format(",{0}:{1}", debitCredit, journalLineAmount);
+                string debitCreditAmountStatement = string.Format(CultureInfo.InvariantCulture, ",{0}:{1}", debitCredit, journalLineAmount);
 
                 string taxStatement = "";
                 string taxTypeStatement = "";
                 if (journalLineTaxAmount > 0)
                 {
-                    taxStatement = string.Format(",TaxAmount:{0},TaxGroupID:'{1}'", journalLineTaxAmount, GSTId);
+                    taxStatement = string.Format(CultureInfo.InvariantCulture, ",TaxAmount:{0},TaxGroupID:'{1}'", journalLineTaxAmount, GSTId);
                     taxTypeStatement = string.Format(",TransType:{0}", debitCredit == "Debit" ? 2 : 1);
                 }
                 string memoStatement = "";
                 if (journalLine.Narration != "")
                 {
-                    memoStatement = string.Format(", Narration:'{0}'", journalLine.Narration);
+                    memoStatement = string.Format(", Narration:{0}", JsonConvert.ToString(journalLine.Narration));
                 }
                 string separatorToken = "";
                 if (!isFirstJournalLine)

@@ -7,6 +7,7 @@
  * stored client id and restarts the upload without keeping the token.
  */
 using System;
+using System.Globalization;
 using System.Net;
 using Newtonsoft.Json;
 using System.Windows;
@@ -145,7 +146,7 @@ namespace LorraRex
         }
                 
         /// <summary>
-        /// Builds the request body by string concatenation and inserts field values as they are.
+        /// Builds the request body by string concatenation and inserts text values as escaped JSON strings.
         /// The date is written as yyyy-MM-dd, the status as DRAFT and line amounts as tax
         /// inclusive. A comma goes before every line except the first, so two lines give
         /// [{...},{...}].
@@ -154,8 +155,8 @@ namespace LorraRex
         {
             bool firstRow = true;
             
-            string jsonString = string.Format("{{\"Date\": \"{0}\",\"Status\": \"DRAFT\", \"Narration\": \"{1}\", \"LineAmountTypes\": \"Inclusive\",\"JournalLines\": [",
-                   jnl.JnlDate.ToString("yyyy-MM-dd"), jnl.JnlRef);
+            string jsonString = string.Format("{{\"Date\": \"{0}\",\"Status\": \"DRAFT\", \"Narration\": {1}, \"LineAmountTypes\": \"Inclusive\",\"JournalLines\": [",
+                   jnl.JnlDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), JsonConvert.ToString(jnl.JnlRef));
 
 
             foreach (JournalLine line in jnl.JournalLines)
@@ -165,8 +166,8 @@ namespace LorraRex
                 else
                     firstRow = false;
 
-                jsonString = jsonString + string.Format("{{\"Description\": \"{0}\",\"LineAmount\": {1},\"AccountCode\": \"{2}\""
-                       , line.Narration, line.Amount, line.Code);
+                jsonString = jsonString + string.Format(CultureInfo.InvariantCulture, "{{\"Description\": {0},\"LineAmount\": {1},\"AccountCode\": {2}"
+                       , JsonConvert.ToString(line.Narration), line.Amount, JsonConvert.ToString(line.Code));
 
                 // TaxType is sent only when the code is NONE; for any other code the field is
                 // omitted.
@@ -176,7 +177,7 @@ namespace LorraRex
                 // The tracking entries go in one Tracking array on the current line.
                 if (line.Trackings != null && line.Trackings.Count > 0)
                 {
-                    jsonString = jsonString + ", \"Tracking\": [" + string.Join(",", line.Trackings.ConvertAll(track => string.Format("{{\"Name\": \"{0}\",\"Option\":\"{1}\"}}", track.Name, track.Option))) + "]";
+                    jsonString = jsonString + ", \"Tracking\": [" + string.Join(",", line.Trackings.ConvertAll(track => string.Format("{{\"Name\": {0},\"Option\":{1}}}", JsonConvert.ToString(track.Name), JsonConvert.ToString(track.Option)))) + "]";
                 }
                 jsonString = jsonString + "}";
 

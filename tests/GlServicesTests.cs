@@ -409,6 +409,8 @@ namespace LorraRex.Tests
                 Start(session, "Xero - API", XeroTenant);
                 session.Excel.SetCell("D3", "Q9", "Department");
                 session.Excel.SetCell("D3", "R9", "Admin");
+                session.Excel.SetCell("D3", "G12", "ADJ2 \"audit\"");
+                session.Excel.SetCell("D3", "N12", "Fee\\FY26 \"Smith\"");
                 var xero = new X_Jnl_Upload("D3", 3000, 3002);
                 var strict = new JsonLoadSettings { DuplicatePropertyNameHandling = DuplicatePropertyNameHandling.Error };
                 JObject depreciation = JObject.Parse(xero.ConvertJnl(xero.ExtractJournal(3000)), strict);
@@ -418,11 +420,15 @@ namespace LorraRex.Tests
                 Assert.Equal(1000m, (decimal)first["LineAmount"]);
                 Assert.Equal("NONE", (string)first["TaxType"]);
                 Assert.Equal("Region=North Department=Admin", string.Join(" ", first["Tracking"].Select(t => t["Name"] + "=" + t["Option"])));
-                JToken accrual = JObject.Parse(xero.ConvertJnl(xero.ExtractJournal(3001)), strict)["JournalLines"][0];
+                JObject accrualJnl = JObject.Parse(xero.ConvertJnl(xero.ExtractJournal(3001)), strict);
+                JToken accrual = accrualJnl["JournalLines"][0];
+                Assert.Equal("ADJ2 \"audit\"|Fee\\FY26 \"Smith\"", accrualJnl["Narration"] + "|" + accrual["Description"]);
                 Assert.Null(accrual["TaxType"]);
                 Assert.Equal(230m, (decimal)accrual["LineAmount"]);
 
                 session.Excel.SetCell("Setup", "C2", "Reckon One");
+                session.Excel.SetCell("D3", "G15", "Client's sales");
+                session.Excel.SetCell("D3", "N15", "Sales not invoiced at year's end");
                 var reckon = new R_Jnl_Upload("D3", 3000, 3002)
                 {
                     Accounts = new[] { "405", "810", "200", "610" }.Select(code => new COA_Account(code, "", 0, "id" + code)).ToList(),
@@ -430,6 +436,7 @@ namespace LorraRex.Tests
                 };
                 JObject sales = JObject.Parse(reckon.ConvertJnl(reckon.ExtractJournal(3002)));
                 Assert.Equal("03/31/2026", (string)sales["JournalDate"]);
+                Assert.Equal("Client's sales|Sales not invoiced at year's end", sales["Summary"] + "|" + sales["Transactions"][0]["Narration"]);
                 JToken salesLine = sales["Transactions"][0];
                 Assert.Equal("id200", (string)salesLine["AccountingCategoryId"]);
                 Assert.Equal(500m, (decimal)salesLine["Credit"]);

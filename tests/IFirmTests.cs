@@ -217,6 +217,7 @@ namespace LorraRex.Tests
                 Start(session);
                 new iFirmConnect(true);
                 session.WithDialogs(() => new LedgerManager().SaveLedgerId("5526"));
+                session.Excel.SetCell("D3", "N13", "Fee \"FY26\" due to O'Brien\\Audit");
                 var upload = session.WithDialogs(() => new IFirm_Jnl_Upload("D3", 3001, 3001));
                 Journal journal = upload.ExtractJournal(3001);
                 var read = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
@@ -226,6 +227,7 @@ namespace LorraRex.Tests
                 Assert.Equal(JObject.Parse("{'Date':'31/03/2026','AccountCode':'405','Description':'Accrued expenses','Amount':230,'TaxAmount':30,'Quantity':2," +
                     "'Comment':'Accrual of audit fee','Reference':'ADJ2','AccountCodeId':1,'gstType':'G'}").ToString(), posted["TrialBalanceData"][0].ToString());
                 Assert.Equal("810|-230|0|null", string.Join("|", new[] { "AccountCode", "Amount", "TaxAmount", "gstType" }.Select(k => posted["TrialBalanceData"][1][k].ToString(Formatting.None).Trim('"'))));
+                Assert.Equal("Fee \"FY26\" due to O'Brien\\Audit", (string)posted["TrialBalanceData"][1]["Comment"]);
                 Assert.False((bool)JsonConvert.DeserializeObject<JObject>(upload.ConvertJnl(journal, false), read)["Post"]);
 
                 // no ledger chosen (the picker cancelled): nothing is posted

@@ -148,6 +148,8 @@ namespace LorraRex.Tests
                 vm.SelectedJournalTo = "1002";
                 var again = session.WithDialogs(() => { session.Excel.SetCell("D1", "C2", "1002"); return new JournalUploadVM(); });
                 Assert.True(again.Cancelled);
+                // posted beyond the last journal (journals deleted after posting): nothing to post either
+                Assert.True(session.WithDialogs(() => { session.Excel.SetCell("D1", "C2", "1005"); return new JournalUploadVM(); }).Cancelled);
             }
         }
 
