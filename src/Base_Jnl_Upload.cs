@@ -167,7 +167,7 @@ namespace LorraRex
 
                 var amount = 0.0m;
 
-                if (drCell.Value2 != null && !(drCell.Value2 is string))
+                if (drCell.Value2 != null && !(drCell.Value2 is string) && drCell.Value2 != 0)
                     amount = (decimal)drCell.Value2;
                 else if (crCell.Value2 != null)
                     amount = (decimal)crCell.Value2 * -1;
@@ -188,7 +188,7 @@ namespace LorraRex
                     {
                         gstTypeCell = cells[rowNum, this.GSTCodeCol];
 
-                        jLine.TaxCode = gstTypeCell.Value2.ToString();
+                        jLine.TaxCode = gstTypeCell.Value2 == null ? string.Empty : gstTypeCell.Value2.ToString();
                         jLine.TaxAmount = decimal.Round((decimal)tmp, 2);
                     }
                 }

@@ -430,7 +430,7 @@ namespace LorraRex
                             closedNo = 2999;
                         break;
                 }
-                // Check if last closed is the same as last journal number
+                // Check if last closed is the same as (or past) last journal number
                 if ((closedNo >= maxNo) || (maxNo == 0))
                 {
                     Cancel();

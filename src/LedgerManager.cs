@@ -26,6 +26,7 @@ namespace LorraRex
             var form = new frmLedgerSelect();
             form.SetDataContext(selectLedger);
             form.ShowDialog();
+            form.Dispose();
 
             if (selectLedger.SelectedLedger != null)
             {

@@ -64,6 +64,12 @@ namespace LorraRex
         this.uri = client.RequestUserAuthorization(this.State);
         t.ContinueWith((Action<Task<CoreWebView2Environment>>) (completedTask =>
         {
+          if (completedTask.IsFaulted)
+          {
+            new ErrorMessage("An error has occurred while trying to load the authentication form for iFirm. " + ErrorMessages.ContactSupport, completedTask.Exception.ToString()).ShowDialog();
+            new ErrorLog(completedTask.Exception.InnerException, false);
+            return;
+          }
           this.environment = t.Result;
           // Replaces the control built in InitializeComponent, which is never added to Controls;
           // only this instance is shown and wired to events.

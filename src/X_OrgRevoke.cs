@@ -29,21 +29,30 @@ namespace LorraRex
         /// </summary>
         public async void RevokeRefreshToken()
         {
-            // Ensure that right protocol is used
-            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
-            HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create("https://api.xero.com/connect/revocation");
-            request.Method = "POST";
-            request.Headers["Authorization"] = string.Format("Basic {0}", Base64Encode(clientID + ":"));
-            string jsonData = string.Format("token={0}", RefreshToken);
-            Byte[] binaryData = Encoding.UTF8.GetBytes(jsonData);
-            request.ContentType = "application/x-www-form-urlencoded";
-            request.ContentLength = binaryData.Length;
-            using (Stream stream = request.GetRequestStream())
+            try
             {
-                stream.Write(binaryData, 0, binaryData.Length);
+                // Ensure that right protocol is used
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
+                HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create("https://api.xero.com/connect/revocation");
+                request.Method = "POST";
+                request.Headers["Authorization"] = string.Format("Basic {0}", Base64Encode(clientID + ":"));
+                string jsonData = string.Format("token={0}", RefreshToken);
+                Byte[] binaryData = Encoding.UTF8.GetBytes(jsonData);
+                request.ContentType = "application/x-www-form-urlencoded";
+                request.ContentLength = binaryData.Length;
+                using (Stream stream = request.GetRequestStream())
+                {
+                    stream.Write(binaryData, 0, binaryData.Length);
+                }
+                using (WebResponse response = request.GetResponse())
+                {
+                }
             }
-            using (WebResponse response = request.GetResponse())
+            catch (Exception ex)
             {
+                ErrorMessage errFrm = new ErrorMessage("An error has occurred while trying to revoke the Xero connection. " + ErrorMessages.ContactSupport, ex.Message);
+                errFrm.ShowDialog();
+                new ErrorLog(ex, false);
             }
         }
         public static string Base64Encode(string plainText)

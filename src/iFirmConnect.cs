@@ -239,9 +239,10 @@ namespace LorraRex
                 req.Method = "POST";
                 req.ContentType = "application/json";
                 req.ContentLength = System.Text.Encoding.UTF8.GetByteCount(requestBody);
-                System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(req.GetRequestStream());
-                streamWriter.Write(requestBody);
-                streamWriter.Close();
+                using (System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(req.GetRequestStream()))
+                {
+                    streamWriter.Write(requestBody);
+                }
 
                 using (WebResponse response = req.GetResponse())
                 {
