@@ -430,8 +430,8 @@ namespace LorraRex
                             closedNo = 2999;
                         break;
                 }
-                // Check if last closed is the same as last journal number
-                if ((closedNo == maxNo) || (maxNo == 0))
+                // Check if last closed is the same as (or past) last journal number
+                if ((closedNo >= maxNo) || (maxNo == 0))
                 {
                     Cancel();
                     return;
