@@ -257,7 +257,7 @@ namespace LorraRex
 
                 //Check if addin active when starting Excel
                 licenceWrapper.CheckIfActivated();
-                // If any step here throws, the rest is skipped silently, and later steps such as
+                // If any step here throws, the rest is skipped and reported, and later steps such as
                 // the view models stay unset.
                 CheckForProgramUpdates();
 
@@ -266,8 +266,11 @@ namespace LorraRex
                 this.notesVM = new NotesVM();
                 this.supportingDocsVM = new SupportingDocsVM();
             }
-            catch
+            catch (Exception ex)
             {
+                ErrorMessage errFrm = new ErrorMessage("An error has occurred while starting MELRILIX Workpapers. " + ErrorMessages.ContactSupport, ex.Message);
+                errFrm.ShowDialog();
+                new ErrorLog(ex, false);
             }
         }
 

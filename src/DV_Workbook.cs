@@ -37,6 +37,7 @@ namespace LorraRex
                 if (Int32.TryParse(path,out fileId))
                 {
                     fileID = fileId;
+                    hasCardId = false;
                     return true;
                 }
             } else if (HasWorkpaperCardId())

@@ -229,6 +229,7 @@ namespace LorraRex
                         if (wb != null)
                         {
                             Marshal.ReleaseComObject(wb);
+                            wb = null;
                         }
                     }
 
@@ -275,16 +276,21 @@ namespace LorraRex
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 apiUrl = Properties.Settings.Default.DeleteConnectionsURL;
 
-                var response = Task.Run(() => client.GetAsync(apiUrl)).GetAwaiter().GetResult();
+                using (var response = Task.Run(() => client.GetAsync(apiUrl)).GetAwaiter().GetResult())
+                {
+                    response.EnsureSuccessStatusCode();
 
-                response.EnsureSuccessStatusCode();
-
-                return Boolean.Parse(response.Content.ReadAsStringAsync().Result);
+                    return Boolean.Parse(response.Content.ReadAsStringAsync().Result);
+                }
             }
             catch (HttpRequestException ex)
             {
                 ErrorLog errorLog = new ErrorLog(ex);
                 return false; // Return false on error
+            }
+            finally
+            {
+                client.Dispose();
             }
         }
 

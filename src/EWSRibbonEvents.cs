@@ -835,16 +835,22 @@ namespace LorraRex
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
-                // The catch takes no exception variable. The only feedback is the macros-disabled
-                // dialog, shown when events are disabled.
+                // The macros-disabled dialog is shown when events are disabled, otherwise the
+                // error itself; either way it is logged.
                 if (!Functions.AreEventsEnabled())
                 {
                     //see if this is caused by events being disabled via VBA
                     ErrorMessage emsg = new ErrorMessage(ErrorMessages.MacrosDisabled + ErrorMessages.ContactSupport, "");
                     emsg.ShowDialog();
                 }
+                else
+                {
+                    ErrorMessage emsg = new ErrorMessage("An error has occurred while trying to refresh the GL data. " + ErrorMessages.ContactSupport, ex.ToString());
+                    emsg.ShowDialog();
+                }
+                new ErrorLog(ex);
             }
         }
 

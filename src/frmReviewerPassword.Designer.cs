@@ -47,7 +47,7 @@ namespace LorraRex
             // txtPassword
             // 
             this.txtPassword.Location = new System.Drawing.Point(15, 68);
-            this.txtPassword.Multiline = true;
+            this.txtPassword.Multiline = false;
             this.txtPassword.Name = "txtPassword";
             this.txtPassword.Size = new System.Drawing.Size(254, 27);
             this.txtPassword.TabIndex = 1;

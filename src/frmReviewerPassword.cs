@@ -72,8 +72,8 @@ namespace LorraRex
             {
                 string password = GetPassword(i);
                 // Empty level 1 and level 2 passwords are skipped so they cannot match. Level 3 is
-                // compared even when its stored value is empty.
-                if (password != "" || i == 3)
+                // compared even when its stored value is empty, but only while levels 1 and 2 are unset too.
+                if (password != "" || i == 3 && GetPassword(1) == "" && GetPassword(2) == "")
                 {
                     if (enteredPassword == password)
                     {

@@ -122,6 +122,19 @@ namespace LorraRex.Tests
         }
 
         [Fact]
+        public void XeroRefreshWithAnUnreadableBalanceDateSaysSo()
+        {
+            using (var session = new AddinSession())
+            {
+                Start(session, "Xero - API", XeroTenant);
+                session.Excel.SetCell("Workbench", "C5", "31/06/2025");
+                session.Answers.Enqueue("OK");
+                RefreshGL(session);
+                Assert.Contains(session.Dialogs, d => d.Contains("An error has occurred while trying to refresh the GL data"));
+            }
+        }
+
+        [Fact]
         public void XeroUploadJournalStoresTheJournalsAndTheNextTrialBalanceCountsThem()
         {
             using (var session = new AddinSession())
