@@ -71,7 +71,7 @@ namespace LorraRex
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(wb);
 
                 wb = value;
-                wSheets = wb.Sheets;
+                WSheets = wb.Sheets;
             }
         }
 

@@ -207,6 +207,7 @@ namespace LorraRex
             catch
             {
                 Functions.Events_ScreenUpdating(true);
+                throw;
             }
         }
 
@@ -225,6 +226,7 @@ namespace LorraRex
                         ErrorMessages.ContactSupport);
                     errMsg.ShowDialog();
                 }
+                else throw;
             }
         }
 

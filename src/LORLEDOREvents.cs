@@ -62,6 +62,7 @@ namespace LorraRex
                                     frmJnlUpload_LORLEDOR frmUploadJnls = new frmJnlUpload_LORLEDOR();
 
                                     frmUploadJnls.ShowDialog();
+                                    frmUploadJnls.Dispose();
                                 }
                                 catch (Exception ex)
                                 {
@@ -86,6 +87,7 @@ namespace LorraRex
                                     frmJnlUpload_LORLEDOR_iFirm frmUploadJnls = new frmJnlUpload_LORLEDOR_iFirm();
 
                                     frmUploadJnls.ShowDialog();
+                                    frmUploadJnls.Dispose();
                                 }
                                 catch (Exception ex)
                                 {

@@ -65,7 +65,7 @@ namespace LorraRex
                 "               <th class=\"xero-right\">$</th>\r\n" +
                 "           </tr>\r\n" +
                 "       </thead>\r\n" +
-                "       <tbody>", ReportTitle, ClientName, BalanceDate.ToString("dd MMMM yyyy"), BalanceDate.Year, BalanceDate.Year - 1);
+                "       <tbody>", System.Net.WebUtility.HtmlEncode(ReportTitle), System.Net.WebUtility.HtmlEncode(ClientName), BalanceDate.ToString("dd MMMM yyyy"), BalanceDate.Year, BalanceDate.Year - 1);
 
             if (bsWS.CheckIfRangeExists("rSales"))
             {
@@ -172,7 +172,7 @@ namespace LorraRex
                             "               <td class=\"xero-right\">{4}</td>\r\n" +
                             "               <td class=\"xero-right\">{5}</td>\r\n" +
                             "               <td class=\"xero-right\">{6}</td>\r\n" +
-                            "           </tr>", category, tyQty, tyAvg, tyVal, lyQty, lyAvg, lyVal);
+                            "           </tr>", System.Net.WebUtility.HtmlEncode(category), tyQty, tyAvg, tyVal, lyQty, lyAvg, lyVal);
                     }
                 }
                 return retString;

@@ -57,7 +57,9 @@ namespace LorraRex
                     var wbProp = objProps[i];
                     if (wbProp.Name == propertyName)
                     {
-                        return wbProp.Value.ToString();
+                        string value = wbProp.Value.ToString();
+                        Marshal.ReleaseComObject(wbProp);
+                        return value;
                     }
                     if (wbProp != null)
                     {
