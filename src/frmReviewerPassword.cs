@@ -72,8 +72,9 @@ namespace LorraRex
             {
                 string password = GetPassword(i);
                 // Empty level 1 and level 2 passwords are skipped so they cannot match. Level 3 is
-                // compared even when its stored value is empty, but only while levels 1 and 2 are unset too.
-                if (password != "" || i == 3 && GetPassword(1) == "" && GetPassword(2) == "")
+                // compared even when its stored value is empty: an unset Setup password leaves level 3 open,
+                // and View Setup is the only way to reach the very-hidden Setup sheet where it is set.
+                if (password != "" || i == 3)
                 {
                     if (enteredPassword == password)
                     {

@@ -120,19 +120,6 @@ namespace LorraRex.Tests
         }
 
         [Fact]
-        public void WithLevelOneSetAndLevelThreeUnsetAnEmptyPasswordIsRefused()
-        {
-            using (var s = Start("F"))
-            {
-                new EWSBaseSheet("Setup").SetRangeValue("", "fPassword");
-                Click(s, "btnLevel1Review", "");
-                Assert.Contains(s.Dialogs, d => d.StartsWith("Incorrect password"));
-                Assert.Equal(0, ReviewerLock.LevelUnlocked);
-                Assert.Equal((int)EnumSheetStatus.not_started, Stored(s, "F"));
-            }
-        }
-
-        [Fact]
         public void ReconciledShowsTheSheetsB1StateAndGoesToItsRow()
         {
             using (var s = Start("F"))
