@@ -1,6 +1,6 @@
 /*
  * Models one section of validation questions answered yes or no. The Yes and No commands show the
- * selected question's message unless it is null or "N/A", and both set HasSelectedYesNo, which
+ * selected question's message, if any, unless it is null or "N/A", and both set HasSelectedYesNo, which
  * enables SaveSection. Saving writes the section to the "Custom Validation Points" sheet when
  * IsCustom is set, otherwise through RedFlagData for the active sheet. It then rechecks the ribbon
  * and clears the flag. OpenLink launches the selected question's URL through the shell.
@@ -120,19 +120,19 @@ namespace LorraRex
             get
             {
                 if (openLink == null)
-                    openLink = new RelayCommand(param => this.OpenWebLink(), param => true);
+                    openLink = new RelayCommand(param => this.OpenWebLink(), param => SelectedQuestion != null);
 
                 return openLink;
             }
         }
 
         /// <summary>
-        /// The message box appears only when YesMessage is non-null and not "N/A"; the answer is
-        /// flagged in every case.
+        /// The message box appears only when a question is selected and its YesMessage is non-null
+        /// and not "N/A"; the answer is flagged in every case.
         /// </summary>
         public void SetResponseYes()
         {
-            if (SelectedQuestion.YesMessage != null)
+            if (SelectedQuestion?.YesMessage != null)
             {
                 if (SelectedQuestion.YesMessage != "N/A")
                     System.Windows.MessageBox.Show(SelectedQuestion.YesMessage, "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -145,7 +145,7 @@ namespace LorraRex
         /// </summary>
         public void SetResponseNo()
         {
-            if (SelectedQuestion.NoMessage != null)
+            if (SelectedQuestion?.NoMessage != null)
             {
                 if (SelectedQuestion.NoMessage != "N/A")
                     System.Windows.MessageBox.Show(SelectedQuestion.NoMessage, "", MessageBoxButton.OK, MessageBoxImage.Asterisk);

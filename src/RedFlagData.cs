@@ -86,14 +86,18 @@ namespace LorraRex
                                     answer.Value2 = null;
                                 }
                                 System.Runtime.InteropServices.Marshal.ReleaseComObject(answer);
+                                answer = null;
                                 System.Runtime.InteropServices.Marshal.ReleaseComObject(noAnswer);
+                                noAnswer = null;
                             }
                         }
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(question);
+                        question = null;
 
                     }
                            
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(cell);
+                    cell = null;
 
 
                 }
@@ -210,10 +214,13 @@ namespace LorraRex
 
                         }
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(sectionID);
+                        sectionID = null;
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(heading);
+                        heading = null;
 
                     }
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(cell);
+                    cell = null;
                 }
                 return sections;
             }
@@ -297,16 +304,23 @@ namespace LorraRex
                             }
                             questions.Add(questionData);
                             System.Runtime.InteropServices.Marshal.ReleaseComObject(question);
+                            question = null;
                             System.Runtime.InteropServices.Marshal.ReleaseComObject(urlValue);
+                            urlValue = null;
                             System.Runtime.InteropServices.Marshal.ReleaseComObject(messageYes);
+                            messageYes = null;
                             System.Runtime.InteropServices.Marshal.ReleaseComObject(messageNo);
+                            messageNo = null;
                             System.Runtime.InteropServices.Marshal.ReleaseComObject(answer);
+                            answer = null;
                             System.Runtime.InteropServices.Marshal.ReleaseComObject(noAnswer);
+                            noAnswer = null;
 
                         }
 
                     }
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(cell);
+                    cell = null;
 
                 }
                 return questions;

@@ -120,9 +120,9 @@ namespace LorraRex
             {
                 if (this.openDocument == null)
                 {
-                    // Always enabled; it acts on SelectedDocument, the row currently selected in
-                    // the list.
-                    this.openDocument = new RelayCommand(param => this.OpenDocument(), param => true);
+                    // Enabled while a row is selected; it acts on SelectedDocument, the row currently
+                    // selected in the list.
+                    this.openDocument = new RelayCommand(param => this.OpenDocument(), param => SelectedDocument != null);
                 }
                 return this.openDocument;
             }

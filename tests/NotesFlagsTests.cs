@@ -169,6 +169,23 @@ namespace LorraRex.Tests
         }
 
         [Fact]
+        public void AnAnswerGivenBeforeAnyQuestionIsSelectedEnablesSaveAndTheLinkWaitsForAQuestion()
+        {
+            using (var session = new AddinSession())
+            {
+                session.Open();
+                session.AttachAsLicensed();
+                session.Module.redFlagVM.LoadSections("F");
+                RFSection bank = session.Module.redFlagVM.Sections[1];
+                Assert.Null(bank.SelectedQuestion);
+                bank.Questions[0].YesResponse = true;
+                session.WithDialogs(() => bank.ReceiveResponseYes.Execute(null));
+                Assert.True(bank.SaveSection.CanExecute(null));
+                Assert.False(bank.OpenLink.CanExecute(null));
+            }
+        }
+
+        [Fact]
         public void ValidationPointsButtonIsOffForASheetWithoutPointsAndAQuestionsLinkGoesToTheBrowser()
         {
             using (var session = new AddinSession())

@@ -86,6 +86,20 @@ namespace LorraRex.Tests
         }
 
         [Fact]
+        public void OpenDocumentWaitsForADocumentRow()
+        {
+            using (var session = new AddinSession())
+            {
+                session.Open();
+                session.AttachAsLicensed();
+                SupportingDocsVM vm = session.Module.supportingDocsVM;
+                session.WithDialogs(() => vm.LoadSections("F"));
+                Assert.Null(vm.SelectedDocument);
+                Assert.False(vm.OpenDocumentCommand.CanExecute(null));
+            }
+        }
+
+        [Fact]
         public void EmbedOptionEmbedsTheChosenFileAndItOpensFromThePane()
         {
             using (var session = new AddinSession())
