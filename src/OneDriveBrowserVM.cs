@@ -129,7 +129,17 @@ namespace LorraRex
         }
         public async override void ExpandFolder()
         {
-            await LoadFolderFromId(SelectedItem.DriveId, SelectedItem.Id);
+            try
+            {
+                await LoadFolderFromId(SelectedItem.DriveId, SelectedItem.Id);
+            }
+            catch (System.Exception ex)
+            {
+                var emess = new ErrorMessage("An error has occurred while loading items from OneDrive or Sharepoint. " + ErrorMessages.ContactSupport, ex.ToString());
+                emess.ShowDialog();
+                new ErrorLog(ex, false);
+                graphClient = null;
+            }
         }
         public async override void NavigateBack()
         {
@@ -147,7 +157,17 @@ namespace LorraRex
                 newrack = new List<MELRILIX_DriveItem>();
             }
             NavigationList = newrack;
-            await LoadFolderFromId(driveId, selectedId);
+            try
+            {
+                await LoadFolderFromId(driveId, selectedId);
+            }
+            catch (System.Exception ex)
+            {
+                var emess = new ErrorMessage("An error has occurred while loading items from OneDrive or Sharepoint. " + ErrorMessages.ContactSupport, ex.ToString());
+                emess.ShowDialog();
+                new ErrorLog(ex, false);
+                graphClient = null;
+            }
         }
 
         private async Task LoadRootPath()

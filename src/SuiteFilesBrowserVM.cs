@@ -291,11 +291,11 @@ namespace LorraRex
             ViewMyFiles();
         }
 
-        public void ViewMyFiles()
+        public async void ViewMyFiles()
         {
             try
             {
-                LoadFolderFromPath("/");
+                await LoadFolderFromPath("/");
             }
             catch (Exception Ex)
             {
@@ -315,13 +315,13 @@ namespace LorraRex
             }
         }
 
-        public void ViewFilesFromPath(string path)
+        public async void ViewFilesFromPath(string path)
         {
             try
             {
                 // A typed path starts a fresh trail, so after loading it holds only that folder.
                 NavigationList.Clear();
-                LoadFolderFromPath(path);
+                await LoadFolderFromPath(path);
             }
             catch
             {
@@ -343,14 +343,23 @@ namespace LorraRex
             }
         }
 
-        public void ExpandFolder()
+        public async void ExpandFolder()
         {
             // Loads the highlighted item's Url; on success the folder is appended to the end of
             // the trail.
-            LoadFolderFromPath(this.SelectedItem.Url);
+            try
+            {
+                await LoadFolderFromPath(this.SelectedItem.Url);
+            }
+            catch (Exception Ex)
+            {
+                var ErrMsg = new ErrorMessage("An error has occurred while loading files from SuiteFiles. " + ErrorMessages.ContactSupport, Ex.ToString());
+                ErrMsg.ShowDialog();
+                var log = new ErrorLog(Ex, false);
+            }
         }
 
-        public void NavigateBack()
+        public async void NavigateBack()
         {
             // Url is captured before NavigationList is replaced, since the replacement list may no
             // longer contain SelectedLink.
@@ -371,7 +380,16 @@ namespace LorraRex
                 list = new List<MELRILIX_DriveItem>();
             }
             NavigationList = list;
-            LoadFolderFromPath(urlFrom);
+            try
+            {
+                await LoadFolderFromPath(urlFrom);
+            }
+            catch (Exception Ex)
+            {
+                var ErrMsg = new ErrorMessage("An error has occurred while loading files from SuiteFiles. " + ErrorMessages.ContactSupport, Ex.ToString());
+                ErrMsg.ShowDialog();
+                var log = new ErrorLog(Ex, false);
+            }
         }
 
         public void ShowWork(bool working)
@@ -386,7 +404,7 @@ namespace LorraRex
 
         #region processing
         
-        private async void LoadFolderFromPath(string path)
+        private async Task LoadFolderFromPath(string path)
         {
             // Sign-in is attempted only when no access token is held.
             if (SuiteFilesConnection.AccessToken == null || "" == SuiteFilesConnection.AccessToken)

@@ -216,6 +216,25 @@ namespace LorraRex.Tests
         }
 
         [Fact]
+        public void SuiteFilesPickerReportsAFolderItCannotFetch()
+        {
+            using (var session = new AddinSession())
+            {
+                session.Open();
+                SuiteFilesConnection.AccessToken = "token";   // signed in; the service is not reachable here
+                try
+                {
+                    var browser = new SuiteFilesBrowserVM();
+                    session.Answers.Enqueue("OK");
+                    session.WithDialogs(() => browser.ViewMyFiles());
+                    Assert.Contains(session.Dialogs, d => d.Contains("loading files from SuiteFiles"));
+                    Assert.False(browser.IsWorking);
+                }
+                finally { SuiteFilesConnection.AccessToken = null; }
+            }
+        }
+
+        [Fact]
         public void FyiPickerSearchesTheStandInAndStoresADownloadLink()
         {
             using (var session = new AddinSession())
