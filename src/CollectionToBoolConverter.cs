@@ -8,8 +8,8 @@ namespace LorraRex
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            var b1 = (bool)values[0];
-            var b2 = (bool)values[1];
+            var b1 = values[0] is bool && (bool)values[0];
+            var b2 = values[1] is bool && (bool)values[1];
             return b1 || b2;
         }
 

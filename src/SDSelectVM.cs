@@ -385,6 +385,7 @@ namespace LorraRex
                 // Blocks until the browser closes; the selection is read from CurrentItems only
                 // after that.
                 frmOneDrive.ShowDialog();
+                driveBrowser.FormClosing -= DriveBrowser_FormClosing;
                 Functions.Events_ScreenUpdating(false);
                 if (driveBrowser.CurrentItems.Any(i => i.IsSelected))
                 {
@@ -588,6 +589,7 @@ namespace LorraRex
                     driveBrowser.ViewMyFiles();
                 }
                 frmOneDrive.ShowDialog();
+                driveBrowser.FormClosing -= DriveBrowser_FormClosing;
 
                 if (driveBrowser.CurrentItems.Any(i => i.IsSelected))
                 {
@@ -595,9 +597,9 @@ namespace LorraRex
                     List<MELRILIX_DriveItem> selectedItems = driveBrowser.CurrentItems.Where(i => i.IsSelected).ToList();
                     foreach (MELRILIX_DriveItem item in selectedItems)
                     {
-                        // The item Url is escaped and made absolute, then the fragment
+                        // The item Url is made absolute, then the fragment
                         // documents.aspx#/folder/ is shortened to documents.aspx#/.
-                        string linkPath = SuiteFilesConnection.GetAbsolutePath(Uri.EscapeUriString(item.Url));
+                        string linkPath = SuiteFilesConnection.GetAbsolutePath(item.Url);
                         linkPath = linkPath.Replace("documents.aspx#/folder/", "documents.aspx#/");
                         if (item.Url.IndexOf("&") > -1)
                         {

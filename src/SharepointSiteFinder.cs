@@ -4,6 +4,7 @@ using Microsoft.Graph.Models;
 using Microsoft.Kiota.Abstractions;
 using Microsoft.Kiota.Abstractions.Authentication;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace LorraRex
@@ -49,7 +50,9 @@ namespace LorraRex
 
             if (sites?.Value != null && sites.Value.Count > 0)
             {
-                return sites.Value[0].Id;
+                // The search also finds names that only contain siteName, so an exact name comes first.
+                var site = sites.Value.FirstOrDefault(s => string.Equals(s.Name, siteName, StringComparison.OrdinalIgnoreCase) || string.Equals(s.DisplayName, siteName, StringComparison.OrdinalIgnoreCase));
+                return (site ?? sites.Value[0]).Id;
             }
             else
             {

@@ -103,11 +103,10 @@ namespace LorraRex
 
         public static SF_ContextAtPath GetContextAtPath(string path)
         {
-            // An ampersand would otherwise end the path parameter early, because EscapeUriString
-            // does not escape it.
-            path = path.Replace("&", "%26");
+            // EscapeDataString escapes every reserved character, so an ampersand, hash, plus or
+            // percent sign stays part of the path parameter.
             // The bool is formatted by string.Format, so the URL carries "False".
-            string json = GetWebResponse(string.Format("https://api.thefullsuite.com/partner/Files/GetContextAtPath?accessToken={0}&path={1}&forceShowArchived={2}&appkey={3}", AccessToken, Uri.EscapeUriString(path), false, appKey));
+            string json = GetWebResponse(string.Format("https://api.thefullsuite.com/partner/Files/GetContextAtPath?accessToken={0}&path={1}&forceShowArchived={2}&appkey={3}", AccessToken, Uri.EscapeDataString(path), false, appKey));
             // Newtonsoft matches JSON fields to properties by name, and fields missing from the
             // reply keep their default values.
             return Newtonsoft.Json.JsonConvert.DeserializeObject<SF_ContextAtPath>(json);
@@ -115,7 +114,7 @@ namespace LorraRex
 
         public static string GetAbsolutePath(string path)
         {
-            string json = GetWebResponse(string.Format("https://api.thefullsuite.com/partner/Files/GetAbsolutePath?accessToken={0}&path={1}&appkey={2}", AccessToken, path, appKey));
+            string json = GetWebResponse(string.Format("https://api.thefullsuite.com/partner/Files/GetAbsolutePath?accessToken={0}&path={1}&appkey={2}", AccessToken, Uri.EscapeDataString(path), appKey));
             // Only the AbsolutePath field of the reply is returned to the caller.
             return Newtonsoft.Json.JsonConvert.DeserializeObject<SF_AbsolutePath>(json).AbsolutePath;
         }
@@ -171,12 +170,12 @@ namespace LorraRex
         public string DisplayTitle { get; set; }
         public string Name { get; set; }
         public int ID { get; set; }
-        public int Size { get; set; }
+        public long Size { get; set; }
         public string ETag { get; set; }
         public DateTime RelevantDate { get; set; }
         public DateTime LastModifiedDate { get; set; }
         public DateTime CreatedDate { get; set; }
-        public int SizeLong { get; set; }
+        public long SizeLong { get; set; }
         public string ModifiedBy { get; set; }
         public object UniqueID { get; set; }
     }

@@ -188,6 +188,7 @@ namespace LorraRex
             Excel.Range allRows = null;
             Excel.Range lastRowIfEmpty = null;
             Excel.Range RowToCopyRange = null;
+            SheetProtect sheetProtect = null;
 
             try
             {
@@ -214,7 +215,7 @@ namespace LorraRex
                     }
                 }
 
-                SheetProtect sheetProtect = new SheetProtect(this);
+                sheetProtect = new SheetProtect(this);
                 sheetProtect.CheckProtection();
 
                 // Copy the row
@@ -228,6 +229,7 @@ namespace LorraRex
             }
             catch (Exception ex)
             {
+                sheetProtect?.Reprotect();
                 ErrorMessage frm = new ErrorMessage("An error has occurred while trying to add a row to the supporting docs sheet. " + ErrorMessages.ContactSupport, ex.ToString());
                 frm.ShowDialog();
                 new ErrorLog(ex, false);
@@ -431,7 +433,7 @@ namespace LorraRex
             try
             {
                 sdHyperlinkHeadingRange = WS.Range[GetHyperlinkRangeAddressForSection(sectionName)];
-                for (double i = 1; i < sdHyperlinkHeadingRange.Cells.Count; i++)
+                for (double i = 1; i <= sdHyperlinkHeadingRange.Cells.Count; i++)
                 {
                     rg = sdHyperlinkHeadingRange.Cells[i];
                     if (rg.Value2 == null)
@@ -454,7 +456,7 @@ namespace LorraRex
                     }
                     else
                     {
-                        if (rg != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(rg);
+                        if (rg != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(rg); rg = null; }
                         // check next
                     }
                 }
