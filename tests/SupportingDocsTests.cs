@@ -86,6 +86,20 @@ namespace LorraRex.Tests
         }
 
         [Fact]
+        public void OpenDocumentWaitsForADocumentRow()
+        {
+            using (var session = new AddinSession())
+            {
+                session.Open();
+                session.AttachAsLicensed();
+                SupportingDocsVM vm = session.Module.supportingDocsVM;
+                session.WithDialogs(() => vm.LoadSections("F"));
+                Assert.Null(vm.SelectedDocument);
+                Assert.False(vm.OpenDocumentCommand.CanExecute(null));
+            }
+        }
+
+        [Fact]
         public void EmbedOptionEmbedsTheChosenFileAndItOpensFromThePane()
         {
             using (var session = new AddinSession())
@@ -198,6 +212,25 @@ namespace LorraRex.Tests
             {
                 System.Windows.Forms.Application.DoEvents();
                 Thread.Sleep(10);
+            }
+        }
+
+        [Fact]
+        public void SuiteFilesPickerReportsAFolderItCannotFetch()
+        {
+            using (var session = new AddinSession())
+            {
+                session.Open();
+                SuiteFilesConnection.AccessToken = "token";   // signed in; the service is not reachable here
+                try
+                {
+                    var browser = new SuiteFilesBrowserVM();
+                    session.Answers.Enqueue("OK");
+                    session.WithDialogs(() => browser.ViewMyFiles());
+                    Assert.Contains(session.Dialogs, d => d.Contains("loading files from SuiteFiles"));
+                    Assert.False(browser.IsWorking);
+                }
+                finally { SuiteFilesConnection.AccessToken = null; }
             }
         }
 
