@@ -195,6 +195,7 @@ namespace LorraRex {
                 if (lastRow != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(lastRow);
                 if (rows != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(rows);
                 protect.Reprotect(false);
+                ExcelApp.ScreenUpdating = true;
             }
         }
 

@@ -211,7 +211,7 @@ namespace LorraRex
                                 counter = Check_Delete_HeaderRows(cll, counter);
                             }
 
-                            if (cll != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(cll);
+                            if (cll != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(cll); cll = null; }
                         }
                     }
                 }
@@ -336,7 +336,7 @@ namespace LorraRex
                         }
                     }
 
-                    if (glAccount != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(glAccount);
+                    if (glAccount != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(glAccount); glAccount = null; }
                 }
             }
             catch (Exception ex)

@@ -19,8 +19,8 @@ namespace LorraRex
         {
             base.PrepareWorksheet_Multi(sheetData);
 
-            string refFormula1 = string.Format("=iferror('{0}'!ODGST,0)", WS.Name);
-            string refFormula2 = string.Format("=iferror('{0}'!UCGST,0)", WS.Name);
+            string refFormula1 = string.Format("=iferror('{0}'!ODGST,0)", WS.Name.Replace("'", "''"));
+            string refFormula2 = string.Format("=iferror('{0}'!UCGST,0)", WS.Name.Replace("'", "''"));
 
             thisWorkbook.hiddenSheet.SetSheetData<string>(WS.Name, "F1ODGST", refFormula1, isFunction: true);
             thisWorkbook.hiddenSheet.SetSheetData<string>(WS.Name, "F1UCGST", refFormula2, isFunction: true);

@@ -46,15 +46,15 @@ namespace LorraRex {
 
                 // Current Bank
                 cellBank = wsKeyRange[rowNumber, GetColumnOfRange("colBank_accounts")];
-                cellBank.Formula = "=IFERROR(" + tabName + "!nameBank,\"\")";
+                cellBank.Formula = "=IFERROR('" + tabName.Replace("'", "''") + "'!nameBank,\"\")";
 
                 // Current Balance
                 cellBalance = wsKeyRange[rowNumber, GetColumnOfRange("colBank_statement_balance")];
-                cellBalance.Formula = "=IFERROR(SUM('" + tabName + "'!bank_statement_bal),\"\")";
+                cellBalance.Formula = "=IFERROR(SUM('" + tabName.Replace("'", "''") + "'!bank_statement_bal),\"\")";
 
                 // General Ledger
                 cellGL = wsKeyRange[rowNumber, GetColumnOfRange("colGeneral_ledger")];
-                cellGL.Formula = "=IFERROR(" + tabName + "!GLBal,\"\")";
+                cellGL.Formula = "=IFERROR('" + tabName.Replace("'", "''") + "'!GLBal,\"\")";
 
                 // Protection
                 sp.Reprotect(false);

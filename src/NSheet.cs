@@ -65,11 +65,11 @@ namespace LorraRex {
 
                 // Level I name
                 cellName = wsKeyRange[rowNumber, GetColumnOfRange("colN1Name")];
-                cellName.Formula = "=IFERROR(" + tabName + "!rAccountName,\"\")";
+                cellName.Formula = "=IFERROR('" + tabName.Replace("'", "''") + "'!rAccountName,\"\")";
 
                 // Level I Balance
                 cellBalance = wsKeyRange[rowNumber, GetColumnOfRange("colN1Balance")];
-                cellBalance.Formula = "=IFERROR(" + tabName + "!rClosingBal,\"\")";
+                cellBalance.Formula = "=IFERROR('" + tabName.Replace("'", "''") + "'!rClosingBal,\"\")";
 
                 // Protection
                 sp.Reprotect(false);

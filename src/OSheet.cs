@@ -70,7 +70,7 @@ namespace LorraRex
                     term_NG = cRG[newRow, GetColumnOfRange("colTerm")];
 
                     aInt_NG = cRG[newRow, GetColumnOfRange("colAccruedInt")];
-                    aInt_NG.Formula = string.Format("=IFERROR({0}!amountOBalance,\"\")", tabName);
+                    aInt_NG.Formula = string.Format("=IFERROR('{0}'!amountOBalance,\"\")", tabName.Replace("'", "''"));
 
                     if (Decimal.Parse(vers) > 2021)
                     {
@@ -82,11 +82,11 @@ namespace LorraRex
                     }
                 }
 
-                len_NG.Formula = string.Format("=IFERROR({0}!Lender,\"\")", tabName);
-                bInt_NG.Formula = string.Format("=IFERROR({0}!Business,\"\")", tabName);
-                pInt_NG.Formula = string.Format("=IFERROR({0}!Private,\"\")", tabName);
-                curr_NG.Formula = string.Format("=IFERROR({0}!Current,\"\")", tabName);
-                term_NG.Formula = string.Format("=IFERROR({0}!Term,\"\")", tabName);
+                len_NG.Formula = string.Format("=IFERROR('{0}'!Lender,\"\")", tabName.Replace("'", "''"));
+                bInt_NG.Formula = string.Format("=IFERROR('{0}'!Business,\"\")", tabName.Replace("'", "''"));
+                pInt_NG.Formula = string.Format("=IFERROR('{0}'!Private,\"\")", tabName.Replace("'", "''"));
+                curr_NG.Formula = string.Format("=IFERROR('{0}'!Current,\"\")", tabName.Replace("'", "''"));
+                term_NG.Formula = string.Format("=IFERROR('{0}'!Term,\"\")", tabName.Replace("'", "''"));
 
                 sp.Reprotect(false);
             }

@@ -42,22 +42,22 @@ namespace LorraRex
                 fRG = cRG[newRow, c]; fRG.Value2 = tabName;
 
                 ownNG = fRG.get_Offset(0, 1);
-                ownNG.Formula = string.Format("=IFERROR({0}!Lender,\"\")", tabName);
+                ownNG.Formula = string.Format("=IFERROR('{0}'!Lender,\"\")", tabName.Replace("'", "''"));
 
                 intNG = ownNG.get_Offset(0, 1);
-                intNG.Formula = string.Format("=IFERROR({0}!Interest,\"\")", tabName);
+                intNG.Formula = string.Format("=IFERROR('{0}'!Interest,\"\")", tabName.Replace("'", "''"));
 
                 balNG = intNG.get_Offset(0, 1);
-                balNG.Formula = string.Format("=IFERROR({0}!Balance,\"\")", tabName);
+                balNG.Formula = string.Format("=IFERROR('{0}'!Balance,\"\")", tabName.Replace("'", "''"));
 
                 unexNG = balNG.get_Offset(0, 1);
-                unexNG.Formula = string.Format("=IFERROR({0}!Unexpired,\"\")", tabName);
+                unexNG.Formula = string.Format("=IFERROR('{0}'!Unexpired,\"\")", tabName.Replace("'", "''"));
 
                 currNG = unexNG.get_Offset(0, 1);
-                currNG.Formula = string.Format("=IFERROR({0}!Current,\"\")", tabName);
+                currNG.Formula = string.Format("=IFERROR('{0}'!Current,\"\")", tabName.Replace("'", "''"));
 
                 termNG = currNG.get_Offset(0, 1);
-                termNG.Formula = string.Format("=IFERROR({0}!Term,\"\")", tabName);
+                termNG.Formula = string.Format("=IFERROR('{0}'!Term,\"\")", tabName.Replace("'", "''"));
 
                 sp.Reprotect(false);
             }

@@ -50,7 +50,7 @@ namespace LorraRex
         *-----------------------------------------------------------------*
         * This function handles the sheet activate functionality.        *
         ******************************************************************/
-        public new void HandleSheetActivate()
+        public override void HandleSheetActivate()
         {
             base.HandleSheetActivate();
 
@@ -65,7 +65,7 @@ namespace LorraRex
         *-----------------------------------------------------------------*
         * This function handles the sheet update functionality.          *
         ******************************************************************/
-        public void HandleSheetUpdate(Excel.Range range)
+        public override void HandleSheetUpdate(Excel.Range range)
         {
             Functions.Events_ScreenUpdating(false);
 

@@ -127,6 +127,21 @@ namespace LorraRex.Tests
         }
 
         [Fact]
+        public void A4CopyingTheGLCodesTurnsScreenUpdatingBackOn()
+        {
+            using (var session = new AddinSession())
+            {
+                var wb = OpenAttached(session);
+                session.Excel.EnableEvents = false; // no codes to copy or to write formulas for
+                foreach (var (sheet, cell) in new[] { ("A4", "F7"), ("B1", "F40"), ("Setup", "A1Source6") })
+                    Cell(wb, sheet, cell).Value2 = null;
+                session.Excel.EnableEvents = true;
+                session.WithDialogs(() => session.Excel.ClickHyperlink("A4", "B2"));
+                Assert.True(session.Excel.ScreenUpdating);
+            }
+        }
+
+        [Fact]
         public void A4ExportsTheIR10BoxesToANewWorkbook()
         {
             using (var session = new AddinSession())
@@ -214,8 +229,8 @@ namespace LorraRex.Tests
                 Assert.Equal(new[] { "F1.1", "F1.2" }, new[] { "B6", "B7" }.Select(a => Text(wb, "F", a)));
                 Assert.Equal("=IFERROR(F1.2!nameBank,\"\")", Cell(wb, "F", "C7").Formula);
                 Assert.Equal("O1.1", Text(wb, "O", "B6"));
-                Assert.Equal("=IFERROR(O1.1!Lender,\"\")", Cell(wb, "O", "C6").Formula);
-                Assert.Equal("=IFERROR(O1.1!amountOBalance,\"\")", Cell(wb, "O", "H6").Formula);
+                Assert.Equal("=IFERROR('O1.1'!Lender,\"\")", Cell(wb, "O", "C6").Formula);
+                Assert.Equal("=IFERROR('O1.1'!amountOBalance,\"\")", Cell(wb, "O", "H6").Formula);
                 Assert.StartsWith("=IFERROR(-INDEX('B1'!A1:W1000,MATCH(\"O1.1\",CLTabName,0)", Cell(wb, "O", "I6").Formula);
                 Assert.DoesNotContain(session.Dialogs, d => d.Contains("error"));
             }
@@ -257,7 +272,7 @@ namespace LorraRex.Tests
                 string output = session.Output.ToString();
                 Assert.Contains("Run: O1Change(", output);
                 Assert.Equal("P2.1", Text(wb, "P", "B6"));
-                Assert.Equal("=IFERROR(P2.1!Lender,\"\")", Cell(wb, "P", "C6").Formula);
+                Assert.Equal("=IFERROR('P2.1'!Lender,\"\")", Cell(wb, "P", "C6").Formula);
                 Assert.False(Hidden(wb, "P2.1", "B12"));
                 Assert.True(Hidden(wb, "P2.1", "B13"));
                 // More periods than the cap: the row-limit box, then the 312 period rows (10-321) show.

@@ -61,7 +61,7 @@ namespace LorraRex.Tests
                 Assert.Equal("=IFERROR(N1.2!rAccountName,\"\")", Cell(wb, "N", "C6").Formula);
                 Assert.Equal("=IFERROR(N1.2!rClosingBal,\"\")", Cell(wb, "N", "D6").Formula);
                 Assert.Equal(new[] { "N2.1", "N2.2" }, new[] { "B10", "B11" }.Select(a => Text(wb, "N", a)));
-                Assert.Equal("=IFERROR(N2.2!rClosingBal,\"\")", Cell(wb, "N", "D11").Formula);
+                Assert.Equal("=IFERROR('N2.2'!rClosingBal,\"\")", Cell(wb, "N", "D11").Formula);
                 // a sheet already on the lead sheet keeps its one row
                 session.WithDialogs(() => new NSheet("N").AddNewRowForSheetN("N1.2", "N1"));
                 Assert.Equal("$B$4:$B$7", Address(wb, "N", "rN1Summary"));
@@ -77,8 +77,8 @@ namespace LorraRex.Tests
                 var wb = OpenAttached(session);
                 session.WithDialogs(() => session.Module.ShowMultiSheets("P1", 1, 0));
                 Assert.Equal("P1.1", Text(wb, "P", "B6"));
-                Assert.Equal("=IFERROR(P1.1!Lender,\"\")", Cell(wb, "P", "C6").Formula);
-                Assert.Equal("=IFERROR(P1.1!Term,\"\")", Cell(wb, "P", "H6").Formula);
+                Assert.Equal("=IFERROR('P1.1'!Lender,\"\")", Cell(wb, "P", "C6").Formula);
+                Assert.Equal("=IFERROR('P1.1'!Term,\"\")", Cell(wb, "P", "H6").Formula);
             }
         }
 
@@ -95,8 +95,8 @@ namespace LorraRex.Tests
                     session.Excel.SetCell("R", "C3", "Portfolio");
                     session.Excel.ClickHyperlink("R", "B4");
                 });
-                Assert.Equal("=IFERROR(IF(R1.2!rPropertyName=\"\",\"Property 2\",R1.2!rPropertyName),\"\")", Cell(wb, "R", "E18").Formula);
-                Assert.Equal("=IFERROR(IF(E10=\"R\",R1.2!rNetIncome,\"\"),\"\")", Cell(wb, "R", "E19").Formula);
+                Assert.Equal("=IFERROR(IF('R1.2'!rPropertyName=\"\",\"Property 2\",'R1.2'!rPropertyName),\"\")", Cell(wb, "R", "E18").Formula);
+                Assert.Equal("=IFERROR(IF(E10=\"R\",'R1.2'!rNetIncome,\"\"),\"\")", Cell(wb, "R", "E19").Formula);
                 Assert.Equal("", Cell(wb, "R", "rPropertyName").Formula);
                 Assert.Equal("$F$18", Address(wb, "R", "rPropertyName"));
                 Assert.False(Hidden(wb, "R", "A20"));
@@ -116,6 +116,44 @@ namespace LorraRex.Tests
                 session.WithDialogs(() => session.Excel.SetCell("Land Rich Entities", "C3", "3"));
                 Assert.Equal(logged, wb.XL.Worksheet("ErrorLog").LastRowUsed().RowNumber());
                 Assert.Equal("$A$6:$F$10", Address(wb, "Land Rich Entities", "rLR_OwnerList"));
+            }
+        }
+
+        [Fact]
+        public void RentalPropertyOtherInterestReadsItsOwnOtherInterest()
+        {
+            using (var session = new AddinSession())
+            {
+                var wb = OpenAttached(session);
+                string[] names = { "rIncomeOther", "rTotalInterest", "rOtherInterest", "rIncomeOtherNI", "rRentalIncomeNI", "rRentalExpensesNI" };
+                for (int i = 0; i < names.Length; i++)
+                    Sheet(wb, "R").Names.Add(names[i], $"=R!$E${22 + i}");
+                session.WithDialogs(() => session.Module.ShowMultiSheets("R1", 2, 1));
+                Assert.Equal("=IFERROR(IF(E10=\"R\",'R1.2'!rOtherInterest,\"\"),\"\")", Cell(wb, "R", "E24").Formula);
+            }
+        }
+
+        [Fact]
+        public void LeadSheetRowsReadARenamedSheetWithASpaceInItsName()
+        {
+            using (var session = new AddinSession())
+            {
+                var wb = OpenAttached(session);
+                session.WithDialogs(() =>
+                {
+                    session.Module.ShowMultiSheets("F1", 1, 0);
+                    session.Module.ShowMultiSheets("N1", 2, 1);
+                });
+                Sheet(wb, "F1.1").Name = "F1 Main";
+                Sheet(wb, "N1.2").Name = "N1 Loan";
+                Cell(wb, "F1 Main", "nameBank").Value2 = "Main account";
+                session.WithDialogs(() =>
+                {
+                    new FSheet("F").AddNewRowForSheet("F1 Main");
+                    new NSheet("N").AddNewRowForSheetN("N1 Loan", "N1");
+                });
+                Assert.Equal("Main account", Text(wb, "F", "C7"));
+                Assert.Equal("J Shareholder", Text(wb, "N", "C7"));
             }
         }
 
