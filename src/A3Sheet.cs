@@ -116,7 +116,7 @@ namespace LorraRex
                 statusCol = this.WS["StatusCol", Type.Missing];
                 int iStatusCol = statusCol.Column;
 
-                for (int i = 1; i < commentCol.Count; i++)
+                for (int i = 1; i <= commentCol.Count; i++)
                 {
                     statusResult = commentCol[i, Type.Missing];
 

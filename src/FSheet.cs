@@ -19,11 +19,12 @@ namespace LorraRex {
             Microsoft.Office.Interop.Excel.Range cellBalance = null;
             Microsoft.Office.Interop.Excel.Range cellGL = null;
             Microsoft.Office.Interop.Excel.Range summaryRange = null;
+            SheetProtect sp = null;
 
             try
             {
                 // Protection
-                SheetProtect sp = new SheetProtect(this);
+                sp = new SheetProtect(this);
                 sp.CheckProtection();
 
                 // Retrieve row number from the WpRef table
@@ -61,6 +62,7 @@ namespace LorraRex {
             }
             catch (Exception ex)
             {
+                sp?.Reprotect(false);
                 ErrorMessage errFrm = new ErrorMessage("An error has occurred while trying to add formulas to the Bank reconciliation lead sheet (F). " + ErrorMessages.ContactSupport, ex.Message);
                 errFrm.ShowDialog();
                 new ErrorLog(ex, false);

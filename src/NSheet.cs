@@ -40,11 +40,12 @@ namespace LorraRex {
             Microsoft.Office.Interop.Excel.Range wcell = null;
             Microsoft.Office.Interop.Excel.Range cellName = null;
             Microsoft.Office.Interop.Excel.Range cellBalance = null;
+            SheetProtect sp = null;
 
             try
             {
                 // Protection
-                SheetProtect sp = new SheetProtect(this);
+                sp = new SheetProtect(this);
                 sp.CheckProtection();
 
                 // Retrieve row number from the WpRef table
@@ -76,6 +77,7 @@ namespace LorraRex {
             }
             catch (Exception ex)
             {
+                sp?.Reprotect(false);
                 ErrorMessage errFrm = new ErrorMessage("An error has occurred while trying to add formulas to the current accounts header sheet (N). " + ErrorMessages.ContactSupport, ex.Message);
                 errFrm.ShowDialog();
                 new ErrorLog(ex, false);

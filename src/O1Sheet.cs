@@ -51,12 +51,18 @@ namespace LorraRex
             {
                 ExcelApp.Run("GoalSeekO1");
             }
-            catch
+            catch (Exception ex)
             {
                 if (!Functions.AreEventsEnabled())
                 {
                     ErrorMessage eMsg = new ErrorMessage(ErrorMessages.MacrosDisabled + ErrorMessages.ContactSupport, "");
                     eMsg.ShowDialog();
+                }
+                else
+                {
+                    ErrorMessage eMsg = new ErrorMessage("An error has occurred while trying to run the goal seek on this sheet. " + ErrorMessages.ContactSupport, ex.Message);
+                    eMsg.ShowDialog();
+                    new ErrorLog(ex, false);
                 }
             }
         }

@@ -22,10 +22,11 @@ namespace LorraRex
             Microsoft.Office.Interop.Excel.Range aInt_NG = null;
             Microsoft.Office.Interop.Excel.Range currLY_NG = null;
             Microsoft.Office.Interop.Excel.Range termLY_NG = null;
+            SheetProtect sp = null;
 
             try
             {
-                SheetProtect sp = new SheetProtect(this);
+                sp = new SheetProtect(this);
                 sp.CheckProtection();
 
                 double newRow = GetRowNumberForValue("rOSummary", tabName);
@@ -92,6 +93,7 @@ namespace LorraRex
             }
             catch (Exception x)
             {
+                sp?.Reprotect(false);
                 ErrorMessage eMsg = new ErrorMessage("An error has occurred while trying to add formulas to the term loans header sheet (O). " + ErrorMessages.ContactSupport,
                     x.Message);
                 eMsg.ShowDialog();

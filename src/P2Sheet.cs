@@ -108,12 +108,18 @@ namespace LorraRex
                     Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
                     Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
             }
-            catch
+            catch (Exception ex)
             {
                 if (!Functions.AreEventsEnabled())
                 {
                     ErrorMessage pMacrosDisabled = new ErrorMessage(string.Format("{0}{1}", ErrorMessages.MacrosDisabled, ErrorMessages.ContactSupport), "");
                     pMacrosDisabled.ShowDialog();
+                }
+                else
+                {
+                    ErrorMessage pErr = new ErrorMessage(string.Format("An error has occurred whilst trying to run the goal seek on this sheet. {0}", ErrorMessages.ContactSupport), ex.ToString());
+                    pErr.ShowDialog();
+                    new ErrorLog(ex, false);
                 }
             }
         }

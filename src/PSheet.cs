@@ -20,10 +20,11 @@ namespace LorraRex
             Microsoft.Office.Interop.Excel.Range unexNG = null;
             Microsoft.Office.Interop.Excel.Range currNG = null;
             Microsoft.Office.Interop.Excel.Range termNG = null;
+            SheetProtect sp = null;
 
             try
             {
-                SheetProtect sp = new SheetProtect(this);
+                sp = new SheetProtect(this);
                 sp.CheckProtection();
 
                 double newRow = GetRowNumberForValue("rPSummary", tabName);
@@ -63,6 +64,7 @@ namespace LorraRex
             }
             catch (Exception x)
             {
+                sp?.Reprotect(false);
                 ErrorMessage eMsg = new ErrorMessage("An error has occurred while trying to add formulas to the hire purchase header sheet (P). " + ErrorMessages.ContactSupport,
                     x.Message);
                 eMsg.ShowDialog();

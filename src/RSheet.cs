@@ -30,9 +30,10 @@ namespace LorraRex
         public void AddNewColumnForSheet(string tabName)
         {
             //Add a new rental property to the R sheet
+            SheetProtect sheetProt = null;
             try
             {
-                SheetProtect sheetProt = new SheetProtect(this);
+                sheetProt = new SheetProtect(this);
                 sheetProt.CheckProtection();
 
                 //Ensure the R sheet references to the R1.X sheet are updated
@@ -121,6 +122,7 @@ namespace LorraRex
             }
             catch (Exception ex)
             {
+                sheetProt?.Reprotect(false);
                 ErrorMessage message = new ErrorMessage("An error has occurred while trying to add a property to the rental header sheet (R). " + ErrorMessages.ContactSupport, ex.Message);
                 message.ShowDialog();
                 new ErrorLog(ex, false);

@@ -83,12 +83,18 @@ namespace LorraRex
                     Type.Missing,
                     Type.Missing);
             }
-            catch
+            catch (Exception ex)
             {
                 if (!AreEventsEnabled())
                 {
                     ErrorMessage frm = new ErrorMessage(ErrorMessages.MacrosDisabled + ErrorMessages.ContactSupport, "");
                     frm.ShowDialog();
+                }
+                else
+                {
+                    ErrorMessage frm = new ErrorMessage("An error has occurred while trying to run the goal seek on this sheet. " + ErrorMessages.ContactSupport, ex.Message);
+                    frm.ShowDialog();
+                    new ErrorLog(ex, false);
                 }
             }
         }
