@@ -19,11 +19,12 @@ namespace LorraRex {
             Microsoft.Office.Interop.Excel.Range cellBalance = null;
             Microsoft.Office.Interop.Excel.Range cellGL = null;
             Microsoft.Office.Interop.Excel.Range summaryRange = null;
+            SheetProtect sp = null;
 
             try
             {
                 // Protection
-                SheetProtect sp = new SheetProtect(this);
+                sp = new SheetProtect(this);
                 sp.CheckProtection();
 
                 // Retrieve row number from the WpRef table
@@ -46,21 +47,22 @@ namespace LorraRex {
 
                 // Current Bank
                 cellBank = wsKeyRange[rowNumber, GetColumnOfRange("colBank_accounts")];
-                cellBank.Formula = "=IFERROR(" + tabName + "!nameBank,\"\")";
+                cellBank.Formula = "=IFERROR('" + tabName.Replace("'", "''") + "'!nameBank,\"\")";
 
                 // Current Balance
                 cellBalance = wsKeyRange[rowNumber, GetColumnOfRange("colBank_statement_balance")];
-                cellBalance.Formula = "=IFERROR(SUM('" + tabName + "'!bank_statement_bal),\"\")";
+                cellBalance.Formula = "=IFERROR(SUM('" + tabName.Replace("'", "''") + "'!bank_statement_bal),\"\")";
 
                 // General Ledger
                 cellGL = wsKeyRange[rowNumber, GetColumnOfRange("colGeneral_ledger")];
-                cellGL.Formula = "=IFERROR(" + tabName + "!GLBal,\"\")";
+                cellGL.Formula = "=IFERROR('" + tabName.Replace("'", "''") + "'!GLBal,\"\")";
 
                 // Protection
                 sp.Reprotect(false);
             }
             catch (Exception ex)
             {
+                sp?.Reprotect(false);
                 ErrorMessage errFrm = new ErrorMessage("An error has occurred while trying to add formulas to the Bank reconciliation lead sheet (F). " + ErrorMessages.ContactSupport, ex.Message);
                 errFrm.ShowDialog();
                 new ErrorLog(ex, false);

@@ -40,11 +40,12 @@ namespace LorraRex {
             Microsoft.Office.Interop.Excel.Range wcell = null;
             Microsoft.Office.Interop.Excel.Range cellName = null;
             Microsoft.Office.Interop.Excel.Range cellBalance = null;
+            SheetProtect sp = null;
 
             try
             {
                 // Protection
-                SheetProtect sp = new SheetProtect(this);
+                sp = new SheetProtect(this);
                 sp.CheckProtection();
 
                 // Retrieve row number from the WpRef table
@@ -65,17 +66,18 @@ namespace LorraRex {
 
                 // Level I name
                 cellName = wsKeyRange[rowNumber, GetColumnOfRange("colN1Name")];
-                cellName.Formula = "=IFERROR(" + tabName + "!rAccountName,\"\")";
+                cellName.Formula = "=IFERROR('" + tabName.Replace("'", "''") + "'!rAccountName,\"\")";
 
                 // Level I Balance
                 cellBalance = wsKeyRange[rowNumber, GetColumnOfRange("colN1Balance")];
-                cellBalance.Formula = "=IFERROR(" + tabName + "!rClosingBal,\"\")";
+                cellBalance.Formula = "=IFERROR('" + tabName.Replace("'", "''") + "'!rClosingBal,\"\")";
 
                 // Protection
                 sp.Reprotect(false);
             }
             catch (Exception ex)
             {
+                sp?.Reprotect(false);
                 ErrorMessage errFrm = new ErrorMessage("An error has occurred while trying to add formulas to the current accounts header sheet (N). " + ErrorMessages.ContactSupport, ex.Message);
                 errFrm.ShowDialog();
                 new ErrorLog(ex, false);

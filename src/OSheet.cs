@@ -22,10 +22,11 @@ namespace LorraRex
             Microsoft.Office.Interop.Excel.Range aInt_NG = null;
             Microsoft.Office.Interop.Excel.Range currLY_NG = null;
             Microsoft.Office.Interop.Excel.Range termLY_NG = null;
+            SheetProtect sp = null;
 
             try
             {
-                SheetProtect sp = new SheetProtect(this);
+                sp = new SheetProtect(this);
                 sp.CheckProtection();
 
                 double newRow = GetRowNumberForValue("rOSummary", tabName);
@@ -70,7 +71,7 @@ namespace LorraRex
                     term_NG = cRG[newRow, GetColumnOfRange("colTerm")];
 
                     aInt_NG = cRG[newRow, GetColumnOfRange("colAccruedInt")];
-                    aInt_NG.Formula = string.Format("=IFERROR({0}!amountOBalance,\"\")", tabName);
+                    aInt_NG.Formula = string.Format("=IFERROR('{0}'!amountOBalance,\"\")", tabName.Replace("'", "''"));
 
                     if (Decimal.Parse(vers) > 2021)
                     {
@@ -82,16 +83,17 @@ namespace LorraRex
                     }
                 }
 
-                len_NG.Formula = string.Format("=IFERROR({0}!Lender,\"\")", tabName);
-                bInt_NG.Formula = string.Format("=IFERROR({0}!Business,\"\")", tabName);
-                pInt_NG.Formula = string.Format("=IFERROR({0}!Private,\"\")", tabName);
-                curr_NG.Formula = string.Format("=IFERROR({0}!Current,\"\")", tabName);
-                term_NG.Formula = string.Format("=IFERROR({0}!Term,\"\")", tabName);
+                len_NG.Formula = string.Format("=IFERROR('{0}'!Lender,\"\")", tabName.Replace("'", "''"));
+                bInt_NG.Formula = string.Format("=IFERROR('{0}'!Business,\"\")", tabName.Replace("'", "''"));
+                pInt_NG.Formula = string.Format("=IFERROR('{0}'!Private,\"\")", tabName.Replace("'", "''"));
+                curr_NG.Formula = string.Format("=IFERROR('{0}'!Current,\"\")", tabName.Replace("'", "''"));
+                term_NG.Formula = string.Format("=IFERROR('{0}'!Term,\"\")", tabName.Replace("'", "''"));
 
                 sp.Reprotect(false);
             }
             catch (Exception x)
             {
+                sp?.Reprotect(false);
                 ErrorMessage eMsg = new ErrorMessage("An error has occurred while trying to add formulas to the term loans header sheet (O). " + ErrorMessages.ContactSupport,
                     x.Message);
                 eMsg.ShowDialog();
