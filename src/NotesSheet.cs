@@ -181,7 +181,7 @@ namespace LorraRex
                 newCellComment = this.CommentCol == null ? newCellTab.Offset[0, 3] : this.WS.Cells[newCellTab.Row, this.CommentCol.Column];
                 newCellStatus = this.StatusCol == null ? newCellTab.Offset[0, 4] : this.WS.Cells[newCellTab.Row, this.StatusCol.Column];
 
-                newCellTab.Formula = string.Format("=HYPERLINK(\"#{1}A1\",\"{0}\")", note.RefSheet, "'" + note.RefSheet.Replace("'", "''") + "'!");
+                newCellTab.Formula = string.Format("=HYPERLINK(\"#'{1}'!A1\",\"{0}\")", note.RefSheet, note.RefSheet.Replace("'", "''"));
                 newCellDate.Value2 = DateTime.Now.ToOADate();
                 newCellAuthor.Value2 = note.Author;
                 newCellComment.Value2 = note.NoteText;
