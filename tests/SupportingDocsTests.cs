@@ -221,7 +221,9 @@ namespace LorraRex.Tests
             using (var session = new AddinSession())
             {
                 session.Open();
-                SuiteFilesConnection.AccessToken = "token";   // signed in; the service is not reachable here
+                SuiteFilesConnection.AccessToken = "token";   // signed in; the request goes to a closed port on this machine
+                var proxy = System.Net.WebRequest.DefaultWebProxy;
+                System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:1");
                 try
                 {
                     var browser = new SuiteFilesBrowserVM();
@@ -230,7 +232,7 @@ namespace LorraRex.Tests
                     Assert.Contains(session.Dialogs, d => d.Contains("loading files from SuiteFiles"));
                     Assert.False(browser.IsWorking);
                 }
-                finally { SuiteFilesConnection.AccessToken = null; }
+                finally { SuiteFilesConnection.AccessToken = null; System.Net.WebRequest.DefaultWebProxy = proxy; }
             }
         }
 
