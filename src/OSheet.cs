@@ -26,6 +26,7 @@ namespace LorraRex
 
             try
             {
+                string quotedTabName = tabName.Replace("'", "''"); // a sheet name in a formula, quoted as Excel does
                 sp = new SheetProtect(this);
                 sp.CheckProtection();
 
@@ -71,7 +72,7 @@ namespace LorraRex
                     term_NG = cRG[newRow, GetColumnOfRange("colTerm")];
 
                     aInt_NG = cRG[newRow, GetColumnOfRange("colAccruedInt")];
-                    aInt_NG.Formula = string.Format("=IFERROR('{0}'!amountOBalance,\"\")", tabName.Replace("'", "''"));
+                    aInt_NG.Formula = string.Format("=IFERROR('{0}'!amountOBalance,\"\")", quotedTabName);
 
                     if (Decimal.Parse(vers) > 2021)
                     {
@@ -83,11 +84,11 @@ namespace LorraRex
                     }
                 }
 
-                len_NG.Formula = string.Format("=IFERROR('{0}'!Lender,\"\")", tabName.Replace("'", "''"));
-                bInt_NG.Formula = string.Format("=IFERROR('{0}'!Business,\"\")", tabName.Replace("'", "''"));
-                pInt_NG.Formula = string.Format("=IFERROR('{0}'!Private,\"\")", tabName.Replace("'", "''"));
-                curr_NG.Formula = string.Format("=IFERROR('{0}'!Current,\"\")", tabName.Replace("'", "''"));
-                term_NG.Formula = string.Format("=IFERROR('{0}'!Term,\"\")", tabName.Replace("'", "''"));
+                len_NG.Formula = string.Format("=IFERROR('{0}'!Lender,\"\")", quotedTabName);
+                bInt_NG.Formula = string.Format("=IFERROR('{0}'!Business,\"\")", quotedTabName);
+                pInt_NG.Formula = string.Format("=IFERROR('{0}'!Private,\"\")", quotedTabName);
+                curr_NG.Formula = string.Format("=IFERROR('{0}'!Current,\"\")", quotedTabName);
+                term_NG.Formula = string.Format("=IFERROR('{0}'!Term,\"\")", quotedTabName);
 
                 sp.Reprotect(false);
             }

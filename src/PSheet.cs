@@ -24,6 +24,7 @@ namespace LorraRex
 
             try
             {
+                string quotedTabName = tabName.Replace("'", "''"); // a sheet name in a formula, quoted as Excel does
                 sp = new SheetProtect(this);
                 sp.CheckProtection();
 
@@ -43,22 +44,22 @@ namespace LorraRex
                 fRG = cRG[newRow, c]; fRG.Value2 = tabName;
 
                 ownNG = fRG.get_Offset(0, 1);
-                ownNG.Formula = string.Format("=IFERROR('{0}'!Lender,\"\")", tabName.Replace("'", "''"));
+                ownNG.Formula = string.Format("=IFERROR('{0}'!Lender,\"\")", quotedTabName);
 
                 intNG = ownNG.get_Offset(0, 1);
-                intNG.Formula = string.Format("=IFERROR('{0}'!Interest,\"\")", tabName.Replace("'", "''"));
+                intNG.Formula = string.Format("=IFERROR('{0}'!Interest,\"\")", quotedTabName);
 
                 balNG = intNG.get_Offset(0, 1);
-                balNG.Formula = string.Format("=IFERROR('{0}'!Balance,\"\")", tabName.Replace("'", "''"));
+                balNG.Formula = string.Format("=IFERROR('{0}'!Balance,\"\")", quotedTabName);
 
                 unexNG = balNG.get_Offset(0, 1);
-                unexNG.Formula = string.Format("=IFERROR('{0}'!Unexpired,\"\")", tabName.Replace("'", "''"));
+                unexNG.Formula = string.Format("=IFERROR('{0}'!Unexpired,\"\")", quotedTabName);
 
                 currNG = unexNG.get_Offset(0, 1);
-                currNG.Formula = string.Format("=IFERROR('{0}'!Current,\"\")", tabName.Replace("'", "''"));
+                currNG.Formula = string.Format("=IFERROR('{0}'!Current,\"\")", quotedTabName);
 
                 termNG = currNG.get_Offset(0, 1);
-                termNG.Formula = string.Format("=IFERROR('{0}'!Term,\"\")", tabName.Replace("'", "''"));
+                termNG.Formula = string.Format("=IFERROR('{0}'!Term,\"\")", quotedTabName);
 
                 sp.Reprotect(false);
             }

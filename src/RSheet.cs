@@ -33,6 +33,7 @@ namespace LorraRex
             SheetProtect sheetProt = null;
             try
             {
+                string quotedTabName = tabName.Replace("'", "''"); // a sheet name in a formula, quoted as Excel does
                 sheetProt = new SheetProtect(this);
                 sheetProt.CheckProtection();
 
@@ -41,9 +42,9 @@ namespace LorraRex
 
                 //Update names to reference the new worksheet
 
-                SetRangeFormula(string.Format(@"=IFERROR(IF('{0}'!rPropertyName="""",""Property {1}"",'{0}'!rPropertyName),"""")", tabName.Replace("'", "''"), propertyID), "rPropertyName");
+                SetRangeFormula(string.Format(@"=IFERROR(IF('{0}'!rPropertyName="""",""Property {1}"",'{0}'!rPropertyName),"""")", quotedTabName, propertyID), "rPropertyName");
                 string rIncludePropertyAddress = this.GetAddressOfNamedRange("rIncludeProperty").Replace("$", ""); //replace $ to be able to get it from within the string
-                SetRangeFormula(string.Format(@"=IFERROR(IF({0}=""R"",'{1}'!rNetIncome,""""),"""")", rIncludePropertyAddress, tabName.Replace("'", "''")), "rNetIncome");
+                SetRangeFormula(string.Format(@"=IFERROR(IF({0}=""R"",'{1}'!rNetIncome,""""),"""")", rIncludePropertyAddress, quotedTabName), "rNetIncome");
 
                 //Check for rental income, if rental income exists then rental exepenses and rental income exist
                 if (CheckIfRangeExists("rRentalIncome"))
@@ -51,26 +52,26 @@ namespace LorraRex
                     HideShowRows("rRentalIncome", false, false);
                     HideShowRows("rRentalExpenses", false, false);
 
-                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}=""R"",'{1}'!rRentalIncome,""""),"""")", rIncludePropertyAddress, tabName.Replace("'", "''")), "rRentalIncome");
-                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}=""R"",'{1}'!rRentalExpenses,""""),"""")", rIncludePropertyAddress, tabName.Replace("'", "''")), "rRentalExpenses");                
+                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}=""R"",'{1}'!rRentalIncome,""""),"""")", rIncludePropertyAddress, quotedTabName), "rRentalIncome");
+                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}=""R"",'{1}'!rRentalExpenses,""""),"""")", rIncludePropertyAddress, quotedTabName), "rRentalExpenses");                
                 }
 
                 //Check for disallowed interested and update if exists
                 if (CheckIfRangeExists("rInterestDenied"))
                 {
                     string rTaxable = this.GetAddressOfNamedRange("rTaxable").Replace("$", "");
-                    SetRangeFormula(string.Format(@"=IFERROR(IF(AND({0}<>""No"",{0}<>""""),'{1}'!rTotalDisallowedInterest,0),0)", rTaxable, tabName.Replace("'", "''")), "rInterestDenied");
+                    SetRangeFormula(string.Format(@"=IFERROR(IF(AND({0}<>""No"",{0}<>""""),'{1}'!rTotalDisallowedInterest,0),0)", rTaxable, quotedTabName), "rInterestDenied");
                 }
 
                 //Income other
                 if (CheckIfRangeExists("rIncomeOther"))
                 {
-                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}=""R"",'{1}'!rOtherIncome,""""),"""")", rIncludePropertyAddress, tabName.Replace("'", "''")), "rIncomeOther");
-                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}=""R"",'{1}'!rTotalInterest-'{1}'!rOtherInterest,""""),"""")", rIncludePropertyAddress, tabName.Replace("'", "''")), "rTotalInterest");
-                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}=""R"",'{1}'!rOtherInterest,""""),"""")", rIncludePropertyAddress, tabName.Replace("'", "''")), "rOtherInterest");
-                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}<>""R"",'{1}'!rOtherIncome,""""),"""")", rIncludePropertyAddress, tabName.Replace("'", "''")), "rIncomeOtherNI");
-                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}<>""R"",'{1}'!rRentalIncome,""""),"""")", rIncludePropertyAddress, tabName.Replace("'", "''")), "rRentalIncomeNI");
-                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}<>""R"",'{1}'!rRentalExpenses,""""),"""")", rIncludePropertyAddress, tabName.Replace("'", "''")), "rRentalExpensesNI");
+                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}=""R"",'{1}'!rOtherIncome,""""),"""")", rIncludePropertyAddress, quotedTabName), "rIncomeOther");
+                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}=""R"",'{1}'!rTotalInterest-'{1}'!rOtherInterest,""""),"""")", rIncludePropertyAddress, quotedTabName), "rTotalInterest");
+                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}=""R"",'{1}'!rOtherInterest,""""),"""")", rIncludePropertyAddress, quotedTabName), "rOtherInterest");
+                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}<>""R"",'{1}'!rOtherIncome,""""),"""")", rIncludePropertyAddress, quotedTabName), "rIncomeOtherNI");
+                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}<>""R"",'{1}'!rRentalIncome,""""),"""")", rIncludePropertyAddress, quotedTabName), "rRentalIncomeNI");
+                    SetRangeFormula(string.Format(@"=IFERROR(IF({0}<>""R"",'{1}'!rRentalExpenses,""""),"""")", rIncludePropertyAddress, quotedTabName), "rRentalExpensesNI");
                 }
 
                 
