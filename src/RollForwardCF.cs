@@ -8,7 +8,7 @@ namespace LorraRex
         public override void RollForwardSheetData()
         {
             Worksheet wsLY = null, wsTY = null;
-            Range LY_col = null, LY_Range = null, TY_Range = null;
+            Range TY_col = null, LY_Range = null, TY_Range = null;
             int result;
 
             try
@@ -22,24 +22,24 @@ namespace LorraRex
                         wsLY = WB_LY.Sheets["CF"];
                         wsTY = WB_TY.Sheets["CF"];
 
-                        EWSBaseSheet TY_EWS = new EWSBaseSheet(wsLY);
-                        EWSBaseSheet LY_EWS = new EWSBaseSheet(wsTY);
-                        string ReviewStatus = LY_EWS.reviewStatus.Status;
+                        EWSBaseSheet LY_EWS = new EWSBaseSheet(wsLY);
+                        EWSBaseSheet TY_EWS = new EWSBaseSheet(wsTY);
+                        string ReviewStatus = TY_EWS.reviewStatus.Status;
 
                         if (ReviewStatus != "LOCKED" && ReviewStatus != "TRACK CHANGES")
                             {
-                                double totalRowsDataLY = TY_EWS.GetLastUsedRowInRange("CommentCol");
+                                double totalRowsDataLY = LY_EWS.GetLastUsedRowInRange("CommentCol");
                                 if (totalRowsDataLY > 0)
                                 {
-                                    double totalRowsResTY = LY_EWS.GetLastRowInRange("CommentCol") - 1;
-                                    LY_col = wsTY.Range["CommentCol"];
+                                    double totalRowsResTY = TY_EWS.GetLastRowInRange("CommentCol") - 1;
+                                    TY_col = wsTY.Range["CommentCol"];
                                     if (totalRowsDataLY > totalRowsResTY)
                                         for (double i = totalRowsResTY; i <= totalRowsDataLY; i++)
                                         {   // add extra rows as required
-                                            LY_EWS.CheckForExpandableRange_AddRow(LY_col);
+                                            TY_EWS.CheckForExpandableRange_AddRow(TY_col);
                                         }
 
-                                    string TY_RangeLine = string.Format("B{0}:H{1}", LY_col.Row, totalRowsDataLY);
+                                    string TY_RangeLine = string.Format("B{0}:H{1}", TY_col.Row, totalRowsDataLY);
 
                                     LY_Range = wsLY.Range[TY_RangeLine];
                                     TY_Range = wsTY.Range[TY_RangeLine];
@@ -60,8 +60,8 @@ namespace LorraRex
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(wsLY);
                 if (wsTY != null)
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(wsTY);
-                if (LY_col != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(LY_col);
+                if (TY_col != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(TY_col);
                 if (LY_Range != null)
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(LY_Range);
                 if (TY_Range != null)

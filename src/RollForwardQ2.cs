@@ -20,35 +20,35 @@ namespace LorraRex
                         wsLY = WB_LY.Sheets["Q2"];
                         wsTY = WB_TY.Sheets["Q2"];
 
-                        EWSBaseSheet TY_EWS = new EWSBaseSheet(wsLY);
-                        EWSBaseSheet LY_EWS = new EWSBaseSheet(wsTY);
-                        string ReviewStatus = LY_EWS.reviewStatus.Status;
+                        EWSBaseSheet LY_EWS = new EWSBaseSheet(wsLY);
+                        EWSBaseSheet TY_EWS = new EWSBaseSheet(wsTY);
+                        string ReviewStatus = TY_EWS.reviewStatus.Status;
                         if (ReviewStatus != "LOCKED" && ReviewStatus != "TRACK CHANGES")
                         {
-                            SheetProtect SP = new SheetProtect(LY_EWS);
+                            SheetProtect SP = new SheetProtect(TY_EWS);
                             SP.CheckProtection();
                             int rExpand = 1;
-                            while (TY_EWS.CheckIfRangeExists(string.Format("rExpand{0}", rExpand)))
+                            while (LY_EWS.CheckIfRangeExists(string.Format("rExpand{0}", rExpand)))
                             {
-                                double FromStart = TY_EWS.GetFirstRowInRange(string.Format("rExpand{0}", rExpand));
-                                double FromLength = TY_EWS.GetLastRowInRange(string.Format("rExpand{0}", rExpand)) - FromStart + 1;
-                                double ToStart = LY_EWS.GetFirstRowInRange(string.Format("rExpand{0}", rExpand));
-                                double ToLength = LY_EWS.GetLastRowInRange(string.Format("rExpand{0}", rExpand)) - ToStart + 1;
+                                double FromStart = LY_EWS.GetFirstRowInRange(string.Format("rExpand{0}", rExpand));
+                                double FromLength = LY_EWS.GetLastRowInRange(string.Format("rExpand{0}", rExpand)) - FromStart + 1;
+                                double ToStart = TY_EWS.GetFirstRowInRange(string.Format("rExpand{0}", rExpand));
+                                double ToLength = TY_EWS.GetLastRowInRange(string.Format("rExpand{0}", rExpand)) - ToStart + 1;
                                 if (FromLength > ToLength)
                                     for (double k = ToLength; k < FromLength; k++)
                                     {   // add extra rows as required
-                                        double EndRow = LY_EWS.GetFirstRowInRange(string.Format("rExpand{0}End", rExpand));
-                                        LY_EWS.CopyAndInsertRow<double>(EndRow, 0);
+                                        double EndRow = TY_EWS.GetFirstRowInRange(string.Format("rExpand{0}End", rExpand));
+                                        TY_EWS.CopyAndInsertRow<double>(EndRow, 0);
                                     }
                                 string CellValue;
                                 for (double j = 0; j < FromLength; j = j + 1)
                                 {
                                     double iRowFrom = FromStart + j;
                                     double iRowTo = ToStart + j;
-                                    CellValue = TY_EWS.GetRangeValue_R1C1(iRowFrom, 3);
-                                    LY_EWS.SetRangeValue_R1C1(CellValue, iRowTo, 3);
-                                    CellValue = TY_EWS.GetRangeValue_R1C1(iRowFrom, 10);
-                                    LY_EWS.SetRangeValue_R1C1(CellValue, iRowTo, 6);
+                                    CellValue = LY_EWS.GetRangeValue_R1C1(iRowFrom, 3);
+                                    TY_EWS.SetRangeValue_R1C1(CellValue, iRowTo, 3);
+                                    CellValue = LY_EWS.GetRangeValue_R1C1(iRowFrom, 10);
+                                    TY_EWS.SetRangeValue_R1C1(CellValue, iRowTo, 6);
                                 }
                                 rExpand = rExpand + 1;
                             }
