@@ -48,27 +48,27 @@ namespace LorraRex
                                     double.TryParse(LyI2.GetRangeValue("version"), out LyVersion);
                                     string Name;
                                     string Date;
-                                    decimal Number;
-                                    int Value;
+                                    decimal Value;
+                                    int Number;
                                     if (LyVersion >= 2026)
                                     {
                                         Name = LyI2.GetRangeValue(string.Format("s{0}Name", share.ToString()));
                                         Date = LyI2.GetRangeValue(string.Format("s{0}Date", share.ToString()));
-                                        decimal.TryParse(LyI2.GetRangeValue(string.Format("s{0}ClosingVal", share.ToString())), out Number);
-                                        int.TryParse(LyI2.GetRangeValue(string.Format("s{0}ClosingNum", share.ToString())), out Value);
+                                        decimal.TryParse(LyI2.GetRangeValue(string.Format("s{0}ClosingVal", share.ToString())), out Value);
+                                        int.TryParse(LyI2.GetRangeValue(string.Format("s{0}ClosingNum", share.ToString())), out Number);
                                     }
                                     else
                                     {
                                         double LyRow = LyI2.GetFirstRowInRange("rShare" + share.ToString());
                                         Name = LyI2.GetRangeValue_R1C1(LyRow + 2, 3);
                                         Date = LyI2.GetRangeValue_R1C1(LyRow + 2, 9);
-                                        decimal.TryParse(LyI2.GetRangeValue_R1C1(LyRow + 11, 9), out Number);
-                                        int.TryParse(LyI2.GetRangeValue_R1C1(LyRow + 11, 8), out Value);
+                                        decimal.TryParse(LyI2.GetRangeValue_R1C1(LyRow + 11, 9), out Value);
+                                        int.TryParse(LyI2.GetRangeValue_R1C1(LyRow + 11, 8), out Number);
                                     }
                                     TyI2.SetRangeValue<string>(Name, string.Format("s{0}Name", share.ToString()));
                                     TyI2.SetRangeValue<string>(Date, string.Format("s{0}Date", share.ToString()));
-                                    TyI2.SetRangeValue<decimal>(Number, string.Format("s{0}OpenVal", share.ToString()));
-                                    TyI2.SetRangeValue<int>(Value, string.Format("s{0}OpenNum", share.ToString()));
+                                    TyI2.SetRangeValue<decimal>(Value, string.Format("s{0}OpenVal", share.ToString()));
+                                    TyI2.SetRangeValue<int>(Number, string.Format("s{0}OpenNum", share.ToString()));
                                 }
                             }
                         }
