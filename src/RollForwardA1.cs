@@ -19,8 +19,8 @@ namespace LorraRex
             {
                 if (CheckSheetExists(WB_LY, "A1"))
                 {
-                    var m = AddinModule.CurrentInstance.wsWorkpapers.AddSheet("A1");
-                    if (m == 1 || m == 2)
+                    var sheetResult = AddinModule.CurrentInstance.wsWorkpapers.AddSheet("A1");
+                    if (sheetResult == 1 || sheetResult == 2)
                     {
                         LYWorksheet = WB_LY.Sheets["A1"];
                         TYWorksheet = WB_TY.Sheets["A1"];
@@ -31,8 +31,8 @@ namespace LorraRex
                         {
                             if (version > 2025.1)
                             {
-                                var bType = TY.reviewStatus.Status;
-                                if (bType != "LOCKED" && bType != "TRACK CHANGES")
+                                var status = TY.reviewStatus.Status;
+                                if (status != "LOCKED" && status != "TRACK CHANGES")
                                 {
                                     double LY_cStart = TY.GetColumnOfRange("colCurrent");
                                     double TY_c1 = TY.GetColumnOfRange("colYr1");

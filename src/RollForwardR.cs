@@ -56,9 +56,9 @@ namespace LorraRex
                     if (wsLYR.CheckIfRangeExists("rCalcMethod"))
                     {
 
-                        int iColsToAdd = 0;
-                        iColsToAdd = AddinModule.CurrentInstance.wsWorkpapers.AddSheet("R");
-                        if (iColsToAdd == 1 || iColsToAdd == 2)
+                        int sheetResult = 0;
+                        sheetResult = AddinModule.CurrentInstance.wsWorkpapers.AddSheet("R");
+                        if (sheetResult == 1 || sheetResult == 2)
                         {
                             WS_TY_R = WB_TY.Sheets["R"];
 
