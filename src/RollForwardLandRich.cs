@@ -68,11 +68,11 @@ namespace LorraRex
                         double iLY_CarryForward = wsLY_LandRich.GetColumnOfRange("colCarryFoward");
                         if (iLY_CarryForward == 0) { iLY_CarryForward = 10; };//Perform a check to make sure the carryforward column exists on the table
 
-                        double iLY_LYDisallowedAmount = sheetTY_LandRich.GetColumnOfRange("colLYDisallowed");
-                        if (iLY_LYDisallowedAmount == 0) { iLY_LYDisallowedAmount = 8; }; //Perform a check to make sure the lylosses column exists on the table
+                        double iTY_LYDisallowedAmount = sheetTY_LandRich.GetColumnOfRange("colLYDisallowed");
+                        if (iTY_LYDisallowedAmount == 0) { iTY_LYDisallowedAmount = 8; }; //Perform a check to make sure the lylosses column exists on the table
 
                         rSourceRange3 = rSourceRange1.Offset[1, iLY_CarryForward - 1];
-                        rTargetRange3 = rTargetRange1.Offset[1, iLY_LYDisallowedAmount - 1];
+                        rTargetRange3 = rTargetRange1.Offset[1, iTY_LYDisallowedAmount - 1];
                         rTargetRange3.Value2 = rSourceRange3.Value2;
 
                         #region "Copy Disallowed Interest to next year for Collection"
@@ -89,7 +89,7 @@ namespace LorraRex
                             rTargetPropertyRange = WS_TY_LandRich.Range["rLR_Property" + Convert.ToString(i)];
 
                             rSourceRange6 = rSourcePropertyRange.Offset[1, iLY_CarryForward - 1];
-                            rTargetRange6 = rTargetPropertyRange.Offset[1, iLY_LYDisallowedAmount - 1];
+                            rTargetRange6 = rTargetPropertyRange.Offset[1, iTY_LYDisallowedAmount - 1];
                             rTargetRange6.Value2 = rSourceRange6.Value2;
                             i++;
 

@@ -110,11 +110,11 @@ namespace LorraRex
                                 protTy.CheckProtection();
                                 double endColTY = tyQ4bBs.GetColumnOfRange("end_ty");
                                 string endColTYAddress = tyQ4bBs.GetAddressOfColumnRange(endColTY, endColTY);
-                                Excel.Range colAddress = tyQ4b.get_Range(endColTYAddress);
+                                Excel.Range endColTYRange = tyQ4b.get_Range(endColTYAddress);
                                 string insertTargetRange = lyQ4bBs.GetAddressOfColumnRange(colSharesChangeStart, colSharesChangeEnd);
                                 insertRange = lyQ4b.get_Range(insertTargetRange);
                                 insertRange.Copy();
-                                colAddress.Insert(Excel.XlInsertShiftDirection.xlShiftToRight);
+                                endColTYRange.Insert(Excel.XlInsertShiftDirection.xlShiftToRight);
                                 AddinModule.CurrentInstance.ExcelApp.CutCopyMode = 0;
                                 protTy.Reprotect(false);
                             }

@@ -29,7 +29,7 @@ namespace LorraRex
         public EWSBaseSheet bsTYV1 { get; set; }
       
         public override void RollForwardSheetData()
-        {            SheetProtect lySheetProt = null;
+        {            SheetProtect tySheetProt = null;
             try
             {
                 if (CheckSheetExists(WB_LY, "V1"))            {
@@ -42,8 +42,8 @@ namespace LorraRex
                     string strStatus = bsTYV1.reviewStatus.Status;
                     if (strStatus != "LOCKED" && strStatus != "TRACK CHANGES")
                     {
-                        lySheetProt = new SheetProtect("V1");
-                        lySheetProt.CheckProtection();
+                        tySheetProt = new SheetProtect("V1");
+                        tySheetProt.CheckProtection();
 
                         if (bsLYV1.GetRangeValue("rT2ChkACC") == "R")
                         {
@@ -142,13 +142,13 @@ namespace LorraRex
                             RollForwardSection("rARGPLY", "rARGPTY", 15, 13);
                             RollForwardSection("rAROLY", "rAROTY", 16, 13);
                         }
-                        lySheetProt.Reprotect(false);
+                        tySheetProt.Reprotect(false);
                     }
                 }
              }
             }
             catch (Exception ex)
-            { ErrorMessage = "V1: " + ex.Message; lySheetProt?.Reprotect(false); }
+            { ErrorMessage = "V1: " + ex.Message; tySheetProt?.Reprotect(false); }
             finally
             {
                 if (lyV1 != null)
