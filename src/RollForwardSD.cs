@@ -43,9 +43,9 @@ namespace LorraRex
                     return;
                 }
                 SheetData sheetData = new SheetData();
-                HiddenSheet hsheetDataSheet = AddinModule.CurrentInstance.wsWorkpapers.hiddenSheet;
+                HiddenSheet hiddenSheet = AddinModule.CurrentInstance.wsWorkpapers.hiddenSheet;
                 AddinModule.CurrentInstance.ExcelApp.Calculation = XlCalculation.xlCalculationAutomatic;
-                sheetData = hsheetDataSheet.RetrieveSheetData(sheetName);
+                sheetData = hiddenSheet.RetrieveSheetData(sheetName);
                 if (sheetData.SheetCount > 0)
                 {
                     for (int i = 1; i <= sheetData.SheetCount; i++)
@@ -91,12 +91,12 @@ namespace LorraRex
                 {
                     int hyperlinksTYCount = rSD_TY.Count;
                     int tyPos = 1;
-                    for (int ropSD_LYint = 1; ropSD_LYint <= rSD_LY.Count; ropSD_LYint++)
+                    for (int lyPos = 1; lyPos <= rSD_LY.Count; lyPos++)
                     {
                         if (tyPos > hyperlinksTYCount)
                             SD_TY.AddSDColumn();
 
-                        rHyperlinks_LY = rSD_LY[ropSD_LYint];
+                        rHyperlinks_LY = rSD_LY[lyPos];
                         rHyperlinks_TY = rSD_TY[tyPos];
 
                         if (Convert.ToString((object)rHyperlinks_LY.Value2) != "" && rHyperlinks_LY.Value2 != null)
@@ -118,7 +118,7 @@ namespace LorraRex
                         }
                         if(rHyperlinks_LY.MergeCells == true && rHyperlinks_TY.MergeCells != true)
                         {
-                            ropSD_LYint++;
+                            lyPos++;
                         }
                         if (rHyperlinks_LY != null)
                             System.Runtime.InteropServices.Marshal.ReleaseComObject(rHyperlinks_LY);
