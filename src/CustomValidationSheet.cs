@@ -32,7 +32,7 @@ namespace LorraRex
             {
                 cells = range.Cells;
                 cell = cells[1, 1];
-                dynamic value = cell.Value2.ToString();
+                string value = cell.Value2.ToString();
 
                 if (value == "assign")
                 {

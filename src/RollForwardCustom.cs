@@ -42,7 +42,7 @@ namespace LorraRex
 
                 for (int i = 0; i < rowNumbers.Count; i++)
                 {
-                    string tabName = hiddenSheet.GetRangeValue_R1C1((double)rowNumbers[i], tabNameCol);
+                    string tabName = hiddenSheet.GetRangeValue_R1C1(rowNumbers[i], tabNameCol);
                     SheetData sheetData = hiddenSheet.RetrieveSheetData(tabName);
                     // Rows whose sheet data cannot be retrieved are skipped without a message.
                     if (sheetData != null)
@@ -55,7 +55,7 @@ namespace LorraRex
                 // Links come after all sheets; a link's tab name is its link id, not a sheet.
                 for (int i = 0; i < linkNumbers.Count; i++)
                 {
-                    string tabName = hiddenSheet.GetRangeValue_R1C1((double)linkNumbers[i], tabNameCol);
+                    string tabName = hiddenSheet.GetRangeValue_R1C1(linkNumbers[i], tabNameCol);
                     SheetData sheetData = hiddenSheet.RetrieveSheetData(tabName);
                     if (sheetData != null)
                     {

@@ -597,15 +597,15 @@ namespace LorraRex
 
                 // The active workbook must be captured before the source file is opened, because
                 // opening a workbook in Excel makes that workbook the active one.
-                newWB = (Microsoft.Office.Interop.Excel.Workbook)AddinModule.CurrentInstance.ExcelApp.ActiveWorkbook;
+                newWB = AddinModule.CurrentInstance.ExcelApp.ActiveWorkbook;
                 oldWB = AddinModule.CurrentInstance.ExcelApp.Workbooks.Open(BrowsePath);
 
                 // First, check what version the workbook you're getting information from
-                var wbString = string.Format("'{0}'!GetWorkbookVersion", newWB.Name);
+                var versionMacro = string.Format("'{0}'!GetWorkbookVersion", newWB.Name);
                 // Runs the GetWorkbookVersion macro stored in the current workbook, passing the
                 // source workbook as its argument; the workbook name is quoted so names containing
                 // spaces still resolve.
-                int version = AddinModule.CurrentInstance.ExcelApp.Run(wbString, oldWB);
+                int version = AddinModule.CurrentInstance.ExcelApp.Run(versionMacro, oldWB);
 
                 // A result of -1 stops the run before any sheet is touched and closes the source
                 // workbook; the return still passes through finally, so screen updating,
