@@ -495,12 +495,12 @@ namespace LorraRex
                 int column = rgSection.Column;
                 for (int i = firstRow;i<=lastRow; i++)
                 {
-                    Microsoft.Office.Interop.Excel.Range rgTab = ws.Cells[i, column];
-                    Microsoft.Office.Interop.Excel.Range rgColumn = rgTab.get_Offset(0, 2);
+                    Microsoft.Office.Interop.Excel.Range rgCode = ws.Cells[i, column];
+                    Microsoft.Office.Interop.Excel.Range rgTabName = rgCode.get_Offset(0, 2);
 
-                    if (rgColumn.get_Value(Type.Missing) != null && rgTab.Locked == false)
+                    if (rgTabName.get_Value(Type.Missing) != null && rgCode.Locked == false)
                     {
-                        string tabName = rgColumn.Value2;
+                        string tabName = rgTabName.Value2;
                         B1Code codeSelected = null;
                         if (oldWorkbookVersion == 0)
                         {
@@ -572,11 +572,11 @@ namespace LorraRex
                         }
                         if (codeSelected != null)
                         {
-                            rgTab.Value2 = codeSelected.code;
+                            rgCode.Value2 = codeSelected.code;
                         }
                     }
-                    Marshal.ReleaseComObject(rgTab);
-                    Marshal.ReleaseComObject(rgColumn);
+                    Marshal.ReleaseComObject(rgCode);
+                    Marshal.ReleaseComObject(rgTabName);
                 }
             }
             catch (Exception ex) { new ErrorLog(ex); }
