@@ -185,8 +185,8 @@ namespace LorraRex
         {
             var rRedFlagSections = default(Range);
             var cell = default(Range);
-            var sectionID = default(Range);
             var heading = default(Range);
+            var description = default(Range);
             var rows = default(Range);
             var cells = default(Range);
             try
@@ -203,20 +203,20 @@ namespace LorraRex
                     {
                         var section = new RFSection();
                         section.SectionID = Convert.ToInt32(cell.Value2);
-                        sectionID = cell.Offset[0, 1];
-                        section.Heading = sectionID.Value2;
-                        heading = sectionID.Offset[0, 1];
-                        section.Description = heading.Value2;
+                        heading = cell.Offset[0, 1];
+                        section.Heading = heading.Value2;
+                        description = heading.Offset[0, 1];
+                        section.Description = description.Value2;
                         section.Questions = GetQuestionsForSectionCurrent(section.SectionID);
                         if (section.Questions.Count > 0)
                         {
                             sections.Add(section);
 
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(sectionID);
-                        sectionID = null;
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(heading);
                         heading = null;
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(description);
+                        description = null;
 
                     }
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(cell);
@@ -234,13 +234,13 @@ namespace LorraRex
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(cell);
                 }
-                if (sectionID != null)
-                {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(sectionID);
-                }
                 if (heading != null)
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(heading);
+                }
+                if (description != null)
+                {
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(description);
                 }
                 if (rows != null)
                 {
