@@ -106,7 +106,7 @@ namespace LorraRex
             Excel.Range newColumn = null;
             Excel.Range columnToInsert = null;
             Excel.Range newColumnHeading = null;
-            Excel.Range Cells = null;
+            Excel.Range columns = null;
 
             SheetProtect sheetProtect = new SheetProtect(this);
             try
@@ -118,8 +118,8 @@ namespace LorraRex
 
                 // Copy and insert the column
                 int newHomeCols = newColumn.Column;
-                Cells = WS.Columns;
-                columnToInsert = Cells[newHomeCols];
+                columns = WS.Columns;
+                columnToInsert = columns[newHomeCols];
                 columnToInsert.Copy();
                 columnToInsert.Insert(Excel.XlInsertShiftDirection.xlShiftToRight);
                 newColumnHeading = columnToInsert.Offset[0, -1];
@@ -131,7 +131,7 @@ namespace LorraRex
                 if (newColumn != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(newColumn);
                 if (columnToInsert != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(columnToInsert);
                 if (newColumnHeading != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(newColumnHeading);
-                if (Cells != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(Cells);
+                if (columns != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(columns);
                 sheetProtect.Reprotect();
             }
         }
