@@ -370,8 +370,8 @@ namespace LorraRex
 
                 if (firstDocsRow > 0)
                 {
-                    int hyperlinkStartCol = firstDocsCol - 2;
-                    int hyperlinkEndCol = 2;
+                    int hyperlinkEndCol = firstDocsCol - 2;
+                    int hyperlinkStartCol = 2;
                     double endRow;
 
                     statusRangeTop = WS.Cells[firstDocsRow, firstDocsCol];
@@ -386,8 +386,8 @@ namespace LorraRex
 
                     endRow = (i > firstDocsRow ? (i - 1) : firstDocsRow); // minus 1 because loop will stop when end of range is reached.
 
-                    firstCell = WS.Cells[firstDocsRow, hyperlinkEndCol];
-                    lastCell = WS.Cells[endRow, hyperlinkStartCol];
+                    firstCell = WS.Cells[firstDocsRow, hyperlinkStartCol];
+                    lastCell = WS.Cells[endRow, hyperlinkEndCol];
 
                     return firstCell.Address[Type.Missing, Type.Missing, Excel.XlReferenceStyle.xlA1] + ":" + lastCell.Address[Type.Missing, Type.Missing, Excel.XlReferenceStyle.xlA1];
                 }
@@ -415,9 +415,9 @@ namespace LorraRex
                 double row = GetRowNumberForValue("rSDTabNames", sectionName, 0);
                 if (row > 0)
                 {
-                    int hyperlinkStartCol = firstDocsCol - 2;
-                    int hyperlinkEndCol = 2;
-                    return GetAddressOfRange_R1C1(row, hyperlinkEndCol, row, hyperlinkStartCol);
+                    int hyperlinkEndCol = firstDocsCol - 2;
+                    int hyperlinkStartCol = 2;
+                    return GetAddressOfRange_R1C1(row, hyperlinkStartCol, row, hyperlinkEndCol);
                 }
                 return "";
             }
