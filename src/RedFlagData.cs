@@ -145,7 +145,7 @@ namespace LorraRex
 
         public ObservableCollection<RFSection> GetRedFlagCurrentSections()
         {
-            var customRedFlagSections = new ObservableCollection<RFSection>();
+            var redFlagSections = new ObservableCollection<RFSection>();
             EWSBaseSheet eWSBaseSheet = new EWSBaseSheet(WS, false);
 
             var sheetdata = new SheetData();
@@ -163,7 +163,7 @@ namespace LorraRex
                     {
                         item.TabName = WS.Name;
                     }
-                    customRedFlagSections.Add(customTbSection);
+                    redFlagSections.Add(customTbSection);
                 }
             }
             
@@ -172,12 +172,12 @@ namespace LorraRex
 
                 foreach (RFSection section in GetSections())
                 {
-                    customRedFlagSections.Add(section);
+                    redFlagSections.Add(section);
                 }
             }
 
 
-            return customRedFlagSections;
+            return redFlagSections;
         }
 
 
