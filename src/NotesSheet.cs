@@ -110,7 +110,7 @@ namespace LorraRex
                 Note note = new Note();
 
                 note.QuerySheet = this.WS.Name;
-                note.QueryType = GetQuerySheet(this.WS.Name);
+                note.QueryType = GetQueryType(this.WS.Name);
                 note.CellAddress = rgTab.get_Address();
                 note.NoteDate = rgDate.Value2 != null ? DateConverter.GetDateStringFromExcelString(rgDate.Value2.ToString()) : string.Empty;
                 note.Author = rgAuthor.Value2 != null ? rgAuthor.Value2.ToString() : string.Empty;
@@ -133,7 +133,7 @@ namespace LorraRex
             }
         }
 
-        public string GetQuerySheet(string tabname)
+        public string GetQueryType(string tabname)
         {
             switch (tabname)
             {
