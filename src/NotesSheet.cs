@@ -158,12 +158,12 @@ namespace LorraRex
             {
                 rgTab = this.WS.Range["TabNameCol"];
                 rg = rgTab.Resize[Type.Missing, 5];
-                double FirstEmptyRow = GetLastUsedRowInRange(rg.get_Address(), 0, 0);
+                double lastUsedRow = GetLastUsedRowInRange(rg.get_Address(), 0, 0);
 
-                if (FirstEmptyRow == 0)
-                { FirstEmptyRow = GetFirstRowInRange("TabNameCol") - 1; }
+                if (lastUsedRow == 0)
+                { lastUsedRow = GetFirstRowInRange("TabNameCol") - 1; }
 
-                double newRow = FirstEmptyRow + 1;
+                double newRow = lastUsedRow + 1;
                 double lastRow = GetLastRowInRange("TabNameCol");
 
                 if (newRow >= lastRow - 1)
