@@ -110,7 +110,7 @@ namespace LorraRex
                 Note note = new Note();
 
                 note.QuerySheet = this.WS.Name;
-                note.QueryType = GetQuerySheet(this.WS.Name);
+                note.QueryType = GetQueryType(this.WS.Name);
                 note.CellAddress = rgTab.get_Address();
                 note.NoteDate = rgDate.Value2 != null ? DateConverter.GetDateStringFromExcelString(rgDate.Value2.ToString()) : string.Empty;
                 note.Author = rgAuthor.Value2 != null ? rgAuthor.Value2.ToString() : string.Empty;
@@ -133,7 +133,7 @@ namespace LorraRex
             }
         }
 
-        public string GetQuerySheet(string tabname)
+        public string GetQueryType(string tabname)
         {
             switch (tabname)
             {
@@ -158,12 +158,12 @@ namespace LorraRex
             {
                 rgTab = this.WS.Range["TabNameCol"];
                 rg = rgTab.Resize[Type.Missing, 5];
-                double FirstEmptyRow = GetLastUsedRowInRange(rg.get_Address(), 0, 0);
+                double lastUsedRow = GetLastUsedRowInRange(rg.get_Address(), 0, 0);
 
-                if (FirstEmptyRow == 0)
-                { FirstEmptyRow = GetFirstRowInRange("TabNameCol") - 1; }
+                if (lastUsedRow == 0)
+                { lastUsedRow = GetFirstRowInRange("TabNameCol") - 1; }
 
-                double newRow = FirstEmptyRow + 1;
+                double newRow = lastUsedRow + 1;
                 double lastRow = GetLastRowInRange("TabNameCol");
 
                 if (newRow >= lastRow - 1)

@@ -145,7 +145,7 @@ namespace LorraRex
 
         public ObservableCollection<RFSection> GetRedFlagCurrentSections()
         {
-            var customRedFlagSections = new ObservableCollection<RFSection>();
+            var redFlagSections = new ObservableCollection<RFSection>();
             EWSBaseSheet eWSBaseSheet = new EWSBaseSheet(WS, false);
 
             var sheetdata = new SheetData();
@@ -163,7 +163,7 @@ namespace LorraRex
                     {
                         item.TabName = WS.Name;
                     }
-                    customRedFlagSections.Add(customTbSection);
+                    redFlagSections.Add(customTbSection);
                 }
             }
             
@@ -172,12 +172,12 @@ namespace LorraRex
 
                 foreach (RFSection section in GetSections())
                 {
-                    customRedFlagSections.Add(section);
+                    redFlagSections.Add(section);
                 }
             }
 
 
-            return customRedFlagSections;
+            return redFlagSections;
         }
 
 
@@ -185,8 +185,8 @@ namespace LorraRex
         {
             var rRedFlagSections = default(Range);
             var cell = default(Range);
-            var sectionID = default(Range);
             var heading = default(Range);
+            var description = default(Range);
             var rows = default(Range);
             var cells = default(Range);
             try
@@ -203,20 +203,20 @@ namespace LorraRex
                     {
                         var section = new RFSection();
                         section.SectionID = Convert.ToInt32(cell.Value2);
-                        sectionID = cell.Offset[0, 1];
-                        section.Heading = sectionID.Value2;
-                        heading = sectionID.Offset[0, 1];
-                        section.Description = heading.Value2;
+                        heading = cell.Offset[0, 1];
+                        section.Heading = heading.Value2;
+                        description = heading.Offset[0, 1];
+                        section.Description = description.Value2;
                         section.Questions = GetQuestionsForSectionCurrent(section.SectionID);
                         if (section.Questions.Count > 0)
                         {
                             sections.Add(section);
 
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(sectionID);
-                        sectionID = null;
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(heading);
                         heading = null;
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(description);
+                        description = null;
 
                     }
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(cell);
@@ -234,13 +234,13 @@ namespace LorraRex
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(cell);
                 }
-                if (sectionID != null)
-                {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(sectionID);
-                }
                 if (heading != null)
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(heading);
+                }
+                if (description != null)
+                {
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(description);
                 }
                 if (rows != null)
                 {
