@@ -21,7 +21,7 @@ namespace LorraRex
 				cell = range.Cells;
 				target = cell[1, 1];
 
-				if ((string)target.Value2.ToString() == "Export to separate workbook")
+				if (target.Value2.ToString() == "Export to separate workbook")
 				{
 					this.ExportSheet();
 				}

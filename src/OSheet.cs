@@ -40,7 +40,7 @@ namespace LorraRex
                 }
 
                 cRG = WS.Cells;
-                oRNG = (Microsoft.Office.Interop.Excel.Range)WS.Range["rOSummary"];
+                oRNG = WS.Range["rOSummary"];
                 int c = oRNG.Column;
 
                 fRG = cRG[newRow, c]; fRG.Value2 = tabName;

@@ -38,7 +38,7 @@ namespace LorraRex
                 }
 
                 cRG = WS.Cells;
-                oRNG = (Microsoft.Office.Interop.Excel.Range)WS.Range["rPSummary"];
+                oRNG = WS.Range["rPSummary"];
                 int c = oRNG.Column;
 
                 fRG = cRG[newRow, c]; fRG.Value2 = tabName;
