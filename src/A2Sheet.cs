@@ -14,12 +14,12 @@ namespace LorraRex
 		{
 			base.HandleHyperlinkClick(range);
 
-			Range cell = null;
+			Range cells = null;
 			Range target = null;
 			try
 			{
-				cell = range.Cells;
-				target = cell[1, 1];
+				cells = range.Cells;
+				target = cells[1, 1];
 
 				if (target.Value2.ToString() == "Export to separate workbook")
 				{
@@ -29,7 +29,7 @@ namespace LorraRex
 			finally
 			{
 				if (target != null) { Marshal.ReleaseComObject(target); }
-				if (cell != null) { Marshal.ReleaseComObject(cell); }
+				if (cells != null) { Marshal.ReleaseComObject(cells); }
 			}
 
 		}

@@ -23,13 +23,13 @@ namespace LorraRex
             base.HandleHyperlinkClick(range);
 
             Range cells = null;
-            Range add = null;
+            Range cell = null;
             try
             {
                 cells = range.Cells;
-                add = cells[1, 1];
+                cell = cells[1, 1];
 
-                switch (add.Value2.ToString())
+                switch (cell.Value2.ToString())
                 {
                     case "Create email":
                         this.CreateEmail();
@@ -46,9 +46,9 @@ namespace LorraRex
             }
             finally
             {
-                if (add != null)
+                if (cell != null)
                 {
-                    Marshal.ReleaseComObject(add);
+                    Marshal.ReleaseComObject(cell);
                 }
                 if (cells != null)
                 {
@@ -105,8 +105,8 @@ namespace LorraRex
             String querystring = "";
             Range commentCol = null;
             Range statusCol = null;
-            Range result = null;
-            Range statusResult = null;
+            Range statusCell = null;
+            Range commentCell = null;
 
             try
             {
@@ -118,16 +118,16 @@ namespace LorraRex
 
                 for (int i = 1; i <= commentCol.Count; i++)
                 {
-                    statusResult = commentCol[i, Type.Missing];
+                    commentCell = commentCol[i, Type.Missing];
 
-                    if (statusResult.Value2!= null)
+                    if (commentCell.Value2!= null)
                     {
-                        result = this.WS.Cells[statusResult.Row, iStatusCol];
+                        statusCell = this.WS.Cells[commentCell.Row, iStatusCol];
 
-                        String status = result.Value2 == null ? "" : result.Value2.ToString();
+                        String status = statusCell.Value2 == null ? "" : statusCell.Value2.ToString();
                         if (status != "Resolved")
                         {
-                            String query = statusResult.Value2.ToString();
+                            String query = commentCell.Value2.ToString();
                             if (query.Length > 1)
                             {
                                 querystring += String.Format("<br/>{0} {1}", counter.ToString() + ".", query);
@@ -136,14 +136,14 @@ namespace LorraRex
                         }
                     }
 
-                    if (statusResult != null)
+                    if (commentCell != null)
                     {
-                        Marshal.ReleaseComObject(statusResult);
+                        Marshal.ReleaseComObject(commentCell);
                     }
 
-                    if (result != null)
+                    if (statusCell != null)
                     {
-                        Marshal.ReleaseComObject(result);
+                        Marshal.ReleaseComObject(statusCell);
                     }
                 }
 
@@ -155,13 +155,13 @@ namespace LorraRex
                 {
                     Marshal.ReleaseComObject(commentCol);
                 }
-                if (result != null)
+                if (statusCell != null)
                 {
-                    Marshal.ReleaseComObject(result);
+                    Marshal.ReleaseComObject(statusCell);
                 }
-                if (statusResult != null)
+                if (commentCell != null)
                 {
-                    Marshal.ReleaseComObject(statusResult);
+                    Marshal.ReleaseComObject(commentCell);
                 }
                 if (statusCol != null)
                 {
@@ -179,12 +179,12 @@ namespace LorraRex
             SheetProtect sheetProtect = new SheetProtect(this);
             try
             {
-                string startRg = rgName;
-                string endRg = "rTable";
+                string key = rgName;
+                string table = "rTable";
 
                 // Check protection. 
                 sheetProtect.CheckProtection();
-                SortTable(endRg, startRg, true, false);
+                SortTable(table, key, true, false);
 
             }
             catch (Exception ex)

@@ -67,13 +67,13 @@ namespace LorraRex
         {
             base.HandleHyperlinkClick(range);
 
-            Range range2 = null;
+            Range cells = null;
             Range cell = null;
 
             try
             {
-                range2 = range.Cells;
-                cell = range2[1, 1];
+                cells = range.Cells;
+                cell = cells[1, 1];
 
                 switch (cell.Value2.ToString())
                 {
@@ -100,9 +100,9 @@ namespace LorraRex
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(cell);
                 }
 
-                if (range2 != null)
+                if (cells != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(range2);
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(cells);
                 }
 
                 Functions.Events_ScreenUpdating(true);
