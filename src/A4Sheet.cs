@@ -177,12 +177,12 @@ namespace LorraRex {
 
         public void InsertGLFormulasAll() {
             ExcelApp.ScreenUpdating = false;
-            Excel.Range lastRow = null, rows = null;
+            Excel.Range glCodes = null, rows = null;
             var protect = new SheetProtect(this);
             try {
                 protect.CheckProtection();
-                lastRow = WS.Range["GLCodes"];
-                rows = lastRow.Cells;
+                glCodes = WS.Range["GLCodes"];
+                rows = glCodes.Cells;
                 foreach (Excel.Range row in rows) {
                     if(row.Value2 != null) {
                         this.InsertGLValueFormula(row);
@@ -192,7 +192,7 @@ namespace LorraRex {
 
             }
             finally {
-                if (lastRow != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(lastRow);
+                if (glCodes != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(glCodes);
                 if (rows != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(rows);
                 protect.Reprotect(false);
                 ExcelApp.ScreenUpdating = true;
@@ -232,17 +232,17 @@ namespace LorraRex {
 
         private void AddGLCodeToIR10(string code, int boxNum) {
 
-            Excel.Range rows = null, oldCell = null;
-            Excel.Range curr = null;
+            Excel.Range cells = null, oldCell = null;
+            Excel.Range glCodes = null;
 
 
             try {
                 double boxNumRowIndex = GetRowNumberForValue<int>("BoxNos", boxNum);
                 if(boxNumRowIndex > 0) {
-                    rows = WS.Cells;
-                    curr = WS.Range["GLCodes"];
-                    var ColIndex = curr.Column;
-                    oldCell = rows[boxNumRowIndex, ColIndex];
+                    cells = WS.Cells;
+                    glCodes = WS.Range["GLCodes"];
+                    var ColIndex = glCodes.Column;
+                    oldCell = cells[boxNumRowIndex, ColIndex];
                     if(oldCell.Value2 == null) {
                         oldCell.Value2 = code;
                     }
@@ -264,9 +264,9 @@ namespace LorraRex {
                 
             }
             finally {
-                if (rows != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(rows);
+                if (cells != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(cells);
                 if (oldCell != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(oldCell);
-                if (curr != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(curr);
+                if (glCodes != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(glCodes);
             }
 
         }

@@ -307,18 +307,18 @@ namespace LorraRex
 
         public void FormatMissingOnB1()
         {
-            Range life_ForceGlObjFromB1 = null;
+            Range columnRange = null;
             Range glAccount = null;
             try
             {
                 List<string> gLCodesOnB1 = GetListOfGLCodesOnB1();
 
                 double lastUsedRow = GetLastUsedRowInRange("B:C");
-                life_ForceGlObjFromB1 = WS.Range[$"B9:B{lastUsedRow}"];
+                columnRange = WS.Range[$"B9:B{lastUsedRow}"];
 
-                for (double counter = 1; counter <= life_ForceGlObjFromB1.Count; counter++)
+                for (double counter = 1; counter <= columnRange.Count; counter++)
                 {
-                    glAccount = life_ForceGlObjFromB1[counter];
+                    glAccount = columnRange[counter];
 
                     if (glAccount.Value2 != null)
                     {
@@ -345,7 +345,7 @@ namespace LorraRex
             }
             finally
             {
-                if (life_ForceGlObjFromB1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(life_ForceGlObjFromB1);
+                if (columnRange != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(columnRange);
                 if (glAccount != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(glAccount);
             }
         }
