@@ -13,7 +13,7 @@ namespace LorraRex {
 
         public void AddNewRowForSheet(string tabName)
         {
-            Microsoft.Office.Interop.Excel.Range wsKeyRange = null;
+            Microsoft.Office.Interop.Excel.Range wsCells = null;
             Microsoft.Office.Interop.Excel.Range wcell = null;
             Microsoft.Office.Interop.Excel.Range cellBank = null;
             Microsoft.Office.Interop.Excel.Range cellBalance = null;
@@ -39,22 +39,22 @@ namespace LorraRex {
                 }
 
                 // Wp Ref 
-                wsKeyRange = WS.Cells;
+                wsCells = WS.Cells;
                 summaryRange = WS.Range["rFSummary"];
                 int columnNumberWpRef = summaryRange.Column;
-                wcell = wsKeyRange[rowNumber, columnNumberWpRef];
+                wcell = wsCells[rowNumber, columnNumberWpRef];
                 wcell.Value2 = tabName;
 
                 // Current Bank
-                cellBank = wsKeyRange[rowNumber, GetColumnOfRange("colBank_accounts")];
+                cellBank = wsCells[rowNumber, GetColumnOfRange("colBank_accounts")];
                 cellBank.Formula = "=IFERROR('" + tabName.Replace("'", "''") + "'!nameBank,\"\")";
 
                 // Current Balance
-                cellBalance = wsKeyRange[rowNumber, GetColumnOfRange("colBank_statement_balance")];
+                cellBalance = wsCells[rowNumber, GetColumnOfRange("colBank_statement_balance")];
                 cellBalance.Formula = "=IFERROR(SUM('" + tabName.Replace("'", "''") + "'!bank_statement_bal),\"\")";
 
                 // General Ledger
-                cellGL = wsKeyRange[rowNumber, GetColumnOfRange("colGeneral_ledger")];
+                cellGL = wsCells[rowNumber, GetColumnOfRange("colGeneral_ledger")];
                 cellGL.Formula = "=IFERROR('" + tabName.Replace("'", "''") + "'!GLBal,\"\")";
 
                 // Protection
@@ -72,8 +72,8 @@ namespace LorraRex {
                 if (summaryRange != null)
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(summaryRange);
 
-                if (wsKeyRange != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(wsKeyRange);
+                if (wsCells != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(wsCells);
 
                 if (wcell != null)
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(wcell);

@@ -36,7 +36,7 @@ namespace LorraRex {
 
         public void AddNewRowForSheetN(string tabName, string sheetType)
         {
-            Microsoft.Office.Interop.Excel.Range wsKeyRange = null;
+            Microsoft.Office.Interop.Excel.Range wsCells = null;
             Microsoft.Office.Interop.Excel.Range wcell = null;
             Microsoft.Office.Interop.Excel.Range cellName = null;
             Microsoft.Office.Interop.Excel.Range cellBalance = null;
@@ -60,16 +60,16 @@ namespace LorraRex {
                 }
 
                 // Wp Ref 
-                wsKeyRange = WS.Cells;
-                wcell = wsKeyRange[rowNumber, GetColumnOfRange("colWpRef")];
+                wsCells = WS.Cells;
+                wcell = wsCells[rowNumber, GetColumnOfRange("colWpRef")];
                 wcell.Value2 = tabName;
 
                 // Level I name
-                cellName = wsKeyRange[rowNumber, GetColumnOfRange("colN1Name")];
+                cellName = wsCells[rowNumber, GetColumnOfRange("colN1Name")];
                 cellName.Formula = "=IFERROR('" + tabName.Replace("'", "''") + "'!rAccountName,\"\")";
 
                 // Level I Balance
-                cellBalance = wsKeyRange[rowNumber, GetColumnOfRange("colN1Balance")];
+                cellBalance = wsCells[rowNumber, GetColumnOfRange("colN1Balance")];
                 cellBalance.Formula = "=IFERROR('" + tabName.Replace("'", "''") + "'!rClosingBal,\"\")";
 
                 // Protection
@@ -87,8 +87,8 @@ namespace LorraRex {
                 if (wcell != null)
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(wcell);
 
-                if (wsKeyRange != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(wsKeyRange);
+                if (wsCells != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(wsCells);
 
                 if (cellName != null)
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(cellName);
