@@ -29,19 +29,19 @@ namespace LorraRex
             Range HyperlinkRange = null, FirstCell = null;
             try
             {
-                FirstCell = range.Cells;
-                HyperlinkRange = FirstCell[1, 1];
+                HyperlinkRange = range.Cells;
+                FirstCell = HyperlinkRange[1, 1];
 
-                if (HyperlinkRange.Value2.ToString() == "Goal seek")
+                if (FirstCell.Value2.ToString() == "Goal seek")
                     GoalSeek();
 
             }
             finally
             {
-                if (HyperlinkRange != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(HyperlinkRange);
                 if (FirstCell != null)
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(FirstCell);
+                if (HyperlinkRange != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(HyperlinkRange);
             }
         }
 

@@ -48,12 +48,12 @@ namespace LorraRex
         {
             base.HandleHyperlinkClick(range);
 
-            Range firstCell = null;
+            Range cells = null;
             Range cellClicked = null;
             try
             {
-                firstCell = range.Cells;
-                cellClicked = firstCell[1, 1];
+                cells = range.Cells;
+                cellClicked = cells[1, 1];
 
                 if (cellClicked.Value2.ToString() == "+ change")
                 {
@@ -63,7 +63,7 @@ namespace LorraRex
             finally
             {
                 Functions.ReleaseCOMObject(cellClicked);
-                Functions.ReleaseCOMObject(firstCell);
+                Functions.ReleaseCOMObject(cells);
             }
         }
         #endregion
@@ -144,14 +144,14 @@ namespace LorraRex
                     
                     if (rangeName != "")
                     {
-                        EWSBaseSheet wsQ4 = new EWSBaseSheet("Q4b");
-                        SheetProtect sheetProt = new SheetProtect(wsQ4);
+                        EWSBaseSheet wsQ4b = new EWSBaseSheet("Q4b");
+                        SheetProtect sheetProt = new SheetProtect(wsQ4b);
                         sheetProt.CheckProtection();
 
                         //Link ranges are easier to find
-                        cell = wsQ4.WS.Range[rangeName + "Link"];
+                        cell = wsQ4b.WS.Range[rangeName + "Link"];
 
-                        wsQ4.CopyAndInsertRow(cell.Row);
+                        wsQ4b.CopyAndInsertRow(cell.Row);
 
                         sheetProt.Reprotect(false);
                     }

@@ -141,12 +141,12 @@ namespace LorraRex
         {
             base.HandleHyperlinkClick(range);
 
-            Range firstCell = null;
+            Range cells = null;
             Range cellClicked = null;
             try
             {
-                firstCell = range.Cells;
-                cellClicked = firstCell[1, 1];
+                cells = range.Cells;
+                cellClicked = cells[1, 1];
 
                 switch (cellClicked.Value2.ToString())
                 {
@@ -176,7 +176,7 @@ namespace LorraRex
             finally
             {
                 Functions.ReleaseCOMObject(cellClicked);
-                Functions.ReleaseCOMObject(firstCell);
+                Functions.ReleaseCOMObject(cells);
             }
         }
 
