@@ -110,8 +110,8 @@ namespace LorraRex
         {
             Excel.Range cell = null;
             Excel.Range rowsToProcess = null;
-            Excel.Range insertCell = null;
-            Excel.Range lastrow = null;
+            Excel.Range propertyRange = null;
+            Excel.Range propertyRows = null;
             Excel.Range newOwnerRow = null;
 
             try
@@ -126,13 +126,13 @@ namespace LorraRex
                 CopyAndInsertRow("rLR_Property");
 
                 // Name the first row of a new 'rLR_Property' range
-                insertCell = WS.Range["rLR_Property"];
-                lastrow = insertCell.Rows;
-                cell = insertCell.Offset[-lastrow.Count];
+                propertyRange = WS.Range["rLR_Property"];
+                propertyRows = propertyRange.Rows;
+                cell = propertyRange.Offset[-propertyRows.Count];
                 AddNamedRange(cell, $"rLR_Property{propertyNo}");
 
                 // Name New owner<n> range
-                newOwnerRow = insertCell.Offset[-1];
+                newOwnerRow = propertyRange.Offset[-1];
                 rowsToProcess = newOwnerRow.Resize[1];
                 AddNamedRange(rowsToProcess, $"rLR_NewOwner{propertyNo}");
 
@@ -146,8 +146,8 @@ namespace LorraRex
             {
                 if (cell != null) Marshal.ReleaseComObject(cell);
                 if (rowsToProcess != null) Marshal.ReleaseComObject(rowsToProcess);
-                if (insertCell != null) Marshal.ReleaseComObject(insertCell);
-                if (lastrow != null) Marshal.ReleaseComObject(lastrow);
+                if (propertyRange != null) Marshal.ReleaseComObject(propertyRange);
+                if (propertyRows != null) Marshal.ReleaseComObject(propertyRows);
                 if (newOwnerRow != null) Marshal.ReleaseComObject(newOwnerRow);
             }
         }
