@@ -5,8 +5,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 
-using HoursRange = Microsoft.Office.Interop.Excel.Range;
-
 namespace LorraRex
 {
     public class R_ImportGL : Base_ImportGL

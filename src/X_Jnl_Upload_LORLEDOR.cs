@@ -5,8 +5,6 @@ using Microsoft.Office.Interop.Excel;
 using System.Windows;
 
 
-using HoursRange = Microsoft.Office.Interop.Excel.Range;
-
 namespace LorraRex
 {
     public class X_Jnl_Upload_LORLEDOR : X_Jnl_Upload

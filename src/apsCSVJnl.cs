@@ -4,7 +4,7 @@ using System.Data.Odbc;
 using System.Runtime.InteropServices;
 using System.Reflection;
 using System.Xml.Schema;
-using SPxl = Microsoft.Office.Interop.Excel;
+using Excel = Microsoft.Office.Interop.Excel;
 
 namespace LorraRex
 {
@@ -12,7 +12,7 @@ namespace LorraRex
     {
         
 
-        public apsCSVJnl(SPxl.Worksheet ws)
+        public apsCSVJnl(Excel.Worksheet ws)
             : base(ws)
         {
             AmtCol = "F";
@@ -21,8 +21,8 @@ namespace LorraRex
 
         public override void ArrangeCSV()
         {
-            SPxl.Range csv = null;
-            SPxl.WorksheetFunction wf = null;
+            Excel.Range csv = null;
+            Excel.WorksheetFunction wf = null;
 
             try
             {
