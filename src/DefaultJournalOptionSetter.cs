@@ -13,19 +13,19 @@ namespace LorraRex
                 string defaultJnl = setupSheet.GetRangeValue("DefaultJournalSheet");
                 if(defaultJnl == "Gross to D1")
                 {
-                    ((ADXRibbonCustomDropDown)AddinModule.CurrentInstance.ddJournalType).SelectedItemId = "grossD1";
-                    ((ADXRibbonCustomDropDown)AddinModule.CurrentInstance.ddJournalType2).SelectedItemId = "D1";
+                    AddinModule.CurrentInstance.ddJournalType.SelectedItemId = "grossD1";
+                    AddinModule.CurrentInstance.ddJournalType2.SelectedItemId = "D1";
                 }
                 else if(defaultJnl == "Net to D1")
                 {
-                    ((ADXRibbonCustomDropDown)AddinModule.CurrentInstance.ddJournalType).SelectedItemId = "netD1";
-                    ((ADXRibbonCustomDropDown)AddinModule.CurrentInstance.ddJournalType2).SelectedItemId = "D1";
+                    AddinModule.CurrentInstance.ddJournalType.SelectedItemId = "netD1";
+                    AddinModule.CurrentInstance.ddJournalType2.SelectedItemId = "D1";
                 }
                 else 
                 {
 
-                    ((ADXRibbonCustomDropDown)AddinModule.CurrentInstance.ddJournalType).SelectedItemId = "grossD3";
-                    ((ADXRibbonCustomDropDown)AddinModule.CurrentInstance.ddJournalType2).SelectedItemId = "D3";
+                    AddinModule.CurrentInstance.ddJournalType.SelectedItemId = "grossD3";
+                    AddinModule.CurrentInstance.ddJournalType2.SelectedItemId = "D3";
                 }
 
             }

@@ -103,7 +103,7 @@ namespace LorraRex
 
             try
             {
-                cells = (Range)range.Cells;
+                cells = range.Cells;
 
                 if (cells.Count == 1)
                 {

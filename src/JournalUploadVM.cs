@@ -411,7 +411,7 @@ namespace LorraRex
                 // Get last journal no. from the journalnos range
                 jnlRange = jSheet.Range["rJournalNos"];
                 fxApp = ExcelApp.WorksheetFunction;
-                double maxNo = fxApp.Max((Excel.Range)jnlRange);
+                double maxNo = fxApp.Max(jnlRange);
                 // Get last journal no. closed from the lastPosted range
                 eRange = jSheet.Range["rLastPosted"];
                 double closedNo = (eRange.Value2 == null) ? 0 : eRange.Value2;

@@ -43,7 +43,7 @@ namespace LorraRex
         // profile data.
         string str = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "IFirmWindowsFormsWebView2");
         CoreWebView2EnvironmentOptions options = new CoreWebView2EnvironmentOptions();
-        Task<CoreWebView2Environment> t = CoreWebView2Environment.CreateAsync((string) null, str, options);
+        Task<CoreWebView2Environment> t = CoreWebView2Environment.CreateAsync(null, str, options);
         // Captured on the constructor's UI thread so that the continuation below builds and adds
         // controls on that thread, as WinForms requires.
         TaskScheduler synchronizationContext = TaskScheduler.FromCurrentSynchronizationContext();
@@ -54,7 +54,7 @@ namespace LorraRex
         // and has an empty query.
         UriBuilder callbackBuilder = uriBuilder;
         callbackBuilder.Query = string.Empty;
-        this.State = new AuthorizationState((IEnumerable<string>) null)
+        this.State = new AuthorizationState(null)
         {
           Callback = callbackBuilder.Uri
         };
@@ -62,7 +62,7 @@ namespace LorraRex
         // initialization succeeds; the state object is kept so CheckState can match the response
         // to it.
         this.uri = client.RequestUserAuthorization(this.State);
-        t.ContinueWith((Action<Task<CoreWebView2Environment>>) (completedTask =>
+        t.ContinueWith(completedTask =>
         {
           if (completedTask.IsFaulted)
           {
@@ -75,7 +75,7 @@ namespace LorraRex
           // only this instance is shown and wired to events.
           this.webView2 = new Microsoft.Web.WebView2.WinForms.WebView2();
           this.webView2.AllowExternalDrop = true;
-          this.webView2.CreationProperties = (Microsoft.Web.WebView2.WinForms.CoreWebView2CreationProperties) null;
+          this.webView2.CreationProperties = null;
           this.webView2.DefaultBackgroundColor = Color.White;
           this.webView2.Dock = DockStyle.Fill;
           this.webView2.Location = new Point(0, 0);
@@ -88,12 +88,12 @@ namespace LorraRex
           this.webView2.NavigationStarting += new EventHandler<CoreWebView2NavigationStartingEventArgs>(this.WebView2_NavigationStarting);
           this.webView2.NavigationCompleted += new EventHandler<CoreWebView2NavigationCompletedEventArgs>(this.WebView2_NavigationCompleted);
           this.webView2.SendToBack();
-          this.Controls.Add((Control) this.webView2);
+          this.Controls.Add(this.webView2);
           // Not awaited; success or failure arrives through CoreWebView2InitializationCompleted,
           // which sets Source.
           this.webView2.EnsureCoreWebView2Async(this.environment);
           this.panel1.BringToFront();
-        }), synchronizationContext);
+        }, synchronizationContext);
       }
       catch (Exception ex)
       {
@@ -170,7 +170,7 @@ namespace LorraRex
     {
       if (!e.IsSuccess)
       {
-        MessageBox.Show(string.Format("WebView2 Inittialization Failed! exception = {0}", (object) e.InitializationException.ToString()));
+        MessageBox.Show(string.Format("WebView2 Inittialization Failed! exception = {0}", e.InitializationException.ToString()));
       }
       else
         this.webView2.Source = this.uri;
@@ -207,8 +207,8 @@ namespace LorraRex
       this.button1.UseVisualStyleBackColor = true;
       this.button1.Click += new EventHandler(this.Button1_Click);
       this.panel1.BorderStyle = BorderStyle.FixedSingle;
-      this.panel1.Controls.Add((Control) this.label1);
-      this.panel1.Controls.Add((Control) this.button1);
+      this.panel1.Controls.Add(this.label1);
+      this.panel1.Controls.Add(this.button1);
       this.panel1.ForeColor = SystemColors.ControlText;
       this.panel1.Location = new Point(21, 650);
       this.panel1.Name = "panel1";
@@ -222,7 +222,7 @@ namespace LorraRex
       this.label1.TabIndex = 2;
       this.label1.Text = "If you see a screen saying:\r\nPlease use your client to Authorise\r\n\r\nClick this button";
       this.webView2.AllowExternalDrop = true;
-      this.webView2.CreationProperties = (Microsoft.Web.WebView2.WinForms.CoreWebView2CreationProperties) null;
+      this.webView2.CreationProperties = null;
       this.webView2.DefaultBackgroundColor = Color.White;
       this.webView2.Location = new Point(0, 0);
       this.webView2.Name = "webView2";
@@ -232,8 +232,8 @@ namespace LorraRex
       this.AutoScaleDimensions = new SizeF(9f, 20f);
       this.AutoScaleMode = AutoScaleMode.Font;
       this.ClientSize = new Size(1637, 804);
-      this.Controls.Add((Control) this.panel1);
-      this.Controls.Add((Control) this.webBrowser);
+      this.Controls.Add(this.panel1);
+      this.Controls.Add(this.webBrowser);
       this.FormBorderStyle = FormBorderStyle.FixedDialog;
       this.MaximizeBox = false;
       this.MinimizeBox = false;
