@@ -59,8 +59,7 @@ namespace LorraRex
 			}
 			set
 			{
-				bool flag = value != this.currentYear;
-				if (flag)
+				if (value != this.currentYear)
 				{
 					this.currentYear = value;
 					this.NotifyPropertyChanged("CurrentYear");
@@ -76,8 +75,7 @@ namespace LorraRex
 			}
 			set
 			{
-				bool flag = value != this.headingImage;
-				if (flag)
+				if (value != this.headingImage)
 				{
 					this.headingImage = value;
 					this.NotifyPropertyChanged("HeadingImage");
@@ -93,8 +91,7 @@ namespace LorraRex
 			}
 			set
 			{
-				bool flag = value != this.formHeading;
-				if (flag)
+				if (value != this.formHeading)
 				{
 					this.formHeading = value;
 					this.NotifyPropertyChanged("FormHeading");
@@ -110,16 +107,14 @@ namespace LorraRex
 		{
 			get
 			{
-				bool flag = this.select == null;
-				if (flag)
+				if (this.select == null)
 				{
 					this.select = new RelayCommand(delegate(object param)
 					{
 						this.Select();
 					}, delegate(object param)
 					{
-						bool flag2 = this.SelectedLedger == null;
-						return !flag2;
+						return this.SelectedLedger != null;
 					});
 				}
 				return this.select;
@@ -130,8 +125,7 @@ namespace LorraRex
 		{
 			get
 			{
-				bool flag = this.disconnect == null;
-				if (flag)
+				if (this.disconnect == null)
 				{
 					this.disconnect = new RelayCommand(delegate(object param)
 					{
@@ -146,8 +140,7 @@ namespace LorraRex
 		{
 			get
 			{
-				bool flag = this.cancel == null;
-				if (flag)
+				if (this.cancel == null)
 				{
 					this.cancel = new RelayCommand(delegate(object param)
 					{
@@ -166,8 +159,7 @@ namespace LorraRex
 			}
 			set
 			{
-				bool flag = value != this.contacts;
-				if (flag)
+				if (value != this.contacts)
 				{
 					this.contacts = value;
 					this.NotifyPropertyChanged("Contacts");
@@ -187,13 +179,11 @@ namespace LorraRex
 			}
 			set
 			{
-				bool flag = value != this.selectedContact;
-				if (flag)
+				if (value != this.selectedContact)
 				{
 					this.selectedContact = value;
 					this.NotifyPropertyChanged("SelectedContact");
-					bool flag2 = this.SelectedContact != null;
-					if (flag2)
+					if (this.SelectedContact != null)
 					{
 						this.PopulateLedgers(this.SelectedContact.id);
 					}
@@ -209,8 +199,7 @@ namespace LorraRex
 			}
 			set
 			{
-				bool flag = value != this.ledgers;
-				if (flag)
+				if (value != this.ledgers)
 				{
 					this.ledgers = value;
 					this.NotifyPropertyChanged("Ledgers");
@@ -226,8 +215,7 @@ namespace LorraRex
 			}
 			set
 			{
-				bool flag = value != this.selectedLedger;
-				if (flag)
+				if (value != this.selectedLedger)
 				{
 					this.selectedLedger = value;
 					this.NotifyPropertyChanged("SelectedLedger");
@@ -299,16 +287,14 @@ namespace LorraRex
 			// Workpaper Header sheet and others read the Workbench sheet, as the messages below
 			// state.
 			DateTime balanceDate = this.IsLivestock ? BalanceDateRetriever.GetBalanceDate_LORLEDOR() : BalanceDateRetriever.GetBalanceDate_EWS();
-			bool flag = balanceDate == default(DateTime);
-			if (flag)
+			if (balanceDate == default(DateTime))
 			{
 				new ErrorMessage(this.IsLivestock ? "The balance date field on the Workpaper Header sheet is blank.  Enter a balance date and try again." : "The balance date field on the Workbench sheet is blank.  Enter a balance date and try again.", "").ShowDialog();
 				// The message is shown first; the exception then ends the caller, which is the
 				// constructor when called from there.
 				throw new Exception("The balancedate field is blank.");
 			}
-			string currentYear = balanceDate.ToString("yyyy");
-			this.CurrentYear = currentYear;
+			this.CurrentYear = balanceDate.ToString("yyyy");
 		}
 
 		public void Select()
@@ -338,8 +324,7 @@ namespace LorraRex
 
 		private void NotifyPropertyChanged(string propertyName)
 		{
-			bool flag = this.PropertyChanged != null;
-			if (flag)
+			if (this.PropertyChanged != null)
 			{
 				this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
 			}

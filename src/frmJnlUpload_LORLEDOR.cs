@@ -18,7 +18,6 @@ namespace LorraRex
             WorksheetFunction wsf = null;
             try
             {
-                _ = JSheet.Name;
                 col1 = JSheet.Range["rJournalNos"];
                 wsf = ExcelApp.WorksheetFunction;
                 double jnlMax = wsf.Max(col1);

@@ -13,7 +13,6 @@ namespace LorraRex
         public static string EventIDFromToken(string token)
         {
             var handler = new JwtSecurityTokenHandler();
-            var jsonToken = handler.ReadToken(token);
             var tokenS = handler.ReadToken(token) as JwtSecurityToken;
             return tokenS.Claims.First(claim => claim.Type == "authentication_event_id").Value;
         }
