@@ -351,25 +351,25 @@ namespace LorraRex
             try
             {
                 // The Range where the formulas would start
-                int intHeaderStartCol = 4;
-                int intHeaderStartRow = 15;
+                int intHeaderStartRow = 4;
+                int intHeaderStartCol = 15;
 
                 rng_Cells = CSVSheet.Cells;
                 EWSBaseSheet selectedCSVWorksheet = new EWSBaseSheet(CSVSheet, false);
                 double dblLastRowUsed = selectedCSVWorksheet.GetLastUsedRowInRange("", 0, 8);
 
-                double dblCol = intHeaderStartRow;
-                double dblLastUsedColInRow = selectedCSVWorksheet.GetLastUsedColumnInRow(intHeaderStartCol);
+                double dblCol = intHeaderStartCol;
+                double dblLastUsedColInRow = selectedCSVWorksheet.GetLastUsedColumnInRow(intHeaderStartRow);
 
-                rngStartFormulaCell = rng_Cells[intHeaderStartCol, dblCol];
-                rngEndFormulaCell = rng_Cells[intHeaderStartCol, dblLastUsedColInRow];
+                rngStartFormulaCell = rng_Cells[intHeaderStartRow, dblCol];
+                rngEndFormulaCell = rng_Cells[intHeaderStartRow, dblLastUsedColInRow];
 
                 rngSourceFormula = CSVSheet.Range[
                     rngStartFormulaCell.get_Address(System.Type.Missing, System.Type.Missing, Excel.XlReferenceStyle.xlA1, System.Type.Missing, System.Type.Missing),
                     rngEndFormulaCell.get_Address(System.Type.Missing, System.Type.Missing, Excel.XlReferenceStyle.xlA1, System.Type.Missing, System.Type.Missing)
                     ];
 
-                rngStartformulaCellCol = rng_Cells[intHeaderStartCol, rngStartFormulaCell.Column];
+                rngStartformulaCellCol = rng_Cells[intHeaderStartRow, rngStartFormulaCell.Column];
                 rngEndformulaCellRow = rng_Cells[dblLastRowUsed, rngEndFormulaCell.Column];
 
                 rngEndformulaCellCol = CSVSheet.Range[
@@ -577,7 +577,7 @@ namespace LorraRex
             Excel.Range rngFirstCell = null;
             Excel.Range rngLastCell = null;
 
-            Excel.Range rngCSVDeleteRows = null;
+            Excel.Range rngUsedColumns = null;
             Excel.Range rngDeleteColumns = null;
             Excel.Range rngDeleteColumn = null;
             Excel.Range rngDeleteRows = null;
@@ -591,8 +591,8 @@ namespace LorraRex
 
                 rngUsedRange = CSVSheet.UsedRange;
 
-                rngCSVDeleteRows = rngUsedRange.Columns;
-                double intColumns = rngCSVDeleteRows.Count;
+                rngUsedColumns = rngUsedRange.Columns;
+                double intColumns = rngUsedColumns.Count;
 
                 // Delete extra column
                 rngFirstCell = CSVSheet.Cells[1, intLastColumnUsed + 1]; // hopefully we wont continue the columns if db changes
@@ -648,10 +648,10 @@ namespace LorraRex
                     rngLastCell = null;
                 }
 
-                if (rngCSVDeleteRows != null)
+                if (rngUsedColumns != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(rngCSVDeleteRows);
-                    rngCSVDeleteRows = null;
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(rngUsedColumns);
+                    rngUsedColumns = null;
                 }
 
                 if (rngDeleteColumns != null)

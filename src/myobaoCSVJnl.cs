@@ -169,9 +169,9 @@ namespace LorraRex
 
             while (i2 <= LastRow)
             {
-                int statuscode = cells.GetCellValueInt(i2, 3);
+                int jnlNo = cells.GetCellValueInt(i2, 3);
 
-                if (cells.GetCellValueString(i2, 1) == "" || statuscode > JnlTo || statuscode < JnlFrom)
+                if (cells.GetCellValueString(i2, 1) == "" || jnlNo > JnlTo || jnlNo < JnlFrom)
                 {
                     // The next row moves up into i2, so the decrement makes the loop recheck the
                     // same index; for example, old row 4 is tested next as row 3.
