@@ -251,7 +251,7 @@ namespace LorraRex
         private void FormatRangeAsDeletedWithConfirmation(Range range)
         {
             Font rngFont = null;
-            Range descRange = null;
+            Range cellNumber = null;
 
             try
             {
@@ -263,15 +263,15 @@ namespace LorraRex
 
                     double row = range.Row;
 
-                    descRange = WS.Cells[row, this.NumberCol];
+                    cellNumber = WS.Cells[row, this.NumberCol];
 
-                    string description = descRange.Value2.ToString();
+                    string journalNumber = cellNumber.Value2.ToString();
 
                     range.ClearContents();
 
-                    descRange.Value2 = description;
+                    cellNumber.Value2 = journalNumber;
 
-                    rngFont = descRange.Font;
+                    rngFont = cellNumber.Font;
 
                     rngFont.Strikethrough = true;
 
@@ -290,9 +290,9 @@ namespace LorraRex
                     Marshal.ReleaseComObject(rngFont);
                 }
 
-                if(descRange != null)
+                if(cellNumber != null)
                 {
-                    Marshal.ReleaseComObject(descRange);
+                    Marshal.ReleaseComObject(cellNumber);
                 }
             }
         }
@@ -326,7 +326,7 @@ namespace LorraRex
         }
         public Microsoft.Office.Interop.Excel.Range GetSelectedJournalRange(Microsoft.Office.Interop.Excel.Range range)
         {
-            Range jnlRange = null, cell = null, currentCell = null, rowCell = null;
+            Range jnlRange = null, cell = null, firstCell = null, lastCell = null;
             try
             {
                 if (CheckIsJournalSelected(range))
@@ -359,9 +359,9 @@ namespace LorraRex
                     cell = null;
 
 
-                    currentCell = WS.Cells[topJournalRow, DateCol];
-                    rowCell = WS.Cells[bottomJournalRow, NarrationCol];
-                    jnlRange = this.WS.Range[string.Format("{0}:{1}", currentCell.Address[Type.Missing, Type.Missing, XlReferenceStyle.xlA1, Type.Missing, Type.Missing], rowCell.Address[Type.Missing, Type.Missing, XlReferenceStyle.xlA1, Type.Missing, Type.Missing]), Type.Missing];
+                    firstCell = WS.Cells[topJournalRow, DateCol];
+                    lastCell = WS.Cells[bottomJournalRow, NarrationCol];
+                    jnlRange = this.WS.Range[string.Format("{0}:{1}", firstCell.Address[Type.Missing, Type.Missing, XlReferenceStyle.xlA1, Type.Missing, Type.Missing], lastCell.Address[Type.Missing, Type.Missing, XlReferenceStyle.xlA1, Type.Missing, Type.Missing]), Type.Missing];
                     return jnlRange;
                 }
                 else
@@ -380,14 +380,14 @@ namespace LorraRex
                     Marshal.ReleaseComObject(cell);
                 }
 
-                if(currentCell != null)
+                if(firstCell != null)
                 {
-                    Marshal.ReleaseComObject(currentCell);
+                    Marshal.ReleaseComObject(firstCell);
                 }
 
-                if(rowCell != null)
+                if(lastCell != null)
                 {
-                    Marshal.ReleaseComObject(rowCell);
+                    Marshal.ReleaseComObject(lastCell);
                 }
             }
         }

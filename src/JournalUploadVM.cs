@@ -403,7 +403,7 @@ namespace LorraRex
         public virtual void SetJournalNumbers()
         {
             Microsoft.Office.Interop.Excel.Range jnlRange = null;
-            Microsoft.Office.Interop.Excel.Range eRange = null;
+            Microsoft.Office.Interop.Excel.Range lastPostedRange = null;
             Microsoft.Office.Interop.Excel.WorksheetFunction fxApp = null;
 
             try
@@ -413,8 +413,8 @@ namespace LorraRex
                 fxApp = ExcelApp.WorksheetFunction;
                 double maxNo = fxApp.Max(jnlRange);
                 // Get last journal no. closed from the lastPosted range
-                eRange = jSheet.Range["rLastPosted"];
-                double closedNo = (eRange.Value2 == null) ? 0 : eRange.Value2;
+                lastPostedRange = jSheet.Range["rLastPosted"];
+                double closedNo = (lastPostedRange.Value2 == null) ? 0 : lastPostedRange.Value2;
                 switch (jSheet.Name)
                 {
                     case "D1":
@@ -461,9 +461,9 @@ namespace LorraRex
                 {
                     Marshal.ReleaseComObject(jnlRange);
                 }
-                if (eRange != null)
+                if (lastPostedRange != null)
                 {
-                    Marshal.ReleaseComObject(eRange);
+                    Marshal.ReleaseComObject(lastPostedRange);
                 }
                 if (fxApp != null)
                 {

@@ -32,14 +32,14 @@ namespace LorraRex
         /// </summary>
         public virtual void SetJournalNumbers()
         {
-            Range col1 = null;
+            Range journalNos = null;
             Range lastPosted = null;
             WorksheetFunction wsf = null;
             try
             {
-                col1 = JSheet.Range["rJournalNos"];
+                journalNos = JSheet.Range["rJournalNos"];
                 wsf = ExcelApp.WorksheetFunction;
-                double jnlMax = wsf.Max(col1);
+                double jnlMax = wsf.Max(journalNos);
                 lastPosted = JSheet.Range["rLastPosted"];
                 double jnlFrom = lastPosted.Value2 == null ? 0 : lastPosted.Value2;
                 switch (JSheet.Name)
@@ -75,8 +75,8 @@ namespace LorraRex
             }
             finally
             {
-                if (col1 != null)
-                    Marshal.ReleaseComObject(col1);
+                if (journalNos != null)
+                    Marshal.ReleaseComObject(journalNos);
                 if (lastPosted != null)
                     Marshal.ReleaseComObject(lastPosted);
                 if (wsf != null)

@@ -13,14 +13,14 @@ namespace LorraRex
 
         public override void SetJournalNumbers()
         {
-            Range col1 = null;
+            Range journalNos = null;
             Range lastPosted = null;
             WorksheetFunction wsf = null;
             try
             {
-                col1 = JSheet.Range["rJournalNos"];
+                journalNos = JSheet.Range["rJournalNos"];
                 wsf = ExcelApp.WorksheetFunction;
-                double jnlMax = wsf.Max(col1);
+                double jnlMax = wsf.Max(journalNos);
                 lastPosted = JSheet.Range["rLastPosted"];
                 double jnlFrom = lastPosted.Value2 == null ? 0 : lastPosted.Value2;
                 if (jnlFrom < 1000)
@@ -45,9 +45,9 @@ namespace LorraRex
             }
             finally
             {
-                if (col1 != null)
+                if (journalNos != null)
                 {
-                    Marshal.ReleaseComObject(col1);
+                    Marshal.ReleaseComObject(journalNos);
                 }
 
                 if (lastPosted != null)
