@@ -52,7 +52,7 @@ namespace LorraRex
             }
         }
 
-        private static string GetRefreshTokenFromFile()
+        private static string GetRefreshToken()
         {
             if (_RefreshToken != null)
                 return _RefreshToken;

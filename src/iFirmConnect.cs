@@ -11,26 +11,26 @@ namespace LorraRex
 {
     public class iFirmConnect
     {
-        private IAuthorizationState state2;
+        private IAuthorizationState state;
 
         public IAuthorizationState State
         {
             get
             {
-                if (state2==null)
+                if (state==null)
                 {
-                    state2=LoadState();
+                    state=LoadState();
                 }
                 var ribbonButton = ButtonRetrieval.GetButtonFromRibbon(AddinModule.CurrentInstance.tabLorraRex, "btnRevokeiFirm");
                 if (ribbonButton != null)
                 {
-                    ribbonButton.Enabled = state2.AccessToken != null;
+                    ribbonButton.Enabled = state.AccessToken != null;
                 }
-                return state2;
+                return state;
             }
             set
             {
-                state2 = value;
+                state = value;
                 SaveState();
             }
         }
@@ -41,11 +41,11 @@ namespace LorraRex
         {
             ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
             
-            state2 = LoadState();
+            state = LoadState();
             if (connect)
             {
                 SiteURL=GetiFirmURL();
-                if (state2.AccessToken == null)
+                if (state.AccessToken == null)
                 {
                     ConnectToiFirm();
                 }
@@ -102,8 +102,8 @@ namespace LorraRex
             IAuthorizationState state = new AuthorizationState();
 
 
-            var localAppDataFolder = System.IO.Path.GetTempPath();
-            var filePath = $@"{localAppDataFolder}MELRILIXWorkpaperSettings.xml";
+            var tempFolder = System.IO.Path.GetTempPath();
+            var filePath = $@"{tempFolder}MELRILIXWorkpaperSettings.xml";
             if (System.IO.File.Exists(filePath))
             {
                 try
@@ -150,8 +150,8 @@ namespace LorraRex
 
         private void SaveState()
         {
-            var localAppDataFolder = System.IO.Path.GetTempPath();
-            var filePath = $@"{localAppDataFolder}MELRILIXWorkpaperSettings.xml";
+            var tempFolder = System.IO.Path.GetTempPath();
+            var filePath = $@"{tempFolder}MELRILIXWorkpaperSettings.xml";
          
             var settings = new System.Xml.XmlWriterSettings();
             settings.Indent = true;
@@ -160,13 +160,13 @@ namespace LorraRex
                 writer.WriteStartDocument();
                 writer.WriteStartElement("Settings");
 
-                if (state2 != null)
+                if (state != null)
                 {
                     writer.WriteStartElement("Oauth");
-                    writer.WriteElementString("RefreshToken", state2.RefreshToken);
-                    writer.WriteElementString("AccessToken", state2.AccessToken);
-                    writer.WriteElementString("AccessTokenExpirationUtc", $"{state2.AccessTokenExpirationUtc:o}");
-                    writer.WriteElementString("AccessTokenIssueDateUtc", $"{state2.AccessTokenIssueDateUtc:o}");
+                    writer.WriteElementString("RefreshToken", state.RefreshToken);
+                    writer.WriteElementString("AccessToken", state.AccessToken);
+                    writer.WriteElementString("AccessTokenExpirationUtc", $"{state.AccessTokenExpirationUtc:o}");
+                    writer.WriteElementString("AccessTokenIssueDateUtc", $"{state.AccessTokenIssueDateUtc:o}");
                     writer.WriteEndElement();
                 }
 
@@ -217,14 +217,14 @@ namespace LorraRex
 
         public void Disconnect()
         {
-            var localAppDataFolder = System.IO.Path.GetTempPath();
-            var filePath = $@"{localAppDataFolder}MELRILIXWorkpaperSettings.xml";
+            var tempFolder = System.IO.Path.GetTempPath();
+            var filePath = $@"{tempFolder}MELRILIXWorkpaperSettings.xml";
             if (System.IO.File.Exists(filePath))
             {
                 System.IO.File.Delete(filePath);
             }
 
-            state2 = new AuthorizationState();
+            state = new AuthorizationState();
         }
 
         public string PostData(string endPoint, string requestBody)
