@@ -120,7 +120,7 @@ namespace LorraRex
             {
                 var Account = (Newtonsoft.Json.Linq.JObject)resp;
 
-                string Id = (string)Account["Code"];
+                string Code = (string)Account["Code"];
                 string Name = (string)Account["Name"];
 
                 string taxType = (string)Account["TaxType"];
@@ -133,7 +133,7 @@ namespace LorraRex
                 {
                     GroupID = 2;
                 }
-                COA_Account Item = new COA_Account(Id, Name, GroupID);
+                COA_Account Item = new COA_Account(Code, Name, GroupID);
                 COAs.Add(Item);
 
             }
@@ -172,8 +172,8 @@ namespace LorraRex
                                 decimal YearCredit = row.Cells[4].Value != "" ? (decimal)row.Cells[4].Value : 0;
                                 decimal YearAmount = YearCredit == 0 ? YearDebit : YearCredit * -1; //credit balances take a negative sign
 
-                                TB_Account txt = new TB_Account(Code, YearAmount);
-                                values.Add(txt);
+                                TB_Account tbAccount = new TB_Account(Code, YearAmount);
+                                values.Add(tbAccount);
                             }
                         }
                     }

@@ -197,7 +197,7 @@ namespace LorraRex
             string url = Properties.Settings.Default.XeroApiURL + "api.xro/2.0/ManualJournals";
             string postData = journal;
             X_DataRequest requestWrapper = new X_DataRequest();
-            requestWrapper.RequestDataPOST(url, TokenManager._AccessToken.Token, postData, org.Id);
+            requestWrapper.RequestDataPUT(url, TokenManager._AccessToken.Token, postData, org.Id);
         }
     }
 

@@ -36,8 +36,8 @@ namespace LorraRex
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create("https://api.xero.com/connect/revocation");
                 request.Method = "POST";
                 request.Headers["Authorization"] = string.Format("Basic {0}", Base64Encode(clientID + ":"));
-                string jsonData = string.Format("token={0}", RefreshToken);
-                Byte[] binaryData = Encoding.UTF8.GetBytes(jsonData);
+                string formData = string.Format("token={0}", RefreshToken);
+                Byte[] binaryData = Encoding.UTF8.GetBytes(formData);
                 request.ContentType = "application/x-www-form-urlencoded";
                 request.ContentLength = binaryData.Length;
                 using (Stream stream = request.GetRequestStream())

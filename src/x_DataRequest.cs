@@ -7,7 +7,7 @@ namespace LorraRex
 {
     class X_DataRequest
     {
-        public string RequestDataPOST(string uRI, string access_token, string requestBody, string tenantID)
+        public string RequestDataPUT(string uRI, string access_token, string requestBody, string tenantID)
         {
             try
             {
