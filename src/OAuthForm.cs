@@ -41,9 +41,9 @@ namespace LorraRex
         this.client = client;
         // Folder under the user's local application data that WebView2 uses for this browser's
         // profile data.
-        string str = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "IFirmWindowsFormsWebView2");
+        string userDataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "IFirmWindowsFormsWebView2");
         CoreWebView2EnvironmentOptions options = new CoreWebView2EnvironmentOptions();
-        Task<CoreWebView2Environment> t = CoreWebView2Environment.CreateAsync(null, str, options);
+        Task<CoreWebView2Environment> t = CoreWebView2Environment.CreateAsync(null, userDataFolder, options);
         // Captured on the constructor's UI thread so that the continuation below builds and adds
         // controls on that thread, as WinForms requires.
         TaskScheduler synchronizationContext = TaskScheduler.FromCurrentSynchronizationContext();
