@@ -24,8 +24,8 @@ namespace LorraRex
 
             try
             {
-                fromColumn = Cols[fromCol] as dynamic;
-                toColumn = Cols[toCol] as dynamic;
+                fromColumn = Cols[fromCol];
+                toColumn = Cols[toCol];
                 fromColumn.Copy(toColumn);
             }
             finally
@@ -43,7 +43,7 @@ namespace LorraRex
 
             try
             {
-                Column = Cols[ColBefore] as dynamic;
+                Column = Cols[ColBefore];
                 for (int i = 1; i <= NoOfCols; i++)
                 {
                     Column.Insert(Microsoft.Office.Interop.Excel.XlInsertShiftDirection.xlShiftToRight);
@@ -62,7 +62,7 @@ namespace LorraRex
 
             try
             {
-                Column = Cols[ColRef] as dynamic;
+                Column = Cols[ColRef];
                 Column.Delete();
             }
             finally
@@ -78,7 +78,7 @@ namespace LorraRex
 
             try
             {
-                Column = Cols[colRef] as dynamic;
+                Column = Cols[colRef];
                 Column.NumberFormat = format;
             }
             catch (Exception e)
