@@ -44,7 +44,7 @@ namespace LorraRex
         /// </summary>
         public SheetStatus(bool maxStatus = false)
         {
-            Worksheet tab = (Worksheet)null;
+            Worksheet tab = null;
             try
             {
                 tab = (Worksheet)AddinModule.CurrentInstance.ExcelApp.ActiveSheet;
@@ -55,7 +55,7 @@ namespace LorraRex
             finally
             {
                 if (tab != null)
-                    Marshal.ReleaseComObject((object)tab);
+                    Marshal.ReleaseComObject(tab);
             }
         }
 
@@ -103,7 +103,7 @@ namespace LorraRex
                 // max is true it uses the largest number in the hidden sheet's Sheet_Status range
                 // instead of its own stored value.
                 if (this.TabName == "Workbench" && sheetData.SheetStatus != 0)
-                    this.status = (EnumSheetStatus)(max ? (int)this.ewsWorkpapers.hiddenSheet.GetMaxNumberInRange("Sheet_Status") : (int)sheetData.SheetStatus);
+                    this.status = (EnumSheetStatus)(max ? (int)this.ewsWorkpapers.hiddenSheet.GetMaxNumberInRange("Sheet_Status") : sheetData.SheetStatus);
             }
         }
 
@@ -131,8 +131,8 @@ namespace LorraRex
 
         public void SetSheetStatus(EnumSheetStatus _status)
         {
-            Worksheet worksheet = (Worksheet)null;
-            Sheets sheets = (Sheets)null;
+            Worksheet worksheet = null;
+            Sheets sheets = null;
             Workbook wb = this.ewsWorkpapers.WB;
             try
             {
@@ -147,16 +147,16 @@ namespace LorraRex
                 // SetSheetStatus_Single.
                 if (this.TabName == "Workbench")
                 {
-                    if (MessageBox.Show(string.Format("Are you sure you want to update all sheets to {0}", (object)Functions.GetEnumDescription((Enum)_status)), "Update status - all sheets", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
+                    if (MessageBox.Show(string.Format("Are you sure you want to update all sheets to {0}", Functions.GetEnumDescription(_status)), "Update status - all sheets", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
                     { this.ewsWorkpapers.thisRibbon.CheckRibbon(this.TabName); return; }
                     sheets = wb.Worksheets;
                     // Excel interop collections are 1-based, so index runs from 1 to Count.
                     for (int index = 1; index <= sheets.Count; ++index)
                     {
-                        worksheet = (Worksheet)sheets[(object)index];
+                        worksheet = (Worksheet)sheets[index];
                         this.SetSheetStatus_Single(worksheet.Name, _status);
                         if (worksheet != null)
-                        { Marshal.ReleaseComObject((object)worksheet); worksheet = null; }
+                        { Marshal.ReleaseComObject(worksheet); worksheet = null; }
                     }
                     // The Workbench job status is refreshed once after all sheets, not once per
                     // sheet.
@@ -176,9 +176,9 @@ namespace LorraRex
             finally
             {
                 if (worksheet != null)
-                    Marshal.ReleaseComObject((object)worksheet);
+                    Marshal.ReleaseComObject(worksheet);
                 if (sheets != null)
-                    Marshal.ReleaseComObject((object)sheets);
+                    Marshal.ReleaseComObject(sheets);
                 Functions.Events_ScreenUpdating(true);
             }
         }
@@ -235,7 +235,7 @@ namespace LorraRex
             if (!(rangeValue != str))
                 return;
             workBenchSheet.SetRangeValue<string>(str, "qJobStatus");
-            if (((AddinExpress.MSO.ADXRibbonCustomDropDown)ButtonRetrieval.GetDropDownFromRibbon(AddinModule.CurrentInstance.tabLorraRex, "ddiFirmSync")).SelectedItemId == "autosyncon")
+            if (ButtonRetrieval.GetDropDownFromRibbon(AddinModule.CurrentInstance.tabLorraRex, "ddiFirmSync").SelectedItemId == "autosyncon")
                 workBenchSheet.SyncStatus();
             workBenchSheet.UpdateJobStatusUpdateDate();
         }
@@ -247,26 +247,26 @@ namespace LorraRex
         /// </summary>
         public void SetTabColour(EnumSheetStatus status, string tabName)
         {
-            Worksheet worksheet = (Worksheet)null;
+            Worksheet worksheet = null;
             try
             {
-                worksheet = (Worksheet)this.ewsWorkpapers.WB.Sheets[(object)tabName];
+                worksheet = (Worksheet)this.ewsWorkpapers.WB.Sheets[tabName];
                 switch (status)
                 {
                     case EnumSheetStatus.needs_review:
-                        worksheet.Tab.Color = (object)ColorTranslator.ToOle(Color.FromArgb((int)229, 32, 46));
+                        worksheet.Tab.Color = ColorTranslator.ToOle(Color.FromArgb(229, 32, 46));
                         break;
                     case EnumSheetStatus.rework_required:
-                        worksheet.Tab.Color = (object)ColorTranslator.ToOle(Color.FromArgb((int)234, 143, 0));
+                        worksheet.Tab.Color = ColorTranslator.ToOle(Color.FromArgb(234, 143, 0));
                         break;
                     case EnumSheetStatus.level1_review:
-                        worksheet.Tab.Color = (object)ColorTranslator.ToOle(Color.FromArgb((int)133, 188, 32));
+                        worksheet.Tab.Color = ColorTranslator.ToOle(Color.FromArgb(133, 188, 32));
                         break;
                     case EnumSheetStatus.level2_review:
-                        worksheet.Tab.Color = (object)ColorTranslator.ToOle(Color.FromArgb(0, 152, 129));
+                        worksheet.Tab.Color = ColorTranslator.ToOle(Color.FromArgb(0, 152, 129));
                         break;
                     case EnumSheetStatus.complete:
-                        worksheet.Tab.Color = (object)ColorTranslator.ToOle(Color.FromArgb(0, 122, 195));
+                        worksheet.Tab.Color = ColorTranslator.ToOle(Color.FromArgb(0, 122, 195));
                         break;
                     default:
                         worksheet.Tab.ColorIndex = XlColorIndex.xlColorIndexNone;
@@ -280,7 +280,7 @@ namespace LorraRex
             finally
             {
                 if (worksheet != null)
-                    Marshal.ReleaseComObject((object)worksheet);
+                    Marshal.ReleaseComObject(worksheet);
             }
         }
 
