@@ -116,17 +116,17 @@ namespace LorraRex
             this.l2_Exclude = new List<string>();
             this.l1_Exclude = new List<string>();
             this.l_Rework_Exclude = new List<string>();
-            EWSBaseSheet ewsBaseSheet = new EWSBaseSheet("Setup");
+            EWSBaseSheet setupSheet = new EWSBaseSheet("Setup");
             // Only rExcludeReviewOption is checked; the other three ranges are read without a
             // check once it exists.
-            if (!ewsBaseSheet.CheckIfRangeExists("rExcludeReviewOption"))
+            if (!setupSheet.CheckIfRangeExists("rExcludeReviewOption"))
                 return;
             // A value such as "B1, Workbench" splits on commas and trims to ["B1", "Workbench"];
             // Contains then matches sheet names exactly and case-sensitively.
-            this.l3_Exclude = ewsBaseSheet.GetRangeValue("rExcludeReviewOption").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
-            this.l2_Exclude = ewsBaseSheet.GetRangeValue("rExcludeL2").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
-            this.l1_Exclude = ewsBaseSheet.GetRangeValue("rExcludeL1").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
-            this.l_Rework_Exclude = ewsBaseSheet.GetRangeValue("rExcludeRework").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
+            this.l3_Exclude = setupSheet.GetRangeValue("rExcludeReviewOption").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
+            this.l2_Exclude = setupSheet.GetRangeValue("rExcludeL2").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
+            this.l1_Exclude = setupSheet.GetRangeValue("rExcludeL1").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
+            this.l_Rework_Exclude = setupSheet.GetRangeValue("rExcludeRework").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
         }
 
         public void SetSheetStatus(EnumSheetStatus _status)
@@ -229,12 +229,12 @@ namespace LorraRex
         public void UpDateWorkbenchJobStatus()
         {
             WorkBenchSheet workBenchSheet = new WorkBenchSheet("Workbench");
-            string rangeValue = workBenchSheet.GetRangeValue("qJobStatus");
-            EWSBaseSheet ewsBaseSheet = new EWSBaseSheet("Hidden");
-            string str = ewsBaseSheet.GetRangeValue("rWBStatus");
-            if (!(rangeValue != str))
+            string jobStatus = workBenchSheet.GetRangeValue("qJobStatus");
+            EWSBaseSheet hiddenSheet = new EWSBaseSheet("Hidden");
+            string wbStatus = hiddenSheet.GetRangeValue("rWBStatus");
+            if (!(jobStatus != wbStatus))
                 return;
-            workBenchSheet.SetRangeValue<string>(str, "qJobStatus");
+            workBenchSheet.SetRangeValue<string>(wbStatus, "qJobStatus");
             if (ButtonRetrieval.GetDropDownFromRibbon(AddinModule.CurrentInstance.tabLorraRex, "ddiFirmSync").SelectedItemId == "autosyncon")
                 workBenchSheet.SyncStatus();
             workBenchSheet.UpdateJobStatusUpdateDate();
@@ -286,7 +286,7 @@ namespace LorraRex
 
         public void SetReviewStatus(string sheetName, EnumSheetStatus _status)
         {
-            string str1 = "";
+            string reviewStatus = "";
             // For each review stage the Setup lock flag wins: "R" there gives LOCKED. Otherwise an
             // "R" in that stage's track-changes flag gives TRACK CHANGES, and anything else gives
             // an empty string. For example, level1_review with rLockL1 blank and rTrackChangesL1
@@ -296,44 +296,43 @@ namespace LorraRex
                 case EnumSheetStatus.rework_required:
                     if (Functions.GetRangeVal("Setup", "rLockRework") == "R")
                     {
-                        str1 = "LOCKED";
+                        reviewStatus = "LOCKED";
                         break;
                     }
-                    str1 = Functions.GetRangeVal("Setup", "rTrackChangesOption") == "R" ? "TRACK CHANGES" : "";
+                    reviewStatus = Functions.GetRangeVal("Setup", "rTrackChangesOption") == "R" ? "TRACK CHANGES" : "";
                     break;
                 case EnumSheetStatus.level1_review:
                     if (Functions.GetRangeVal("Setup", "rLockL1") == "R")
                     {
-                        str1 = "LOCKED";
+                        reviewStatus = "LOCKED";
                         break;
                     }
-                    str1 = Functions.GetRangeVal("Setup", "rTrackChangesL1") == "R" ? "TRACK CHANGES" : "";
+                    reviewStatus = Functions.GetRangeVal("Setup", "rTrackChangesL1") == "R" ? "TRACK CHANGES" : "";
                     break;
                 case EnumSheetStatus.level2_review:
                     if (Functions.GetRangeVal("Setup", "rLockL2") == "R")
                     {
-                        str1 = "LOCKED";
+                        reviewStatus = "LOCKED";
                         break;
                     }
-                    str1 = Functions.GetRangeVal("Setup", "rTrackChangesL2") == "R" ? "TRACK CHANGES" : "";
+                    reviewStatus = Functions.GetRangeVal("Setup", "rTrackChangesL2") == "R" ? "TRACK CHANGES" : "";
                     break;
                 case EnumSheetStatus.complete:
                     if (Functions.GetRangeVal("Setup", "rLockReviewOption") == "R")
                     {
-                        str1 = "LOCKED";
+                        reviewStatus = "LOCKED";
                         break;
                     }
-                    str1 = Functions.GetRangeVal("Setup", "rTrackChangesL3") == "R" ? "TRACK CHANGES" : "";
+                    reviewStatus = Functions.GetRangeVal("Setup", "rTrackChangesL3") == "R" ? "TRACK CHANGES" : "";
                     break;
                 // Stages without a review level, including not_started, clear the setting.
                 default:
-                    str1 = "";
+                    reviewStatus = "";
                     break;
             }
             // B1 goes through the shared b1Sheet object on the workpapers instance; every other
             // sheet gets a fresh EWSBaseSheet for its name.
-            string str2 = str1;
-            (sheetName == "B1" ? this.ewsWorkpapers.b1Sheet : new EWSBaseSheet(sheetName)).reviewStatus.Status = str2;
+            (sheetName == "B1" ? this.ewsWorkpapers.b1Sheet : new EWSBaseSheet(sheetName)).reviewStatus.Status = reviewStatus;
         }
     }
 }
