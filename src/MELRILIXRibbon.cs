@@ -69,12 +69,12 @@ namespace LorraRex
 
 		public override void UpdateRibbon()
 		{
-			EWSBaseSheet ewsbaseSheet = new EWSBaseSheet("B1");
-			string rangeValue = ewsbaseSheet.GetRangeValue("STATUS");
-			EWSBaseSheet ewsbaseSheet2 = new EWSBaseSheet("Hidden");
-			string rangeValue2 = ewsbaseSheet2.GetRangeValue("IsStatic");
+			EWSBaseSheet b1Sheet = new EWSBaseSheet("B1");
+			string b1Status = b1Sheet.GetRangeValue("STATUS");
+			EWSBaseSheet hiddenSheet = new EWSBaseSheet("Hidden");
+			string isStatic = hiddenSheet.GetRangeValue("IsStatic");
 			this.Setup = new EWSBaseSheet("Setup");
-			string rangeValue3 = this.Setup.GetRangeValue("qSystem");
+			string importSystem = this.Setup.GetRangeValue("qSystem");
 			foreach (ADXRibbonGroup adxribbonGroup in AddinModule.CurrentInstance.tabLorraRex.Controls)
 			{
 				if (adxribbonGroup.Id != "Activation")
@@ -96,9 +96,9 @@ namespace LorraRex
 							}
 							else if (id == "btnUploadJournal")
 							{
-								if (this.sheetData != null && rangeValue2 != "1")
+								if (this.sheetData != null && isStatic != "1")
 								{
-									adxribbonButton.Enabled = ((this.sheetData.TabName == "D1" || this.sheetData.TabName == "D2" || this.sheetData.TabName == "D3") && rangeValue3 != "");
+									adxribbonButton.Enabled = ((this.sheetData.TabName == "D1" || this.sheetData.TabName == "D2" || this.sheetData.TabName == "D3") && importSystem != "");
 								}
 								else
 								{
@@ -122,8 +122,8 @@ namespace LorraRex
 							}
 							else if (id == "btnRefresh")
 							{
-								EWSBaseSheet ewsbaseSheet3 = new EWSBaseSheet("COA");
-								if (ewsbaseSheet3.GetRangeValue("A1") != "" || rangeValue3 == "MELRILIX iFirm - CSV" || rangeValue3 == "iFirm" || (rangeValue3 == "MELRILIX iFirm" && ewsbaseSheet2.GetRangeValue("iFirmLedgerId") != "" && rangeValue != "LOCKED"))
+								EWSBaseSheet coaSheet = new EWSBaseSheet("COA");
+								if (coaSheet.GetRangeValue("A1") != "" || importSystem == "MELRILIX iFirm - CSV" || importSystem == "iFirm" || (importSystem == "MELRILIX iFirm" && hiddenSheet.GetRangeValue("iFirmLedgerId") != "" && b1Status != "LOCKED"))
 								{
 									adxribbonButton.Enabled = true;
 								}
@@ -134,7 +134,7 @@ namespace LorraRex
 							}
 							else if (id == "btnImportGL")
 							{
-								if (rangeValue != "LOCKED" && rangeValue3 != "" && rangeValue3 != "MELRILIX iFirm - CSV" && rangeValue3 != "iFirm")
+								if (b1Status != "LOCKED" && importSystem != "" && importSystem != "MELRILIX iFirm - CSV" && importSystem != "iFirm")
 								{
 									adxribbonButton.Enabled = true;
 								}
@@ -145,7 +145,7 @@ namespace LorraRex
 							}
 							else if (id == "btnRollover")
 							{							
-								if (rangeValue != "LOCKED" && rangeValue != "TRACK CHANGES")
+								if (b1Status != "LOCKED" && b1Status != "TRACK CHANGES")
 								{
 									adxribbonButton.Enabled = true;
 								}
@@ -221,9 +221,9 @@ namespace LorraRex
 										}
 										else if (id == "btnTrackedChanges")
 										{
-											EWSBaseSheet ewsbaseSheet4 = new EWSBaseSheet("Tracked Changes");
+											EWSBaseSheet trackedChangesSheet = new EWSBaseSheet("Tracked Changes");
 											adxribbonButton2.Enabled = true;
-											adxribbonButton2.Pressed = ewsbaseSheet4.GetVisibility();
+											adxribbonButton2.Pressed = trackedChangesSheet.GetVisibility();
 										}
 									}
 								}
@@ -238,10 +238,10 @@ namespace LorraRex
 								{
 									ADXRibbonDropDown adxribbonDropDown = adxribbonCustomControl as ADXRibbonDropDown;
 									adxribbonDropDown.Enabled = this.wsWorkpapers.isDVWorkbook;
-									string rangeValue4 = ewsbaseSheet2.GetRangeValue("riFirmAutoSync");
-									if (rangeValue4 != "")
+									string autoSync = hiddenSheet.GetRangeValue("riFirmAutoSync");
+									if (autoSync != "")
 									{
-										adxribbonDropDown.SelectedItemId = rangeValue4;
+										adxribbonDropDown.SelectedItemId = autoSync;
 									}
 								}
 							}
@@ -255,7 +255,7 @@ namespace LorraRex
 									ADXRibbonButton adxribbonButton3 = adxribbonCustomControl2.AsRibbonButton;
 									if (adxribbonButton3.Id == "btnCreateJournal")
 									{
-										if (this.sheetData != null && rangeValue2 != "1" && rangeValue != "LOCKED")
+										if (this.sheetData != null && isStatic != "1" && b1Status != "LOCKED")
 										{
 											int? num = this.sheetData.Journal;
 											int num2 = 1;
@@ -282,7 +282,7 @@ namespace LorraRex
 										}
 									}
 								}
-								else if (adxribbonCustomControl2 is ADXRibbonDropDown && rangeValue2 != "1")
+								else if (adxribbonCustomControl2 is ADXRibbonDropDown && isStatic != "1")
 								{
 									ADXRibbonDropDown adxribbonDropDown2 = adxribbonCustomControl2 as ADXRibbonDropDown;
 									string id2 = adxribbonDropDown2.Id;
