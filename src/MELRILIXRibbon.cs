@@ -257,9 +257,7 @@ namespace LorraRex
 									{
 										if (this.sheetData != null && isStatic != "1" && b1Status != "LOCKED")
 										{
-											int? num = this.sheetData.Journal;
-											int num2 = 1;
-											adxribbonButton3.Enabled = ((num.GetValueOrDefault() == num2) & (num != null) || (num.GetValueOrDefault() == 2) & (num != null));
+											adxribbonButton3.Enabled = (this.sheetData.Journal == 1 || this.sheetData.Journal == 2);
 										}
 										else
 										{
@@ -268,9 +266,7 @@ namespace LorraRex
 										if (adxribbonButton3.Enabled)
 										{
 											string currentJournalOption = "";
-											int? num = this.sheetData.Journal;
-											int num2 = 2;
-											if ((num.GetValueOrDefault() == num2) & (num != null))
+											if (this.sheetData.Journal == 2)
 											{
 												currentJournalOption = this.GetCurrentJournalOption(2);
 											}
@@ -290,22 +286,14 @@ namespace LorraRex
 									{
 										if (id2 == "ddJournalType2")
 										{
-											int? num = this.sheetData.Journal;
-											int num2 = 2;
-											adxribbonDropDown2.Enabled = ((num.GetValueOrDefault() == num2) & (num != null));
-											num = this.sheetData.Journal;
-											num2 = 2;
-											adxribbonDropDown2.Visible = ((num.GetValueOrDefault() == num2) & (num != null));
+											adxribbonDropDown2.Enabled = (this.sheetData.Journal == 2);
+											adxribbonDropDown2.Visible = (this.sheetData.Journal == 2);
 										}
 									}
 									else
 									{
-										int? num = this.sheetData.Journal;
-										int num2 = 1;
-										adxribbonDropDown2.Enabled = ((num.GetValueOrDefault() == num2) & (num != null));
-										num = this.sheetData.Journal;
-										num2 = 2;
-										adxribbonDropDown2.Visible = !((num.GetValueOrDefault() == num2) & (num != null));
+										adxribbonDropDown2.Enabled = (this.sheetData.Journal == 1);
+										adxribbonDropDown2.Visible = !(this.sheetData.Journal == 2);
 									}
 								}
 							}
