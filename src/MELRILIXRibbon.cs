@@ -208,22 +208,22 @@ namespace LorraRex
 							}
 							foreach (object obj in adxribbonCustomControl.AsRibbonSplitButton.Controls)
 							{
-								using (IEnumerator<object> enumerator3 = ((IEnumerable<object>)((ADXRibbonMenu)obj).AsRibbonMenu.Controls).GetEnumerator())
+								using (IEnumerator<object> enumerator = ((IEnumerable<object>)((ADXRibbonMenu)obj).AsRibbonMenu.Controls).GetEnumerator())
 								{
-									while (enumerator3.MoveNext())
+									while (enumerator.MoveNext())
 									{
-										ADXRibbonButton adxribbonButton2 = (ADXRibbonButton)enumerator3.Current;
-										string id = adxribbonButton2.Id;
+										ADXRibbonButton menuButton = (ADXRibbonButton)enumerator.Current;
+										string id = menuButton.Id;
 										if (id == "btnSetup")
 										{
-											adxribbonButton2.Enabled = true;
-											adxribbonButton2.Pressed = this.Setup.GetVisibility();
+											menuButton.Enabled = true;
+											menuButton.Pressed = this.Setup.GetVisibility();
 										}
 										else if (id == "btnTrackedChanges")
 										{
 											EWSBaseSheet trackedChangesSheet = new EWSBaseSheet("Tracked Changes");
-											adxribbonButton2.Enabled = true;
-											adxribbonButton2.Pressed = trackedChangesSheet.GetVisibility();
+											menuButton.Enabled = true;
+											menuButton.Pressed = trackedChangesSheet.GetVisibility();
 										}
 									}
 								}
@@ -248,22 +248,22 @@ namespace LorraRex
 						}
 						else if (adxribbonCustomControl is ADXRibbonBox && adxribbonCustomControl.AsRibbonBox.Id == "rbCreateJnl")
 						{
-							foreach (ADXRibbonCustomControl adxribbonCustomControl2 in adxribbonCustomControl.AsRibbonBox.Controls)
+							foreach (ADXRibbonCustomControl boxControl in adxribbonCustomControl.AsRibbonBox.Controls)
 							{
-								if (adxribbonCustomControl2 is ADXRibbonButton)
+								if (boxControl is ADXRibbonButton)
 								{
-									ADXRibbonButton adxribbonButton3 = adxribbonCustomControl2.AsRibbonButton;
-									if (adxribbonButton3.Id == "btnCreateJournal")
+									ADXRibbonButton boxButton = boxControl.AsRibbonButton;
+									if (boxButton.Id == "btnCreateJournal")
 									{
 										if (this.sheetData != null && isStatic != "1" && b1Status != "LOCKED")
 										{
-											adxribbonButton3.Enabled = (this.sheetData.Journal == 1 || this.sheetData.Journal == 2);
+											boxButton.Enabled = (this.sheetData.Journal == 1 || this.sheetData.Journal == 2);
 										}
 										else
 										{
-											adxribbonButton3.Enabled = false;
+											boxButton.Enabled = false;
 										}
-										if (adxribbonButton3.Enabled)
+										if (boxButton.Enabled)
 										{
 											string currentJournalOption = "";
 											if (this.sheetData.Journal == 2)
@@ -274,26 +274,26 @@ namespace LorraRex
 											{
 												currentJournalOption = this.GetCurrentJournalOption(1);
 											}
-											adxribbonButton3.Enabled = this.ShouldCreateJournalButtonBeEnabled(currentJournalOption);
+											boxButton.Enabled = this.ShouldCreateJournalButtonBeEnabled(currentJournalOption);
 										}
 									}
 								}
-								else if (adxribbonCustomControl2 is ADXRibbonDropDown && isStatic != "1")
+								else if (boxControl is ADXRibbonDropDown && isStatic != "1")
 								{
-									ADXRibbonDropDown adxribbonDropDown2 = adxribbonCustomControl2 as ADXRibbonDropDown;
-									string id2 = adxribbonDropDown2.Id;
-									if (id2 != "ddJournalType")
+									ADXRibbonDropDown boxDropDown = boxControl as ADXRibbonDropDown;
+									string dropDownId = boxDropDown.Id;
+									if (dropDownId != "ddJournalType")
 									{
-										if (id2 == "ddJournalType2")
+										if (dropDownId == "ddJournalType2")
 										{
-											adxribbonDropDown2.Enabled = (this.sheetData.Journal == 2);
-											adxribbonDropDown2.Visible = (this.sheetData.Journal == 2);
+											boxDropDown.Enabled = (this.sheetData.Journal == 2);
+											boxDropDown.Visible = (this.sheetData.Journal == 2);
 										}
 									}
 									else
 									{
-										adxribbonDropDown2.Enabled = (this.sheetData.Journal == 1);
-										adxribbonDropDown2.Visible = !(this.sheetData.Journal == 2);
+										boxDropDown.Enabled = (this.sheetData.Journal == 1);
+										boxDropDown.Visible = !(this.sheetData.Journal == 2);
 									}
 								}
 							}
@@ -333,15 +333,15 @@ namespace LorraRex
 						}
 						else if (adxribbonCustomControl is ADXRibbonBox)
 						{
-							foreach (ADXRibbonCustomControl adxribbonCustomControl4 in adxribbonCustomControl.AsRibbonBox.Controls)
+							foreach (ADXRibbonCustomControl boxControl in adxribbonCustomControl.AsRibbonBox.Controls)
 							{
-								if (adxribbonCustomControl4 is ADXRibbonDropDown)
+								if (boxControl is ADXRibbonDropDown)
 								{
-									(adxribbonCustomControl4 as ADXRibbonDropDown).Enabled = false;
+									(boxControl as ADXRibbonDropDown).Enabled = false;
 								}
-								else if (adxribbonCustomControl4 is ADXRibbonButton)
+								else if (boxControl is ADXRibbonButton)
 								{
-									(adxribbonCustomControl4 as ADXRibbonButton).Enabled = false;
+									(boxControl as ADXRibbonButton).Enabled = false;
 								}
 							}								
 						}
