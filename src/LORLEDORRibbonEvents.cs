@@ -9,14 +9,14 @@ namespace LorraRex
 {
     public class LORLEDORRibbonEvents
     {
-        LORLEDORWorkpapers ewsWorkpapers;
+        LORLEDORWorkpapers lorledorWorkpapers;
         Microsoft.Office.Interop.Excel._Application ExcelApp;
 
         public bool isAttached { get; set; }
 
         public LORLEDORRibbonEvents()
         {
-            ewsWorkpapers = (LORLEDORWorkpapers)AddinModule.CurrentInstance.wsWorkpapers;
+            lorledorWorkpapers = (LORLEDORWorkpapers)AddinModule.CurrentInstance.wsWorkpapers;
             ExcelApp = AddinModule.CurrentInstance.ExcelApp;
         }
 
@@ -105,7 +105,7 @@ namespace LorraRex
                 EWSBaseSheet coabs = new EWSBaseSheet("COA");
                 if (coabs.GetRangeValue("A1") != "") //pop up the ribbon dropdown if the GL import is successful
                 {
-                    ewsWorkpapers.CheckRibbonCurrentSheet();
+                    lorledorWorkpapers.CheckRibbonCurrentSheet();
                 }
             }
             catch (Exception ex)
