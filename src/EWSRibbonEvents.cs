@@ -722,7 +722,7 @@ namespace LorraRex
             {
                 JournalUploadVM vm = new JournalUploadVM();
                 // The form is made in a method of its own, so this handler still runs where its WPF view cannot load.
-                void ShowForm() { frmJournalUpload split = new frmJournalUpload(); split.SetDataContext(vm); if (!vm.Cancelled) split.ShowDialog(); }
+                void ShowForm() { frmJournalUpload frm = new frmJournalUpload(); frm.SetDataContext(vm); if (!vm.Cancelled) frm.ShowDialog(); }
                 ShowForm();
             }
             catch (Exception ex)
@@ -1290,8 +1290,8 @@ namespace LorraRex
         {
             try
             {
-                var ed = new WorkBenchSheet("Workbench");
-                ed.SyncStatus();
+                var workbenchSheet = new WorkBenchSheet("Workbench");
+                workbenchSheet.SyncStatus();
             }
             catch (Exception ex)
             {
