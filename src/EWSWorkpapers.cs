@@ -154,12 +154,12 @@ namespace LorraRex
             }
 
             SheetData sData = new SheetData();
-            NewSheetMulti NewSheet = new NewSheetMulti(hiddenSheet.RetrieveSheetData(sheetType), sheetType, newQty, oldQty);
+            NewSheetMulti newSheetMulti = new NewSheetMulti(hiddenSheet.RetrieveSheetData(sheetType), sheetType, newQty, oldQty);
 
-            NewSheet.GetSheetsToAddFromWeb();
-            if (NewSheet.SheetsToAdd.Count > 0)
+            newSheetMulti.GetSheetsToAddFromWeb();
+            if (newSheetMulti.SheetsToAdd.Count > 0)
             {
-                NewSheet.AddSheetsToWorkbook();
+                newSheetMulti.AddSheetsToWorkbook();
             }
             bool show = (newQty == 0) ? false : true;
             hiddenSheet.UpdateHiddenOnOff(sheetType, show);
