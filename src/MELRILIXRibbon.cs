@@ -69,12 +69,12 @@ namespace LorraRex
 
 		public override void UpdateRibbon()
 		{
-			EWSBaseSheet ewsbaseSheet = new EWSBaseSheet("B1");
-			string rangeValue = ewsbaseSheet.GetRangeValue("STATUS");
-			EWSBaseSheet ewsbaseSheet2 = new EWSBaseSheet("Hidden");
-			string rangeValue2 = ewsbaseSheet2.GetRangeValue("IsStatic");
+			EWSBaseSheet b1Sheet = new EWSBaseSheet("B1");
+			string b1Status = b1Sheet.GetRangeValue("STATUS");
+			EWSBaseSheet hiddenSheet = new EWSBaseSheet("Hidden");
+			string isStatic = hiddenSheet.GetRangeValue("IsStatic");
 			this.Setup = new EWSBaseSheet("Setup");
-			string rangeValue3 = this.Setup.GetRangeValue("qSystem");
+			string importSystem = this.Setup.GetRangeValue("qSystem");
 			foreach (ADXRibbonGroup adxribbonGroup in AddinModule.CurrentInstance.tabLorraRex.Controls)
 			{
 				if (adxribbonGroup.Id != "Activation")
@@ -96,9 +96,9 @@ namespace LorraRex
 							}
 							else if (id == "btnUploadJournal")
 							{
-								if (this.sheetData != null && rangeValue2 != "1")
+								if (this.sheetData != null && isStatic != "1")
 								{
-									adxribbonButton.Enabled = ((this.sheetData.TabName == "D1" || this.sheetData.TabName == "D2" || this.sheetData.TabName == "D3") && rangeValue3 != "");
+									adxribbonButton.Enabled = ((this.sheetData.TabName == "D1" || this.sheetData.TabName == "D2" || this.sheetData.TabName == "D3") && importSystem != "");
 								}
 								else
 								{
@@ -122,8 +122,8 @@ namespace LorraRex
 							}
 							else if (id == "btnRefresh")
 							{
-								EWSBaseSheet ewsbaseSheet3 = new EWSBaseSheet("COA");
-								if (ewsbaseSheet3.GetRangeValue("A1") != "" || rangeValue3 == "MELRILIX iFirm - CSV" || rangeValue3 == "iFirm" || (rangeValue3 == "MELRILIX iFirm" && ewsbaseSheet2.GetRangeValue("iFirmLedgerId") != "" && rangeValue != "LOCKED"))
+								EWSBaseSheet coaSheet = new EWSBaseSheet("COA");
+								if (coaSheet.GetRangeValue("A1") != "" || importSystem == "MELRILIX iFirm - CSV" || importSystem == "iFirm" || (importSystem == "MELRILIX iFirm" && hiddenSheet.GetRangeValue("iFirmLedgerId") != "" && b1Status != "LOCKED"))
 								{
 									adxribbonButton.Enabled = true;
 								}
@@ -134,7 +134,7 @@ namespace LorraRex
 							}
 							else if (id == "btnImportGL")
 							{
-								if (rangeValue != "LOCKED" && rangeValue3 != "" && rangeValue3 != "MELRILIX iFirm - CSV" && rangeValue3 != "iFirm")
+								if (b1Status != "LOCKED" && importSystem != "" && importSystem != "MELRILIX iFirm - CSV" && importSystem != "iFirm")
 								{
 									adxribbonButton.Enabled = true;
 								}
@@ -145,7 +145,7 @@ namespace LorraRex
 							}
 							else if (id == "btnRollover")
 							{							
-								if (rangeValue != "LOCKED" && rangeValue != "TRACK CHANGES")
+								if (b1Status != "LOCKED" && b1Status != "TRACK CHANGES")
 								{
 									adxribbonButton.Enabled = true;
 								}
@@ -208,22 +208,22 @@ namespace LorraRex
 							}
 							foreach (object obj in adxribbonCustomControl.AsRibbonSplitButton.Controls)
 							{
-								using (IEnumerator<object> enumerator3 = ((IEnumerable<object>)((ADXRibbonMenu)obj).AsRibbonMenu.Controls).GetEnumerator())
+								using (IEnumerator<object> enumerator = ((IEnumerable<object>)((ADXRibbonMenu)obj).AsRibbonMenu.Controls).GetEnumerator())
 								{
-									while (enumerator3.MoveNext())
+									while (enumerator.MoveNext())
 									{
-										ADXRibbonButton adxribbonButton2 = (ADXRibbonButton)enumerator3.Current;
-										string id = adxribbonButton2.Id;
+										ADXRibbonButton menuButton = (ADXRibbonButton)enumerator.Current;
+										string id = menuButton.Id;
 										if (id == "btnSetup")
 										{
-											adxribbonButton2.Enabled = true;
-											adxribbonButton2.Pressed = this.Setup.GetVisibility();
+											menuButton.Enabled = true;
+											menuButton.Pressed = this.Setup.GetVisibility();
 										}
 										else if (id == "btnTrackedChanges")
 										{
-											EWSBaseSheet ewsbaseSheet4 = new EWSBaseSheet("Tracked Changes");
-											adxribbonButton2.Enabled = true;
-											adxribbonButton2.Pressed = ewsbaseSheet4.GetVisibility();
+											EWSBaseSheet trackedChangesSheet = new EWSBaseSheet("Tracked Changes");
+											menuButton.Enabled = true;
+											menuButton.Pressed = trackedChangesSheet.GetVisibility();
 										}
 									}
 								}
@@ -238,39 +238,35 @@ namespace LorraRex
 								{
 									ADXRibbonDropDown adxribbonDropDown = adxribbonCustomControl as ADXRibbonDropDown;
 									adxribbonDropDown.Enabled = this.wsWorkpapers.isDVWorkbook;
-									string rangeValue4 = ewsbaseSheet2.GetRangeValue("riFirmAutoSync");
-									if (rangeValue4 != "")
+									string autoSync = hiddenSheet.GetRangeValue("riFirmAutoSync");
+									if (autoSync != "")
 									{
-										adxribbonDropDown.SelectedItemId = rangeValue4;
+										adxribbonDropDown.SelectedItemId = autoSync;
 									}
 								}
 							}
 						}
 						else if (adxribbonCustomControl is ADXRibbonBox && adxribbonCustomControl.AsRibbonBox.Id == "rbCreateJnl")
 						{
-							foreach (ADXRibbonCustomControl adxribbonCustomControl2 in adxribbonCustomControl.AsRibbonBox.Controls)
+							foreach (ADXRibbonCustomControl boxControl in adxribbonCustomControl.AsRibbonBox.Controls)
 							{
-								if (adxribbonCustomControl2 is ADXRibbonButton)
+								if (boxControl is ADXRibbonButton)
 								{
-									ADXRibbonButton adxribbonButton3 = adxribbonCustomControl2.AsRibbonButton;
-									if (adxribbonButton3.Id == "btnCreateJournal")
+									ADXRibbonButton boxButton = boxControl.AsRibbonButton;
+									if (boxButton.Id == "btnCreateJournal")
 									{
-										if (this.sheetData != null && rangeValue2 != "1" && rangeValue != "LOCKED")
+										if (this.sheetData != null && isStatic != "1" && b1Status != "LOCKED")
 										{
-											int? num = this.sheetData.Journal;
-											int num2 = 1;
-											adxribbonButton3.Enabled = ((num.GetValueOrDefault() == num2) & (num != null) || (num.GetValueOrDefault() == 2) & (num != null));
+											boxButton.Enabled = (this.sheetData.Journal == 1 || this.sheetData.Journal == 2);
 										}
 										else
 										{
-											adxribbonButton3.Enabled = false;
+											boxButton.Enabled = false;
 										}
-										if (adxribbonButton3.Enabled)
+										if (boxButton.Enabled)
 										{
 											string currentJournalOption = "";
-											int? num = this.sheetData.Journal;
-											int num2 = 2;
-											if ((num.GetValueOrDefault() == num2) & (num != null))
+											if (this.sheetData.Journal == 2)
 											{
 												currentJournalOption = this.GetCurrentJournalOption(2);
 											}
@@ -278,34 +274,26 @@ namespace LorraRex
 											{
 												currentJournalOption = this.GetCurrentJournalOption(1);
 											}
-											adxribbonButton3.Enabled = this.ShouldCreateJournalButtonBeEnabled(currentJournalOption);
+											boxButton.Enabled = this.ShouldCreateJournalButtonBeEnabled(currentJournalOption);
 										}
 									}
 								}
-								else if (adxribbonCustomControl2 is ADXRibbonDropDown && rangeValue2 != "1")
+								else if (boxControl is ADXRibbonDropDown && isStatic != "1")
 								{
-									ADXRibbonDropDown adxribbonDropDown2 = adxribbonCustomControl2 as ADXRibbonDropDown;
-									string id2 = adxribbonDropDown2.Id;
-									if (id2 != "ddJournalType")
+									ADXRibbonDropDown boxDropDown = boxControl as ADXRibbonDropDown;
+									string dropDownId = boxDropDown.Id;
+									if (dropDownId != "ddJournalType")
 									{
-										if (id2 == "ddJournalType2")
+										if (dropDownId == "ddJournalType2")
 										{
-											int? num = this.sheetData.Journal;
-											int num2 = 2;
-											adxribbonDropDown2.Enabled = ((num.GetValueOrDefault() == num2) & (num != null));
-											num = this.sheetData.Journal;
-											num2 = 2;
-											adxribbonDropDown2.Visible = ((num.GetValueOrDefault() == num2) & (num != null));
+											boxDropDown.Enabled = (this.sheetData.Journal == 2);
+											boxDropDown.Visible = (this.sheetData.Journal == 2);
 										}
 									}
 									else
 									{
-										int? num = this.sheetData.Journal;
-										int num2 = 1;
-										adxribbonDropDown2.Enabled = ((num.GetValueOrDefault() == num2) & (num != null));
-										num = this.sheetData.Journal;
-										num2 = 2;
-										adxribbonDropDown2.Visible = !((num.GetValueOrDefault() == num2) & (num != null));
+										boxDropDown.Enabled = (this.sheetData.Journal == 1);
+										boxDropDown.Visible = !(this.sheetData.Journal == 2);
 									}
 								}
 							}
@@ -345,15 +333,15 @@ namespace LorraRex
 						}
 						else if (adxribbonCustomControl is ADXRibbonBox)
 						{
-							foreach (ADXRibbonCustomControl adxribbonCustomControl4 in adxribbonCustomControl.AsRibbonBox.Controls)
+							foreach (ADXRibbonCustomControl boxControl in adxribbonCustomControl.AsRibbonBox.Controls)
 							{
-								if (adxribbonCustomControl4 is ADXRibbonDropDown)
+								if (boxControl is ADXRibbonDropDown)
 								{
-									(adxribbonCustomControl4 as ADXRibbonDropDown).Enabled = false;
+									(boxControl as ADXRibbonDropDown).Enabled = false;
 								}
-								else if (adxribbonCustomControl4 is ADXRibbonButton)
+								else if (boxControl is ADXRibbonButton)
 								{
-									(adxribbonCustomControl4 as ADXRibbonButton).Enabled = false;
+									(boxControl as ADXRibbonButton).Enabled = false;
 								}
 							}								
 						}

@@ -44,7 +44,7 @@ namespace LorraRex
         /// </summary>
         public SheetStatus(bool maxStatus = false)
         {
-            Worksheet tab = (Worksheet)null;
+            Worksheet tab = null;
             try
             {
                 tab = (Worksheet)AddinModule.CurrentInstance.ExcelApp.ActiveSheet;
@@ -55,7 +55,7 @@ namespace LorraRex
             finally
             {
                 if (tab != null)
-                    Marshal.ReleaseComObject((object)tab);
+                    Marshal.ReleaseComObject(tab);
             }
         }
 
@@ -103,7 +103,7 @@ namespace LorraRex
                 // max is true it uses the largest number in the hidden sheet's Sheet_Status range
                 // instead of its own stored value.
                 if (this.TabName == "Workbench" && sheetData.SheetStatus != 0)
-                    this.status = (EnumSheetStatus)(max ? (int)this.ewsWorkpapers.hiddenSheet.GetMaxNumberInRange("Sheet_Status") : (int)sheetData.SheetStatus);
+                    this.status = (EnumSheetStatus)(max ? (int)this.ewsWorkpapers.hiddenSheet.GetMaxNumberInRange("Sheet_Status") : sheetData.SheetStatus);
             }
         }
 
@@ -116,23 +116,23 @@ namespace LorraRex
             this.l2_Exclude = new List<string>();
             this.l1_Exclude = new List<string>();
             this.l_Rework_Exclude = new List<string>();
-            EWSBaseSheet ewsBaseSheet = new EWSBaseSheet("Setup");
+            EWSBaseSheet setupSheet = new EWSBaseSheet("Setup");
             // Only rExcludeReviewOption is checked; the other three ranges are read without a
             // check once it exists.
-            if (!ewsBaseSheet.CheckIfRangeExists("rExcludeReviewOption"))
+            if (!setupSheet.CheckIfRangeExists("rExcludeReviewOption"))
                 return;
             // A value such as "B1, Workbench" splits on commas and trims to ["B1", "Workbench"];
             // Contains then matches sheet names exactly and case-sensitively.
-            this.l3_Exclude = ewsBaseSheet.GetRangeValue("rExcludeReviewOption").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
-            this.l2_Exclude = ewsBaseSheet.GetRangeValue("rExcludeL2").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
-            this.l1_Exclude = ewsBaseSheet.GetRangeValue("rExcludeL1").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
-            this.l_Rework_Exclude = ewsBaseSheet.GetRangeValue("rExcludeRework").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
+            this.l3_Exclude = setupSheet.GetRangeValue("rExcludeReviewOption").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
+            this.l2_Exclude = setupSheet.GetRangeValue("rExcludeL2").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
+            this.l1_Exclude = setupSheet.GetRangeValue("rExcludeL1").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
+            this.l_Rework_Exclude = setupSheet.GetRangeValue("rExcludeRework").Split(',').Select<string, string>(p => p.Trim()).ToList<string>();
         }
 
         public void SetSheetStatus(EnumSheetStatus _status)
         {
-            Worksheet worksheet = (Worksheet)null;
-            Sheets sheets = (Sheets)null;
+            Worksheet worksheet = null;
+            Sheets sheets = null;
             Workbook wb = this.ewsWorkpapers.WB;
             try
             {
@@ -147,16 +147,16 @@ namespace LorraRex
                 // SetSheetStatus_Single.
                 if (this.TabName == "Workbench")
                 {
-                    if (MessageBox.Show(string.Format("Are you sure you want to update all sheets to {0}", (object)Functions.GetEnumDescription((Enum)_status)), "Update status - all sheets", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
+                    if (MessageBox.Show(string.Format("Are you sure you want to update all sheets to {0}", Functions.GetEnumDescription(_status)), "Update status - all sheets", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
                     { this.ewsWorkpapers.thisRibbon.CheckRibbon(this.TabName); return; }
                     sheets = wb.Worksheets;
                     // Excel interop collections are 1-based, so index runs from 1 to Count.
                     for (int index = 1; index <= sheets.Count; ++index)
                     {
-                        worksheet = (Worksheet)sheets[(object)index];
+                        worksheet = (Worksheet)sheets[index];
                         this.SetSheetStatus_Single(worksheet.Name, _status);
                         if (worksheet != null)
-                        { Marshal.ReleaseComObject((object)worksheet); worksheet = null; }
+                        { Marshal.ReleaseComObject(worksheet); worksheet = null; }
                     }
                     // The Workbench job status is refreshed once after all sheets, not once per
                     // sheet.
@@ -176,9 +176,9 @@ namespace LorraRex
             finally
             {
                 if (worksheet != null)
-                    Marshal.ReleaseComObject((object)worksheet);
+                    Marshal.ReleaseComObject(worksheet);
                 if (sheets != null)
-                    Marshal.ReleaseComObject((object)sheets);
+                    Marshal.ReleaseComObject(sheets);
                 Functions.Events_ScreenUpdating(true);
             }
         }
@@ -229,13 +229,13 @@ namespace LorraRex
         public void UpDateWorkbenchJobStatus()
         {
             WorkBenchSheet workBenchSheet = new WorkBenchSheet("Workbench");
-            string rangeValue = workBenchSheet.GetRangeValue("qJobStatus");
-            EWSBaseSheet ewsBaseSheet = new EWSBaseSheet("Hidden");
-            string str = ewsBaseSheet.GetRangeValue("rWBStatus");
-            if (!(rangeValue != str))
+            string jobStatus = workBenchSheet.GetRangeValue("qJobStatus");
+            EWSBaseSheet hiddenSheet = new EWSBaseSheet("Hidden");
+            string wbStatus = hiddenSheet.GetRangeValue("rWBStatus");
+            if (!(jobStatus != wbStatus))
                 return;
-            workBenchSheet.SetRangeValue<string>(str, "qJobStatus");
-            if (((AddinExpress.MSO.ADXRibbonCustomDropDown)ButtonRetrieval.GetDropDownFromRibbon(AddinModule.CurrentInstance.tabLorraRex, "ddiFirmSync")).SelectedItemId == "autosyncon")
+            workBenchSheet.SetRangeValue<string>(wbStatus, "qJobStatus");
+            if (ButtonRetrieval.GetDropDownFromRibbon(AddinModule.CurrentInstance.tabLorraRex, "ddiFirmSync").SelectedItemId == "autosyncon")
                 workBenchSheet.SyncStatus();
             workBenchSheet.UpdateJobStatusUpdateDate();
         }
@@ -247,26 +247,26 @@ namespace LorraRex
         /// </summary>
         public void SetTabColour(EnumSheetStatus status, string tabName)
         {
-            Worksheet worksheet = (Worksheet)null;
+            Worksheet worksheet = null;
             try
             {
-                worksheet = (Worksheet)this.ewsWorkpapers.WB.Sheets[(object)tabName];
+                worksheet = (Worksheet)this.ewsWorkpapers.WB.Sheets[tabName];
                 switch (status)
                 {
                     case EnumSheetStatus.needs_review:
-                        worksheet.Tab.Color = (object)ColorTranslator.ToOle(Color.FromArgb((int)229, 32, 46));
+                        worksheet.Tab.Color = ColorTranslator.ToOle(Color.FromArgb(229, 32, 46));
                         break;
                     case EnumSheetStatus.rework_required:
-                        worksheet.Tab.Color = (object)ColorTranslator.ToOle(Color.FromArgb((int)234, 143, 0));
+                        worksheet.Tab.Color = ColorTranslator.ToOle(Color.FromArgb(234, 143, 0));
                         break;
                     case EnumSheetStatus.level1_review:
-                        worksheet.Tab.Color = (object)ColorTranslator.ToOle(Color.FromArgb((int)133, 188, 32));
+                        worksheet.Tab.Color = ColorTranslator.ToOle(Color.FromArgb(133, 188, 32));
                         break;
                     case EnumSheetStatus.level2_review:
-                        worksheet.Tab.Color = (object)ColorTranslator.ToOle(Color.FromArgb(0, 152, 129));
+                        worksheet.Tab.Color = ColorTranslator.ToOle(Color.FromArgb(0, 152, 129));
                         break;
                     case EnumSheetStatus.complete:
-                        worksheet.Tab.Color = (object)ColorTranslator.ToOle(Color.FromArgb(0, 122, 195));
+                        worksheet.Tab.Color = ColorTranslator.ToOle(Color.FromArgb(0, 122, 195));
                         break;
                     default:
                         worksheet.Tab.ColorIndex = XlColorIndex.xlColorIndexNone;
@@ -280,13 +280,13 @@ namespace LorraRex
             finally
             {
                 if (worksheet != null)
-                    Marshal.ReleaseComObject((object)worksheet);
+                    Marshal.ReleaseComObject(worksheet);
             }
         }
 
         public void SetReviewStatus(string sheetName, EnumSheetStatus _status)
         {
-            string str1 = "";
+            string reviewStatus = "";
             // For each review stage the Setup lock flag wins: "R" there gives LOCKED. Otherwise an
             // "R" in that stage's track-changes flag gives TRACK CHANGES, and anything else gives
             // an empty string. For example, level1_review with rLockL1 blank and rTrackChangesL1
@@ -296,44 +296,43 @@ namespace LorraRex
                 case EnumSheetStatus.rework_required:
                     if (Functions.GetRangeVal("Setup", "rLockRework") == "R")
                     {
-                        str1 = "LOCKED";
+                        reviewStatus = "LOCKED";
                         break;
                     }
-                    str1 = Functions.GetRangeVal("Setup", "rTrackChangesOption") == "R" ? "TRACK CHANGES" : "";
+                    reviewStatus = Functions.GetRangeVal("Setup", "rTrackChangesOption") == "R" ? "TRACK CHANGES" : "";
                     break;
                 case EnumSheetStatus.level1_review:
                     if (Functions.GetRangeVal("Setup", "rLockL1") == "R")
                     {
-                        str1 = "LOCKED";
+                        reviewStatus = "LOCKED";
                         break;
                     }
-                    str1 = Functions.GetRangeVal("Setup", "rTrackChangesL1") == "R" ? "TRACK CHANGES" : "";
+                    reviewStatus = Functions.GetRangeVal("Setup", "rTrackChangesL1") == "R" ? "TRACK CHANGES" : "";
                     break;
                 case EnumSheetStatus.level2_review:
                     if (Functions.GetRangeVal("Setup", "rLockL2") == "R")
                     {
-                        str1 = "LOCKED";
+                        reviewStatus = "LOCKED";
                         break;
                     }
-                    str1 = Functions.GetRangeVal("Setup", "rTrackChangesL2") == "R" ? "TRACK CHANGES" : "";
+                    reviewStatus = Functions.GetRangeVal("Setup", "rTrackChangesL2") == "R" ? "TRACK CHANGES" : "";
                     break;
                 case EnumSheetStatus.complete:
                     if (Functions.GetRangeVal("Setup", "rLockReviewOption") == "R")
                     {
-                        str1 = "LOCKED";
+                        reviewStatus = "LOCKED";
                         break;
                     }
-                    str1 = Functions.GetRangeVal("Setup", "rTrackChangesL3") == "R" ? "TRACK CHANGES" : "";
+                    reviewStatus = Functions.GetRangeVal("Setup", "rTrackChangesL3") == "R" ? "TRACK CHANGES" : "";
                     break;
                 // Stages without a review level, including not_started, clear the setting.
                 default:
-                    str1 = "";
+                    reviewStatus = "";
                     break;
             }
             // B1 goes through the shared b1Sheet object on the workpapers instance; every other
             // sheet gets a fresh EWSBaseSheet for its name.
-            string str2 = str1;
-            (sheetName == "B1" ? this.ewsWorkpapers.b1Sheet : new EWSBaseSheet(sheetName)).reviewStatus.Status = str2;
+            (sheetName == "B1" ? this.ewsWorkpapers.b1Sheet : new EWSBaseSheet(sheetName)).reviewStatus.Status = reviewStatus;
         }
     }
 }
