@@ -93,7 +93,7 @@ namespace LorraRex
                 }
 
                 else
-                    rg = rows[(T)(object)rowToCopy];
+                    rg = rows[rowToCopy];
 
                 sourceRow = rows[rg.Row - 1];
 
@@ -113,7 +113,7 @@ namespace LorraRex
 
 
                 //3.  Assign a rngInsert variable for the rowToCopy.
-                rngInsert = (Range)rows[rowToInsertAbove];
+                rngInsert = rows[rowToInsertAbove];
 
 
 
