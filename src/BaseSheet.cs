@@ -824,9 +824,9 @@ namespace LorraRex
         {
             Range rng = null;
             Range foundcell = null;
-            Range rngcell = null;
-            Range rngRow = null;
-            Range fndRows = null;
+            Range rngRows = null;
+            Range firstCell = null;
+            Range rngCells = null;
             Range cols = null;
 
             try
@@ -842,11 +842,11 @@ namespace LorraRex
                     rng = WS.Range[RangeName].Offset[0, offset];
                 }
 
-                fndRows = rng.Cells;
-                rngcell = rng.Rows;
-                rngRow = fndRows[1, 1];
+                rngCells = rng.Cells;
+                rngRows = rng.Rows;
+                firstCell = rngCells[1, 1];
 
-                foundcell = rng.Find("*", rngRow, LookIn: XlFindLookIn.xlFormulas, LookAt: XlLookAt.xlPart,
+                foundcell = rng.Find("*", firstCell, LookIn: XlFindLookIn.xlFormulas, LookAt: XlLookAt.xlPart,
                     SearchOrder: XlSearchOrder.xlByRows, SearchDirection: XlSearchDirection.xlPrevious);
 
                 return (foundcell == null) ? 0 : foundcell.Row;
@@ -858,12 +858,12 @@ namespace LorraRex
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(rng);
                 if (foundcell != null)
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(foundcell);
-                if (rngcell != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(rngcell);
-                if (rngRow != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(rngRow);
-                if (fndRows != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(fndRows);
+                if (rngRows != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(rngRows);
+                if (firstCell != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(firstCell);
+                if (rngCells != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(rngCells);
                 if (cols != null)
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(cols);
             }
@@ -1641,15 +1641,15 @@ namespace LorraRex
 
         public double CountAll(string range)
         {
-            WorksheetFunction ws = null;
+            WorksheetFunction wsf = null;
             Range rng = null;
 
             try
             {
 
                 rng = WS.Range[range];
-                ws = ExcelApp.WorksheetFunction;
-                return ws.CountA(rng);
+                wsf = ExcelApp.WorksheetFunction;
+                return wsf.CountA(rng);
             }
             catch
             {
@@ -1658,8 +1658,8 @@ namespace LorraRex
             finally
             {
 
-                if (ws != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(ws);
+                if (wsf != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(wsf);
                 if (rng != null)
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(rng);
             }
@@ -1842,22 +1842,22 @@ namespace LorraRex
 
         public double GetMaxNumberInRange(string range)
         {
-            WorksheetFunction o = null;
+            WorksheetFunction wsf = null;
             Range rng = null;
 
             try
             {
 
-                o = ExcelApp.WorksheetFunction;
+                wsf = ExcelApp.WorksheetFunction;
 
                 rng = WS.Range[range];
-                return o.Max(rng);
+                return wsf.Max(rng);
             }
             finally
             {
 
-                if (o != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(o);
+                if (wsf != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(wsf);
                 if (rng != null)
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(rng);
             }
@@ -1888,23 +1888,23 @@ namespace LorraRex
 
         public double CountIf_Column(string colRange, string criteria, string colRange2 = "", string criteria2 = "")
         {
-            WorksheetFunction oRollups = null;
+            WorksheetFunction wsf = null;
             Range rng = null;
             Range rng2 = null;
 
             try
             {
 
-                oRollups = ExcelApp.WorksheetFunction;
+                wsf = ExcelApp.WorksheetFunction;
 
                 rng = WS.Range[colRange];
                 if (colRange2 != "")
                 {
                     rng2 = WS.Range[colRange2];
-                    return oRollups.CountIfs(rng, criteria, rng2, criteria2);
+                    return wsf.CountIfs(rng, criteria, rng2, criteria2);
                 }
 
-                return oRollups.CountIf(rng, criteria);
+                return wsf.CountIf(rng, criteria);
             }
             catch (Exception ex)
             {
@@ -1914,8 +1914,8 @@ namespace LorraRex
             finally
             {
 
-                if (oRollups != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(oRollups);
+                if (wsf != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(wsf);
                 if (rng != null)
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(rng);
                 if (rng2 != null)
