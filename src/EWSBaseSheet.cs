@@ -105,7 +105,7 @@ namespace LorraRex
                     return;
                 }
 
-                switch (linktype.ToString())
+                switch (linktype)
                 {
                     case "q":
                         rgOffset.Select();
@@ -226,8 +226,8 @@ namespace LorraRex
                 }
             }
 
-            ReconciliationButtonSetter pbv = new ReconciliationButtonSetter();
-            pbv.SetReconciledButton(WS.Name);
+            ReconciliationButtonSetter buttonSetter = new ReconciliationButtonSetter();
+            buttonSetter.SetReconciledButton(WS.Name);
         }
 
         /// <summary>
@@ -898,7 +898,6 @@ namespace LorraRex
 
         public string GetSheetType()
         {
-            SheetData sd = new SheetData();
             return AddinModule.CurrentInstance.wsWorkpapers.hiddenSheet.RetrieveSheetData(WS.Name).SheetType;
         }
 
