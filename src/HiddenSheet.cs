@@ -368,10 +368,10 @@ namespace LorraRex
             newSheet.SheetType = curSheet.SheetType;
             newSheet.TabName = sheetName;
             newSheet.SheetTitle = curSheet.SheetTitle;
-            newSheet.OnOff = 0;
+            newSheet.OnOff = WorkbookSheet.OnOffEnum.Off;
             newSheet.Index = curSheet.Index;
             newSheet.Section = curSheet.Section;
-            newSheet.MultiSheet = 0;
+            newSheet.MultiSheet = WorkbookSheet.MultiSheetEnum.Single;
             newSheet.FileName = curSheet.FileName;
             newSheet.Journal = curSheet.Journal;
             newSheet.B1Section = curSheet.B1Section;
@@ -549,7 +549,7 @@ namespace LorraRex
             var sheet = RetrieveSheetData(sheetTab);
             if (sheet != null)
             {
-                return sheet.MultiSheet == 1;
+                return sheet.MultiSheet == WorkbookSheet.MultiSheetEnum.Multi;
             }
             return false;
         }
@@ -609,7 +609,7 @@ namespace LorraRex
         public void DeleteSheetRow(string tabName)
         {
             Range selectRange = null;
-            Range tabNameRange = null;
+            Range rowEndCell = null;
             Range sheetTypeRange = null;
             Range wsCells = null;
             try
@@ -619,8 +619,8 @@ namespace LorraRex
                 if (row > 0)
                 {
                     sheetTypeRange = wsCells[row, SheetTypeCol];
-                    tabNameRange = wsCells[row, 50];
-                    selectRange = WS.Range[sheetTypeRange, tabNameRange];
+                    rowEndCell = wsCells[row, 50];
+                    selectRange = WS.Range[sheetTypeRange, rowEndCell];
                     selectRange.Delete(XlDeleteShiftDirection.xlShiftUp);
                 }
             }
@@ -630,9 +630,9 @@ namespace LorraRex
                 {
                     Marshal.ReleaseComObject(selectRange);
                 }
-                if(tabNameRange != null)
+                if(rowEndCell != null)
                 {
-                    Marshal.ReleaseComObject(tabNameRange);
+                    Marshal.ReleaseComObject(rowEndCell);
                 }
                 if(sheetTypeRange != null)
                 {
@@ -647,8 +647,8 @@ namespace LorraRex
 
         public void UpdateHiddenOnOff( string tabName, bool show, bool IsSheetType = false)
         {
-            int className = (show) ? 1 : 0;
-            SetSheetData(tabName, "OnOff", className);
+            int onOff = (show) ? WorkbookSheet.OnOffEnum.On : WorkbookSheet.OnOffEnum.Off;
+            SetSheetData(tabName, "OnOff", onOff);
         }
 
         public double SumNotesColumn()
