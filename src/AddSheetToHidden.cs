@@ -23,10 +23,10 @@ namespace LorraRex
                 SheetType = "N",
                 TabName = "N",
                 SheetTitle = "Current account lead sheet",
-                OnOff = 1,
+                OnOff = WorkbookSheet.OnOffEnum.On,
                 Index = n1SheetData.Index - 0.1,
                 Section = n1SheetData.Section,
-                MultiSheet = 0,
+                MultiSheet = WorkbookSheet.MultiSheetEnum.Single,
                 FileName = "N.xlsm",
                 B1Section = "n/a"
             };

@@ -27,10 +27,10 @@ namespace LorraRex
                 sd.SheetType = "Custom";
                 sd.TabName = TabName;
                 sd.SheetTitle = WorkpaperTitle;
-                sd.OnOff = 0;
+                sd.OnOff = WorkbookSheet.OnOffEnum.Off;
                 sd.Index = position;
                 sd.Section = Section;
-                sd.MultiSheet = 0;
+                sd.MultiSheet = WorkbookSheet.MultiSheetEnum.Single;
                 sd.FileName = "n/a";
 
                 int result = ewsWorkpapers.hiddenSheet.AddSheetRow(sd, true);
@@ -56,7 +56,7 @@ namespace LorraRex
                     ws.Name = TabName;
                     ws.Range["A1"].Value2 = WorkpaperTitle;
 
-                    ewsWorkpapers.hiddenSheet.SetSheetData<int>(TabName, "OnOff", 1, false);
+                    ewsWorkpapers.hiddenSheet.SetSheetData<int>(TabName, "OnOff", WorkbookSheet.OnOffEnum.On, false);
 
                     WorkBenchSheet workBenchSheet = new WorkBenchSheet("Workbench");
                     int row = workBenchSheet.GetLastRowInSection(Section);
