@@ -100,27 +100,27 @@ namespace LorraRex
         {
             Microsoft.Office.Interop.Excel.Application appExcel = (Microsoft.Office.Interop.Excel.Application)AddinModule.CurrentInstance.ExcelApp;
 
-            Sheets wsXLDesktop = ewsWorkpapers.WB.Worksheets;
-            Sheets wsExcel = null;
+            Sheets destinationSheets = ewsWorkpapers.WB.Worksheets;
+            Sheets sourceSheets = null;
             Worksheet XLSheet = null;
-            Worksheet TBDSheet = null;
+            Worksheet copiedSheet = null;
             Name nm = null;
             Names names = null;
 
             try
             {
                 string sourceWBName = SourceWB.Name;
-                wsExcel = SourceWB.Sheets;
-                XLSheet = wsExcel[OldSheetName];
+                sourceSheets = SourceWB.Sheets;
+                XLSheet = sourceSheets[OldSheetName];
                 XLSheet.Visible = XlSheetVisibility.xlSheetVisible;
                 XLSheet.Name = TabName;
 
-                XLSheet.Copy(Before: wsXLDesktop[SheetBefore]);
+                XLSheet.Copy(Before: destinationSheets[SheetBefore]);
 
-                TBDSheet = wsXLDesktop[TabName];
+                copiedSheet = destinationSheets[TabName];
                 XLSheet.Name = OldSheetName;
 
-                names = TBDSheet.Names;
+                names = copiedSheet.Names;
                 foreach (object name in names)
                 {
                     nm = (Name)name;
@@ -152,21 +152,21 @@ namespace LorraRex
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(nm);
                 }
-                if (wsXLDesktop != null)
+                if (destinationSheets != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(wsXLDesktop);
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(destinationSheets);
                 }
-                if (wsExcel != null)
+                if (sourceSheets != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(wsExcel);
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(sourceSheets);
                 }
                 if (XLSheet != null)
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(XLSheet);
                 }
-                if (TBDSheet != null)
+                if (copiedSheet != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(TBDSheet);
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(copiedSheet);
                 }
             }
         }
