@@ -153,8 +153,6 @@ namespace LorraRex
             Excel.Worksheet newSheet = null;
             Excel.Worksheet insertBeforeSheet = null;
 
-            _ = ewsWorkpapers.b1Sheet;
-
             try
             {
                 sourceSheets = this.newWB.Sheets;
@@ -291,22 +289,22 @@ namespace LorraRex
             //New Value > Current Value = insert new ones  (gets rid of ones past new value)
             for (int i = 1; i <= NewQty; i++)
             {
-                string idx = SheetType + string.Format(".{0}", i);
+                string sheetName = SheetType + string.Format(".{0}", i);
 
-                bool sheetExists = ewsWorkpapers.CheckIfSheetExists(idx);
+                bool sheetExists = ewsWorkpapers.CheckIfSheetExists(sheetName);
 
                 if (!sheetExists)
-                    response.Add(idx);
+                    response.Add(sheetName);
                 else
-                    ewsWorkpapers.ShowSheet(idx, true);
+                    ewsWorkpapers.ShowSheet(sheetName, true);
             }
 
             //New Value < Current Value = hide the bulk / unused ones
             for (int i = NewQty + 1; i <= CurrentQty; i++)
             {
-                string idx = SheetType + string.Format(".{0}", i);
+                string sheetName = SheetType + string.Format(".{0}", i);
 
-                ewsWorkpapers.ShowSheet(idx, false);
+                ewsWorkpapers.ShowSheet(sheetName, false);
             }
 
             SheetsToAdd = response;
@@ -320,12 +318,12 @@ namespace LorraRex
 
             try
             {
-                int sheetsToAddCount_ = SheetsToAdd.Count;
+                int sheetsToAddCount = SheetsToAdd.Count;
                 sheets = ewsWorkpapers.WB.Sheets;
                 sheet = sheets[sheetData.SheetType];
 
                 //SheetsToAdd
-                for (int counter = 0; counter <= sheetsToAddCount_ - 2; counter++)
+                for (int counter = 0; counter <= sheetsToAddCount - 2; counter++)
                 {
                     string newName = SheetsToAdd[counter];
 
@@ -340,8 +338,8 @@ namespace LorraRex
                     if (sourceSheet != null)
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(sourceSheet);
                 }
-                string lastSheet = SheetsToAdd[sheetsToAddCount_ - 1];
-                sheet.Name = SheetsToAdd[sheetsToAddCount_ - 1];
+                string lastSheet = SheetsToAdd[sheetsToAddCount - 1];
+                sheet.Name = SheetsToAdd[sheetsToAddCount - 1];
                 ewsWorkpapers.hiddenSheet.AddMultiSheetRow(SheetType, lastSheet);
                 IntegrateSheet(lastSheet);
 
