@@ -757,21 +757,21 @@ namespace LorraRex
         /// <param name="Item"></param>
         public void AddAndFormatWorkBenchItem<T>(int row, T Item)
         {
-            int DescCol = 2;
+            int DeleteCol = 2;
             int TabCol = 3;
             int NameCol = 5;
 
-            Range Cell = null;
-            Range DescCell = null;
+            Range DeleteCell = null;
             Range TabCell = null;
-            Range nmCell = null;
+            Range NameCell = null;
+            Range NameEndCell = null;
             Range numCell = null;
             Range oldRange = null;
             Range newRange = null;
             Range ListItem = null;
             Range ActiveCell = null;
             Hyperlinks XlHyperlinks = null;
-            Hyperlink NumHyperlink = null;
+            Hyperlink DeleteHyperlink = null;
             Hyperlink TabHyp = null;
             Hyperlink NameHyp = null;
 
@@ -781,12 +781,12 @@ namespace LorraRex
             {
                 cells = WS.Cells;
 
-                Cell = cells[row, DescCol];
-                DescCell = cells[row, TabCol];
-                TabCell = cells[row, NameCol];
-                nmCell = TabCell.Offset[0, 4];
-                numCell = nmCell.Offset[0, 1];
-                oldRange = WS.Range[Cell, TabCell];
+                DeleteCell = cells[row, DeleteCol];
+                TabCell = cells[row, TabCol];
+                NameCell = cells[row, NameCol];
+                NameEndCell = NameCell.Offset[0, 4];
+                numCell = NameEndCell.Offset[0, 1];
+                oldRange = WS.Range[DeleteCell, NameCell];
                 newRange = oldRange.Offset[1, 0];
 
                 SheetProtect SP = new SheetProtect(this);
@@ -795,29 +795,29 @@ namespace LorraRex
 
 
                 XlHyperlinks = WS.Hyperlinks;
-                NumHyperlink = XlHyperlinks.Add(Cell, "", "#rc", "Delete item", "O");
+                DeleteHyperlink = XlHyperlinks.Add(DeleteCell, "", "#rc", "Delete item", "O");
 
                 switch (typeof(T).Name)
                 {
                     case nameof(Link):
                         var link = (Link)(object)Item;
 
-                        DescCell.Formula = $"=HYPERLINK(\"{link.LinkPath}\",\"{link.LinkID}\")";
-                        TabCell.Formula = $"=HYPERLINK(\"{link.LinkPath}\",\"{link.LinkName}\")";
+                        TabCell.Formula = $"=HYPERLINK(\"{link.LinkPath}\",\"{link.LinkID}\")";
+                        NameCell.Formula = $"=HYPERLINK(\"{link.LinkPath}\",\"{link.LinkName}\")";
                         numCell.Value2 = 2;
 
                         break;
 
                     case nameof(BlankWorksheet):
-                        var o = (BlankWorksheet)(object)Item;
-                        TabHyp = XlHyperlinks.Add(DescCell, "", $"'{ o.TabName}'!A1", "", o.TabName);
-                        NameHyp = XlHyperlinks.Add(TabCell, "", $"'{ o.TabName}'!A1", "", o.WorkpaperTitle);
+                        var blank = (BlankWorksheet)(object)Item;
+                        TabHyp = XlHyperlinks.Add(TabCell, "", $"'{ blank.TabName}'!A1", "", blank.TabName);
+                        NameHyp = XlHyperlinks.Add(NameCell, "", $"'{ blank.TabName}'!A1", "", blank.WorkpaperTitle);
                         break;
 
                     case nameof(ImportedWorksheet):
-                        var b = (ImportedWorksheet)(object)Item;
-                        TabHyp = XlHyperlinks.Add(DescCell, "", $"'{ b.TabName }'!A1", "", b.TabName);
-                        NameHyp = XlHyperlinks.Add(TabCell, "", $"'{ b.TabName }'!A1", "", b.WorkpaperTitle);
+                        var imported = (ImportedWorksheet)(object)Item;
+                        TabHyp = XlHyperlinks.Add(TabCell, "", $"'{ imported.TabName }'!A1", "", imported.TabName);
+                        NameHyp = XlHyperlinks.Add(NameCell, "", $"'{ imported.TabName }'!A1", "", imported.WorkpaperTitle);
                         break;
                 }
 
@@ -826,7 +826,7 @@ namespace LorraRex
                 newRange.Copy();
                 oldRange.PasteSpecial(XlPasteType.xlPasteFormats);
 
-                ListItem = WS.Range[TabCell, nmCell];
+                ListItem = WS.Range[NameCell, NameEndCell];
                 ListItem.MergeCells = true;
                 ExcelApp.CutCopyMode = 0;
 
@@ -840,21 +840,21 @@ namespace LorraRex
 
                 //refresh the client screen (only are screen)
                 EWSBaseSheet wksht = new EWSBaseSheet(EnumSheetType.Workbench.ToString());
-                wksht.HandleSheetUpdate_Basic(DescCell);
+                wksht.HandleSheetUpdate_Basic(TabCell);
             }
             finally
             {
-                if (Cell != null)
+                if (DeleteCell != null)
                 {
-                    Marshal.ReleaseComObject(Cell);
-                }
-                if (DescCell != null)
-                {
-                    Marshal.ReleaseComObject(DescCell);
+                    Marshal.ReleaseComObject(DeleteCell);
                 }
                 if (TabCell != null)
                 {
                     Marshal.ReleaseComObject(TabCell);
+                }
+                if (NameCell != null)
+                {
+                    Marshal.ReleaseComObject(NameCell);
                 }
                 if (oldRange != null)
                 {
@@ -884,9 +884,9 @@ namespace LorraRex
                 {
                     Marshal.ReleaseComObject(NameHyp);
                 }
-                if (NumHyperlink != null)
+                if (DeleteHyperlink != null)
                 {
-                    Marshal.ReleaseComObject(NumHyperlink);
+                    Marshal.ReleaseComObject(DeleteHyperlink);
                 }
                 if (XlHyperlinks != null)
                 {
