@@ -193,16 +193,16 @@ namespace LorraRex
         public void HideSheetNameRowsSingleRow(string rangeName)
         {
             Range r = null;
-            Range j = null;
+            Range rng = null;
             Range cells = null;
 
             try
             {
-                j = WS.Range[rangeName];
-                j.EntireRow.Hidden = true;
+                rng = WS.Range[rangeName];
+                rng.EntireRow.Hidden = true;
 
 
-                cells = j.Cells;
+                cells = rng.Cells;
                 foreach (Range cell in cells)
                 {
                     r = cell.EntireRow;
@@ -236,9 +236,9 @@ namespace LorraRex
                 {
                     Marshal.ReleaseComObject(r);
                 }
-                if (j != null)
+                if (rng != null)
                 {
-                    Marshal.ReleaseComObject(j);
+                    Marshal.ReleaseComObject(rng);
                 }
                 if (cells != null)
                 {
@@ -253,14 +253,14 @@ namespace LorraRex
         public void HideSheetNameRowsGeneral()
         {
             Range r = null;
-            Range j = null;
+            Range rng = null;
             Range cells = null;
 
             try
             {
 
-                j = WS.Range[EnumConditionalRanges.rWBItemsAll.ToString()];
-                cells = j.Cells;
+                rng = WS.Range[EnumConditionalRanges.rWBItemsAll.ToString()];
+                cells = rng.Cells;
                 foreach (Range cell in cells)
                 {
                     r = cell.EntireRow;
@@ -294,9 +294,9 @@ namespace LorraRex
                 {
                     Marshal.ReleaseComObject(r);
                 }
-                if (j != null)
+                if (rng != null)
                 {
-                    Marshal.ReleaseComObject(j);
+                    Marshal.ReleaseComObject(rng);
                 }
                 if (cells != null)
                 {
@@ -464,35 +464,35 @@ namespace LorraRex
         /// <param name="range"></param>
         private void HideShowSheet(Range range)
         {
-            Range count = null;
+            Range tabCell = null;
             try
             {
-                count = range.Offset[0, 1];
-                string SheetTitle = count.Value2.ToString();
-                SheetData sd = thisWorkbook.hiddenSheet.RetrieveSheetData(SheetTitle);
+                tabCell = range.Offset[0, 1];
+                string TabName = tabCell.Value2.ToString();
+                SheetData sd = thisWorkbook.hiddenSheet.RetrieveSheetData(TabName);
 
                 if (sd.OnOff == WorkbookSheet.OnOffEnum.On)
                 {
                     if (sd.MultiSheet == WorkbookSheet.MultiSheetEnum.Multi)
                     {
-                        UpdateSheetQty(SheetTitle, 0);
+                        UpdateSheetQty(TabName, 0);
                     }
                     else
                     {
                         Functions.Events_ScreenUpdating(false);
-                        thisWorkbook.ShowSheet(SheetTitle, false);
+                        thisWorkbook.ShowSheet(TabName, false);
                     }
                 }
                 else
                 {
                     if (sd.MultiSheet == WorkbookSheet.MultiSheetEnum.Multi)
                     {
-                        UpdateSheetQty(SheetTitle, 1);
+                        UpdateSheetQty(TabName, 1);
                     }
                     else
                     {
                         Functions.Events_ScreenUpdating(false);                      
-                        thisWorkbook.AddSheet(SheetTitle, "");
+                        thisWorkbook.AddSheet(TabName, "");
                         thisWorkbook.NavigateToSheet(EnumSheetType.Workbench.ToString());
                     }
                 }
@@ -595,13 +595,13 @@ namespace LorraRex
                 }
 
                 // hide every entity specific B3 sheet first
-                var oWBSheet = thisWorkbook.hiddenSheet.RetrieveSheetData(EnumSheetType.B3.ToString());
+                var oB3Sheet = thisWorkbook.hiddenSheet.RetrieveSheetData(EnumSheetType.B3.ToString());
                 thisWorkbook.ShowSheet("B3c", false, "B3");
                 thisWorkbook.ShowSheet("B3o", false, "B3");
                 thisWorkbook.ShowSheet("B3t", false, "B3");
 
                 // hide every entity specific A2 sheet first
-                var oWA2Sheet = thisWorkbook.hiddenSheet.RetrieveSheetData("A2");
+                var oA2Sheet = thisWorkbook.hiddenSheet.RetrieveSheetData("A2");
                 thisWorkbook.ShowSheet("A2", false, "A2");
                 thisWorkbook.ShowSheet("A2t", false, "A2");
 
@@ -610,7 +610,7 @@ namespace LorraRex
                 {
                     //Replace B3 Sheet with B3c
                     thisWorkbook.hiddenSheet.SetSheetData(EnumSheetType.B3.ToString(), "TabName", "B3c");
-                    if (oWBSheet.OnOff == WorkbookSheet.OnOffEnum.On)
+                    if (oB3Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
                     {
                         thisWorkbook.ShowSheet("B3c", true, "B3");
                     }
@@ -620,7 +620,7 @@ namespace LorraRex
                     thisWorkbook.hiddenSheet.SetSheetData("A2", "SheetTitle", "Tax Planning");
                     thisWorkbook.hiddenSheet.SetSheetData("A2", "FileName", "A1A2.xlsm");
 
-                    if (oWA2Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
+                    if (oA2Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
                     {
                         thisWorkbook.AddSheet("A2", "");
                         thisWorkbook.NavigateToSheet("Workbench");
@@ -637,7 +637,7 @@ namespace LorraRex
                 {
                     //Replace B3 Sheet with B3t
                     thisWorkbook.hiddenSheet.SetSheetData(EnumSheetType.B3.ToString(), "TabName", EnumSheetType.B3t.ToString());
-                    if (oWBSheet.OnOff == WorkbookSheet.OnOffEnum.On)
+                    if (oB3Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
                     {
                         thisWorkbook.ShowSheet(EnumSheetType.B3t.ToString(), true);
                     }
@@ -647,7 +647,7 @@ namespace LorraRex
                     thisWorkbook.hiddenSheet.SetSheetData("A2", "SheetTitle", "Trust Distribution");
                     thisWorkbook.hiddenSheet.SetSheetData("A2", "FileName", "A2t.xlsm");
 
-                    if (oWA2Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
+                    if (oA2Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
                     {
                         thisWorkbook.AddSheet("A2t", "");
                         thisWorkbook.NavigateToSheet("Workbench");
@@ -657,7 +657,7 @@ namespace LorraRex
                 {
                     //Replace B3 Sheet with B3o
                     thisWorkbook.hiddenSheet.SetSheetData(EnumSheetType.B3.ToString(), "TabName", EnumSheetType.B3o.ToString());
-                    if (oWBSheet.OnOff == WorkbookSheet.OnOffEnum.On)
+                    if (oB3Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
                     {
                         thisWorkbook.ShowSheet(EnumSheetType.B3o.ToString(), true);
                     }
@@ -667,7 +667,7 @@ namespace LorraRex
                     thisWorkbook.hiddenSheet.SetSheetData("A2", "SheetTitle", "Tax Planning");
                     thisWorkbook.hiddenSheet.SetSheetData("A2", "FileName", "A1A2.xlsm");
 
-                    if (oWA2Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
+                    if (oA2Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
                     {
                         thisWorkbook.AddSheet("A2", "");
                         thisWorkbook.NavigateToSheet("Workbench");
