@@ -555,8 +555,8 @@ namespace LorraRex
                 for (int i = 1; i <= r1.Count; i++)
                 {
                     r2 = r1[i];
-                    string balExcel = GetRangeValue_R1C1(r2.Row, Convert.ToDouble(GLBalCol));
-                    string balWP = GetRangeValue_R1C1(r2.Row, Convert.ToDouble(WPBalCol));
+                    string balExcel = GetRangeValue_R1C1(r2.Row, GLBalCol);
+                    string balWP = GetRangeValue_R1C1(r2.Row, WPBalCol);
                     if ((balExcel == "0" || balExcel == "") && (balWP == "0" || balWP == ""))
                     {
 
