@@ -36,10 +36,10 @@ namespace LorraRex
                 sd.SheetType = SheetType ?? "Custom";
                 sd.TabName = TabName;
                 sd.SheetTitle = WorkpaperTitle;
-                sd.OnOff = 0;
+                sd.OnOff = WorkbookSheet.OnOffEnum.Off;
                 sd.Index = position;
                 sd.Section = Section;
-                sd.MultiSheet = 0;
+                sd.MultiSheet = WorkbookSheet.MultiSheetEnum.Single;
                 sd.FileName = "n/a";
 
                 int result = ewsWorkpapers.hiddenSheet.AddSheetRow(sd, true);
@@ -63,7 +63,7 @@ namespace LorraRex
                     }
                     ImportSheet(sheetBefore);
 
-                    ewsWorkpapers.hiddenSheet.SetSheetData<int>(TabName, "OnOff", 1, false);
+                    ewsWorkpapers.hiddenSheet.SetSheetData<int>(TabName, "OnOff", WorkbookSheet.OnOffEnum.On, false);
 
                     WorkBenchSheet workBenchSheet = new WorkBenchSheet("Workbench");
                     int row = workBenchSheet.GetLastRowInSection(Section);
@@ -100,27 +100,27 @@ namespace LorraRex
         {
             Microsoft.Office.Interop.Excel.Application appExcel = (Microsoft.Office.Interop.Excel.Application)AddinModule.CurrentInstance.ExcelApp;
 
-            Sheets wsXLDesktop = ewsWorkpapers.WB.Worksheets;
-            Sheets wsExcel = null;
+            Sheets destinationSheets = ewsWorkpapers.WB.Worksheets;
+            Sheets sourceSheets = null;
             Worksheet XLSheet = null;
-            Worksheet TBDSheet = null;
+            Worksheet copiedSheet = null;
             Name nm = null;
             Names names = null;
 
             try
             {
                 string sourceWBName = SourceWB.Name;
-                wsExcel = SourceWB.Sheets;
-                XLSheet = wsExcel[OldSheetName];
+                sourceSheets = SourceWB.Sheets;
+                XLSheet = sourceSheets[OldSheetName];
                 XLSheet.Visible = XlSheetVisibility.xlSheetVisible;
                 XLSheet.Name = TabName;
 
-                XLSheet.Copy(Before: wsXLDesktop[SheetBefore]);
+                XLSheet.Copy(Before: destinationSheets[SheetBefore]);
 
-                TBDSheet = wsXLDesktop[TabName];
+                copiedSheet = destinationSheets[TabName];
                 XLSheet.Name = OldSheetName;
 
-                names = TBDSheet.Names;
+                names = copiedSheet.Names;
                 foreach (object name in names)
                 {
                     nm = (Name)name;
@@ -152,21 +152,21 @@ namespace LorraRex
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(nm);
                 }
-                if (wsXLDesktop != null)
+                if (destinationSheets != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(wsXLDesktop);
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(destinationSheets);
                 }
-                if (wsExcel != null)
+                if (sourceSheets != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(wsExcel);
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(sourceSheets);
                 }
                 if (XLSheet != null)
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(XLSheet);
                 }
-                if (TBDSheet != null)
+                if (copiedSheet != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(TBDSheet);
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(copiedSheet);
                 }
             }
         }

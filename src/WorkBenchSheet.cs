@@ -193,16 +193,16 @@ namespace LorraRex
         public void HideSheetNameRowsSingleRow(string rangeName)
         {
             Range r = null;
-            Range j = null;
+            Range rng = null;
             Range cells = null;
 
             try
             {
-                j = WS.Range[rangeName];
-                j.EntireRow.Hidden = true;
+                rng = WS.Range[rangeName];
+                rng.EntireRow.Hidden = true;
 
 
-                cells = j.Cells;
+                cells = rng.Cells;
                 foreach (Range cell in cells)
                 {
                     r = cell.EntireRow;
@@ -236,9 +236,9 @@ namespace LorraRex
                 {
                     Marshal.ReleaseComObject(r);
                 }
-                if (j != null)
+                if (rng != null)
                 {
-                    Marshal.ReleaseComObject(j);
+                    Marshal.ReleaseComObject(rng);
                 }
                 if (cells != null)
                 {
@@ -253,14 +253,14 @@ namespace LorraRex
         public void HideSheetNameRowsGeneral()
         {
             Range r = null;
-            Range j = null;
+            Range rng = null;
             Range cells = null;
 
             try
             {
 
-                j = WS.Range[EnumConditionalRanges.rWBItemsAll.ToString()];
-                cells = j.Cells;
+                rng = WS.Range[EnumConditionalRanges.rWBItemsAll.ToString()];
+                cells = rng.Cells;
                 foreach (Range cell in cells)
                 {
                     r = cell.EntireRow;
@@ -294,9 +294,9 @@ namespace LorraRex
                 {
                     Marshal.ReleaseComObject(r);
                 }
-                if (j != null)
+                if (rng != null)
                 {
-                    Marshal.ReleaseComObject(j);
+                    Marshal.ReleaseComObject(rng);
                 }
                 if (cells != null)
                 {
@@ -464,35 +464,35 @@ namespace LorraRex
         /// <param name="range"></param>
         private void HideShowSheet(Range range)
         {
-            Range count = null;
+            Range tabCell = null;
             try
             {
-                count = range.Offset[0, 1];
-                string SheetTitle = count.Value2.ToString();
-                SheetData sd = thisWorkbook.hiddenSheet.RetrieveSheetData(SheetTitle);
+                tabCell = range.Offset[0, 1];
+                string TabName = tabCell.Value2.ToString();
+                SheetData sd = thisWorkbook.hiddenSheet.RetrieveSheetData(TabName);
 
                 if (sd.OnOff == WorkbookSheet.OnOffEnum.On)
                 {
                     if (sd.MultiSheet == WorkbookSheet.MultiSheetEnum.Multi)
                     {
-                        UpdateSheetQty(SheetTitle, 0);
+                        UpdateSheetQty(TabName, 0);
                     }
                     else
                     {
                         Functions.Events_ScreenUpdating(false);
-                        thisWorkbook.ShowSheet(SheetTitle, false);
+                        thisWorkbook.ShowSheet(TabName, false);
                     }
                 }
                 else
                 {
                     if (sd.MultiSheet == WorkbookSheet.MultiSheetEnum.Multi)
                     {
-                        UpdateSheetQty(SheetTitle, 1);
+                        UpdateSheetQty(TabName, 1);
                     }
                     else
                     {
                         Functions.Events_ScreenUpdating(false);                      
-                        thisWorkbook.AddSheet(SheetTitle, "");
+                        thisWorkbook.AddSheet(TabName, "");
                         thisWorkbook.NavigateToSheet(EnumSheetType.Workbench.ToString());
                     }
                 }
@@ -595,13 +595,13 @@ namespace LorraRex
                 }
 
                 // hide every entity specific B3 sheet first
-                var oWBSheet = thisWorkbook.hiddenSheet.RetrieveSheetData(EnumSheetType.B3.ToString());
+                var oB3Sheet = thisWorkbook.hiddenSheet.RetrieveSheetData(EnumSheetType.B3.ToString());
                 thisWorkbook.ShowSheet("B3c", false, "B3");
                 thisWorkbook.ShowSheet("B3o", false, "B3");
                 thisWorkbook.ShowSheet("B3t", false, "B3");
 
                 // hide every entity specific A2 sheet first
-                var oWA2Sheet = thisWorkbook.hiddenSheet.RetrieveSheetData("A2");
+                var oA2Sheet = thisWorkbook.hiddenSheet.RetrieveSheetData("A2");
                 thisWorkbook.ShowSheet("A2", false, "A2");
                 thisWorkbook.ShowSheet("A2t", false, "A2");
 
@@ -610,7 +610,7 @@ namespace LorraRex
                 {
                     //Replace B3 Sheet with B3c
                     thisWorkbook.hiddenSheet.SetSheetData(EnumSheetType.B3.ToString(), "TabName", "B3c");
-                    if (oWBSheet.OnOff == WorkbookSheet.OnOffEnum.On)
+                    if (oB3Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
                     {
                         thisWorkbook.ShowSheet("B3c", true, "B3");
                     }
@@ -620,7 +620,7 @@ namespace LorraRex
                     thisWorkbook.hiddenSheet.SetSheetData("A2", "SheetTitle", "Tax Planning");
                     thisWorkbook.hiddenSheet.SetSheetData("A2", "FileName", "A1A2.xlsm");
 
-                    if (oWA2Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
+                    if (oA2Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
                     {
                         thisWorkbook.AddSheet("A2", "");
                         thisWorkbook.NavigateToSheet("Workbench");
@@ -637,7 +637,7 @@ namespace LorraRex
                 {
                     //Replace B3 Sheet with B3t
                     thisWorkbook.hiddenSheet.SetSheetData(EnumSheetType.B3.ToString(), "TabName", EnumSheetType.B3t.ToString());
-                    if (oWBSheet.OnOff == WorkbookSheet.OnOffEnum.On)
+                    if (oB3Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
                     {
                         thisWorkbook.ShowSheet(EnumSheetType.B3t.ToString(), true);
                     }
@@ -647,7 +647,7 @@ namespace LorraRex
                     thisWorkbook.hiddenSheet.SetSheetData("A2", "SheetTitle", "Trust Distribution");
                     thisWorkbook.hiddenSheet.SetSheetData("A2", "FileName", "A2t.xlsm");
 
-                    if (oWA2Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
+                    if (oA2Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
                     {
                         thisWorkbook.AddSheet("A2t", "");
                         thisWorkbook.NavigateToSheet("Workbench");
@@ -657,7 +657,7 @@ namespace LorraRex
                 {
                     //Replace B3 Sheet with B3o
                     thisWorkbook.hiddenSheet.SetSheetData(EnumSheetType.B3.ToString(), "TabName", EnumSheetType.B3o.ToString());
-                    if (oWBSheet.OnOff == WorkbookSheet.OnOffEnum.On)
+                    if (oB3Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
                     {
                         thisWorkbook.ShowSheet(EnumSheetType.B3o.ToString(), true);
                     }
@@ -667,7 +667,7 @@ namespace LorraRex
                     thisWorkbook.hiddenSheet.SetSheetData("A2", "SheetTitle", "Tax Planning");
                     thisWorkbook.hiddenSheet.SetSheetData("A2", "FileName", "A1A2.xlsm");
 
-                    if (oWA2Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
+                    if (oA2Sheet.OnOff == WorkbookSheet.OnOffEnum.On)
                     {
                         thisWorkbook.AddSheet("A2", "");
                         thisWorkbook.NavigateToSheet("Workbench");
@@ -757,21 +757,21 @@ namespace LorraRex
         /// <param name="Item"></param>
         public void AddAndFormatWorkBenchItem<T>(int row, T Item)
         {
-            int DescCol = 2;
+            int DeleteCol = 2;
             int TabCol = 3;
             int NameCol = 5;
 
-            Range Cell = null;
-            Range DescCell = null;
+            Range DeleteCell = null;
             Range TabCell = null;
-            Range nmCell = null;
+            Range NameCell = null;
+            Range NameEndCell = null;
             Range numCell = null;
             Range oldRange = null;
             Range newRange = null;
             Range ListItem = null;
             Range ActiveCell = null;
             Hyperlinks XlHyperlinks = null;
-            Hyperlink NumHyperlink = null;
+            Hyperlink DeleteHyperlink = null;
             Hyperlink TabHyp = null;
             Hyperlink NameHyp = null;
 
@@ -781,12 +781,12 @@ namespace LorraRex
             {
                 cells = WS.Cells;
 
-                Cell = cells[row, DescCol];
-                DescCell = cells[row, TabCol];
-                TabCell = cells[row, NameCol];
-                nmCell = TabCell.Offset[0, 4];
-                numCell = nmCell.Offset[0, 1];
-                oldRange = WS.Range[Cell, TabCell];
+                DeleteCell = cells[row, DeleteCol];
+                TabCell = cells[row, TabCol];
+                NameCell = cells[row, NameCol];
+                NameEndCell = NameCell.Offset[0, 4];
+                numCell = NameEndCell.Offset[0, 1];
+                oldRange = WS.Range[DeleteCell, NameCell];
                 newRange = oldRange.Offset[1, 0];
 
                 SheetProtect SP = new SheetProtect(this);
@@ -795,29 +795,29 @@ namespace LorraRex
 
 
                 XlHyperlinks = WS.Hyperlinks;
-                NumHyperlink = XlHyperlinks.Add(Cell, "", "#rc", "Delete item", "O");
+                DeleteHyperlink = XlHyperlinks.Add(DeleteCell, "", "#rc", "Delete item", "O");
 
                 switch (typeof(T).Name)
                 {
                     case nameof(Link):
                         var link = (Link)(object)Item;
 
-                        DescCell.Formula = $"=HYPERLINK(\"{link.LinkPath}\",\"{link.LinkID}\")";
-                        TabCell.Formula = $"=HYPERLINK(\"{link.LinkPath}\",\"{link.LinkName}\")";
+                        TabCell.Formula = $"=HYPERLINK(\"{link.LinkPath}\",\"{link.LinkID}\")";
+                        NameCell.Formula = $"=HYPERLINK(\"{link.LinkPath}\",\"{link.LinkName}\")";
                         numCell.Value2 = 2;
 
                         break;
 
                     case nameof(BlankWorksheet):
-                        var o = (BlankWorksheet)(object)Item;
-                        TabHyp = XlHyperlinks.Add(DescCell, "", $"'{ o.TabName}'!A1", "", o.TabName);
-                        NameHyp = XlHyperlinks.Add(TabCell, "", $"'{ o.TabName}'!A1", "", o.WorkpaperTitle);
+                        var blank = (BlankWorksheet)(object)Item;
+                        TabHyp = XlHyperlinks.Add(TabCell, "", $"'{ blank.TabName}'!A1", "", blank.TabName);
+                        NameHyp = XlHyperlinks.Add(NameCell, "", $"'{ blank.TabName}'!A1", "", blank.WorkpaperTitle);
                         break;
 
                     case nameof(ImportedWorksheet):
-                        var b = (ImportedWorksheet)(object)Item;
-                        TabHyp = XlHyperlinks.Add(DescCell, "", $"'{ b.TabName }'!A1", "", b.TabName);
-                        NameHyp = XlHyperlinks.Add(TabCell, "", $"'{ b.TabName }'!A1", "", b.WorkpaperTitle);
+                        var imported = (ImportedWorksheet)(object)Item;
+                        TabHyp = XlHyperlinks.Add(TabCell, "", $"'{ imported.TabName }'!A1", "", imported.TabName);
+                        NameHyp = XlHyperlinks.Add(NameCell, "", $"'{ imported.TabName }'!A1", "", imported.WorkpaperTitle);
                         break;
                 }
 
@@ -826,7 +826,7 @@ namespace LorraRex
                 newRange.Copy();
                 oldRange.PasteSpecial(XlPasteType.xlPasteFormats);
 
-                ListItem = WS.Range[TabCell, nmCell];
+                ListItem = WS.Range[NameCell, NameEndCell];
                 ListItem.MergeCells = true;
                 ExcelApp.CutCopyMode = 0;
 
@@ -840,21 +840,21 @@ namespace LorraRex
 
                 //refresh the client screen (only are screen)
                 EWSBaseSheet wksht = new EWSBaseSheet(EnumSheetType.Workbench.ToString());
-                wksht.HandleSheetUpdate_Basic(DescCell);
+                wksht.HandleSheetUpdate_Basic(TabCell);
             }
             finally
             {
-                if (Cell != null)
+                if (DeleteCell != null)
                 {
-                    Marshal.ReleaseComObject(Cell);
-                }
-                if (DescCell != null)
-                {
-                    Marshal.ReleaseComObject(DescCell);
+                    Marshal.ReleaseComObject(DeleteCell);
                 }
                 if (TabCell != null)
                 {
                     Marshal.ReleaseComObject(TabCell);
+                }
+                if (NameCell != null)
+                {
+                    Marshal.ReleaseComObject(NameCell);
                 }
                 if (oldRange != null)
                 {
@@ -884,9 +884,9 @@ namespace LorraRex
                 {
                     Marshal.ReleaseComObject(NameHyp);
                 }
-                if (NumHyperlink != null)
+                if (DeleteHyperlink != null)
                 {
-                    Marshal.ReleaseComObject(NumHyperlink);
+                    Marshal.ReleaseComObject(DeleteHyperlink);
                 }
                 if (XlHyperlinks != null)
                 {
